@@ -1,0 +1,13 @@
+using AppKit;
+using Foundation;
+using System.CodeDom.Compiler;
+
+namespace AltaRio
+{
+	partial class DashboardWindow
+	{	
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Generic;
+using CaldeLix.Mac;
+using AltaRio.Core;
+using System.Threading.Tasks;
+using System.Threading;
+using AltaRio.Core.User;
+
+namespace AltaRio
+{
+    public class DataCollectorService
+    {
+        public Action Started;
+
+        public DataCollectorService()
+        {
+        }
+
+        public void Start(DataCollector collector, IList<string> urls)
+        {
+            // Processing runs off the calling thread; Started fires at once, not when collection
+            // finishes.
+            Task.Factory.StartNew(() =>
+            {
+                Thread.Sleep(250);
+
+                collector.Process(urls);
+            }).ContinueWith(tsk =>
+            {
+                // Handling every inner exception marks the fault observed, so failures are dropped
+                // silently.
+                tsk.Exception.Flatten().Handle(exec => true);
+            }, TaskContinuationOptions.OnlyOnFaulted);
+
+            // Throws if no handler is attached to Started.
+            Started.Invoke();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace AltaRio
+{
+    [Register("MainWindow")]
+    partial class MainWindow
+    {
+        void ReleaseDesignerOutlets()
+        {
+        }
+    }
+}
