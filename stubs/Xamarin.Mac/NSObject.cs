@@ -1,0 +1,1 @@
+namespace AppKit { public class NSObject {} }
