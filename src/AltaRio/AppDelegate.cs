@@ -70,6 +70,8 @@ namespace AltaRio
             // Replaces rather than adds to the allowed protocols, so only TLS 1.2 is offered.
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
+            AccountsMenuItem.Activated += OpenAccounts;
+
             OpenDashboard();
         }
 

@@ -16,7 +16,6 @@ using AltaRio.Core.Proxies;
 
 namespace AltaRio
 {
-    [Register("DashboardWindowController")]
     public partial class DashboardWindowController : NSWindowController
     {
         private void InitDuplicateContentCheck()

@@ -288,7 +288,7 @@ namespace AltaRio
 
 		private void ImportScreaminFrogFile(object sender, EventArgs e)
 		{
-			ImportFile(false);
+			Import(false);
 		}
 
 		private void OpenImportFromXmlSitemap(object sender, EventArgs e)
@@ -299,13 +299,13 @@ namespace AltaRio
 
 		private void ImportAndAppend(object sender, EventArgs e)
 		{
-			ImportFile();
+			Import(true);
 		}
 
 		private void ImportAndReplace(object sender, EventArgs e)
 		{
 			_data.Clear();
-			ImportFile();
+			Import(true);
 		}
 
 		private void DeletedSelected(object sender, EventArgs e)

@@ -17,7 +17,6 @@ using CoreGraphics;
 
 namespace AltaRio
 {
-    [Register("DashboardWindowController")]
     public partial class DashboardWindowController : NSWindowController
     {
         private static string[] pboardTypes = new string[] { "NSStringPboardType" };
