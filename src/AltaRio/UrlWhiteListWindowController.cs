@@ -55,7 +55,7 @@ namespace AltaRio
 
         private void LoadList()
         {
-            UrlsTextView.Value = string.Join("\n", UrlWhitelistClient.Load());
+            UrlsTextView.Value = string.Join("\n", UrlWhitelistClient.Fetch());
         }
     }
 }
