@@ -103,6 +103,7 @@ namespace AltaRio
             CreateCheckBoxAction(UrlSocialSharesCheckBox, isChecked => _userSettings.UrlCheckSocialMetrics = isChecked);
             CreateCheckBoxAction(DomainSocialSharesCheckBox, isChecked => _userSettings.DomainCheckSocialMetrics = isChecked);
             CreateCheckBoxAction(CheckGoogleAnalyticsCheckBox, isChecked => _userSettings.CheckGoogleAnalytics = isChecked);
+            CreateCheckBoxAction(SearchAnalyticsCheckbox, isChecked => _userSettings.GoogleSearchConsole = isChecked);
             // The final argument names the accounts tab opened when the user agrees to connect the
             // account.
             CreateCheckBoxAction(DomainAhrefsCheckBox, "Ahrefs", "You have not connected your Ahrefs account.",
