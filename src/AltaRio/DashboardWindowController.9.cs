@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using AppKit;
 using Foundation;
-using AltaRio.LicenseGenerator;
 using LumenWorks.Framework.IO.Csv;
 using Microsoft.Win32;
 using System.Threading.Tasks;
