@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using System.Threading;
+
+namespace AltaRio.Core.Collector
+{
+    /// <summary>
+    /// One check of a profiling run. A check is on when Enabled says so for the run's settings, and
+    /// adds its own named columns to URL rows and/or domain rows.
+    /// </summary>
+    internal abstract class Check
+    {
+        /// <summary>The checks of a run, in the order they run and their columns appear.</summary>
+        public static readonly IList<Check> All = new List<Check>
+        {
+            new HttpStatusCheck(),
+        };
+
+        public abstract string Name { get; }
+
+        public abstract bool Enabled(DataCollectorSettings settings);
+
+        public virtual string[] UrlColumns => new string[0];
+
+        public virtual string[] DomainColumns => new string[0];
+
+        public virtual void CheckUrl(UrlContext context)
+        {
+        }
+
+        public virtual void CheckDomain(DomainContext context)
+        {
+        }
+    }
+
+    /// <summary>What a check gets for one URL: the row to fill and the page, fetched once.</summary>
+    internal class UrlContext
+    {
+        private readonly PageFetcher _fetcher;
+        private FetchedPage _page;
+
+        public UrlContext(DataCollectorSettings settings, PageFetcher fetcher, UrlResult row, CancellationToken token)
+        {
+            Settings = settings;
+            Row = row;
+            Token = token;
+            _fetcher = fetcher;
+        }
+
+        public DataCollectorSettings Settings { get; }
+
+        public UrlResult Row { get; }
+
+        public CancellationToken Token { get; }
+
+        /// <summary>The URL's page, following redirects; fetched by the first check that asks.</summary>
+        public FetchedPage Page(bool useProxies)
+        {
+            if (_page == null)
+            {
+                _page = _fetcher.Fetch(Row.Url, useProxies, Token);
+            }
+            return _page;
+        }
+    }
+
+    /// <summary>What a check gets for one domain: the domain with its profiled URLs.</summary>
+    internal class DomainContext
+    {
+        public DomainContext(DataCollectorSettings settings, PageFetcher fetcher, Domain domain, CancellationToken token)
+        {
+            Settings = settings;
+            Fetcher = fetcher;
+            Domain = domain;
+            Token = token;
+        }
+
+        public DataCollectorSettings Settings { get; }
+
+        public PageFetcher Fetcher { get; }
+
+        public Domain Domain { get; }
+
+        public CancellationToken Token { get; }
+    }
+}

@@ -1,0 +1,240 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using AltaRio.Core;
+using MiniExcelLibs;
+using Xunit;
+
+namespace AltaRio.Tests
+{
+    public class CollectorTests
+    {
+        [Fact]
+        public void ProfilesUrlsIntoWorkbookWithStatusesDomainsAndMergedCsv()
+        {
+            TestEnvironment.Start();
+            using (var site = new Site())
+            {
+                string closed = $"http://127.0.0.1:{TestEnvironment.FreePort()}/gone";
+                var urls = new List<string> { site.Url("127.0.0.1", "/redirect"), site.Url("localhost", "/b"), site.Url("127.0.0.1", "/missing"), site.Url("localhost", "/c"), closed };
+                var collector = new DataCollector(Settings());
+                decimal overall = 0;
+                collector.UpdateCurrentProgress += (text, percent) => overall = Math.Max(overall, percent);
+
+                var domains = Profile(collector, urls);
+
+                Assert.Equal(new[] { "127.0.0.1", "localhost" }, domains.Select(d => d.Name).OrderBy(n => n));
+                Assert.Equal(100m, overall);
+                string csv = Path.Combine(TestEnvironment.ConfigFolder, "crawl.csv");
+                File.WriteAllText(csv, "\"Address\",\"Title 1\"\n\"" + site.Url("localhost", "/c") + "\",\"Page C\"\n");
+                string file = Path.Combine(TestEnvironment.ConfigFolder, "results.xlsx");
+                collector.BuildAndSaveFile(file, urls, csv);
+
+                var rows = Read(file, DataCollector.UrlSheet);
+                Assert.Equal(urls, rows.Select(r => Cell(r, "URL")));
+                Assert.Equal(new[] { "301", "200", "404", "200" }, rows.Take(4).Select(r => Cell(r, "HTTP Status")));
+                Assert.Equal(site.Url("127.0.0.1", "/a"), Cell(rows[0], "Redirect URL"));
+                Assert.Equal(site.Url("127.0.0.1", "/a"), Cell(rows[0], "Final URL"));
+                Assert.Equal("", Cell(rows[1], "Redirect URL"));
+                Assert.Equal(site.Url("localhost", "/b"), Cell(rows[1], "Final URL"));
+                Assert.False(string.IsNullOrEmpty(Cell(rows[4], "HTTP Status")));
+                Assert.False(int.TryParse(Cell(rows[4], "HTTP Status"), out _));
+                Assert.Equal(new[] { "", "", "", "Page C", "" }, rows.Select(r => Cell(r, "Title 1")));
+
+                var domainRows = Read(file, DataCollector.DomainSheet);
+                Assert.Equal(new[] { "127.0.0.1:3", "localhost:2" }, domainRows.Select(r => Cell(r, "Domain") + ":" + Cell(r, "URLs")).OrderBy(s => s));
+            }
+        }
+
+        [Fact]
+        public void KeepsToMaximumUrlsPerDomainAndLicenceUrlCap()
+        {
+            TestEnvironment.Start();
+            using (var site = new Site())
+            {
+                var urls = new List<string> { site.Url("127.0.0.1", "/a"), site.Url("127.0.0.1", "/missing"), site.Url("127.0.0.1", "/redirect"), site.Url("localhost", "/b"), site.Url("localhost", "/c") };
+                var settings = Settings();
+                settings.MaximumUrlsPerDomain = 2;
+                settings.MaximumUrls = 3;
+                var collector = new DataCollector(settings);
+
+                Profile(collector, urls);
+                string file = Path.Combine(TestEnvironment.ConfigFolder, "capped.xlsx");
+                collector.BuildAndSaveFile(file, urls, null);
+
+                var rows = Read(file, DataCollector.UrlSheet);
+                Assert.Equal(new[] { "Yes", "Yes", "No - maximum URLs per domain", "Yes", "No - licence URL limit" }, rows.Select(r => Cell(r, "Profiled")));
+                Assert.Equal(new[] { "200", "404", "", "200", "" }, rows.Select(r => Cell(r, "HTTP Status")));
+                Assert.Equal(3, site.Requests);
+            }
+        }
+
+        [Fact]
+        public void PauseHoldsResumeReleasesAndSkipRecordsTheUrlInHandAsSkipped()
+        {
+            TestEnvironment.Start();
+            using (var site = new Site())
+            {
+                var urls = new List<string> { site.Url("127.0.0.1", "/slow"), site.Url("127.0.0.1", "/a") };
+                var collector = new DataCollector(Settings());
+                collector.Pause();
+
+                Profile(collector, urls, () =>
+                {
+                    Thread.Sleep(500);
+                    Assert.Equal(0, site.Requests);
+                    collector.Resume();
+                    Assert.True(site.SlowRequested.Wait(10000));
+                    collector.Skip();
+                });
+                string file = Path.Combine(TestEnvironment.ConfigFolder, "skipped.xlsx");
+                collector.BuildAndSaveFile(file, urls, null);
+
+                var rows = Read(file, DataCollector.UrlSheet);
+                Assert.Equal(new[] { "Skipped", "Yes" }, rows.Select(r => Cell(r, "Profiled")));
+                Assert.Equal(new[] { "", "200" }, rows.Select(r => Cell(r, "HTTP Status")));
+            }
+        }
+
+        [Fact]
+        public void CancelEndsWithFinishedNull()
+        {
+            TestEnvironment.Start();
+            using (var site = new Site())
+            {
+                var urls = new List<string> { site.Url("127.0.0.1", "/slow"), site.Url("127.0.0.1", "/a") };
+                var collector = new DataCollector(Settings());
+
+                var domains = Profile(collector, urls, () =>
+                {
+                    Assert.True(site.SlowRequested.Wait(10000));
+                    collector.Cancel();
+                });
+
+                Assert.Null(domains);
+                Assert.Equal(1, site.Requests);
+            }
+        }
+
+        private static DataCollectorSettings Settings()
+        {
+            return new DataCollectorSettings
+            {
+                UrlCheckHttpStatus = true,
+                MaximumUrls = 100,
+                MaximumConnections = 10,
+                OverrideThreadCount = true,
+                Threads = 1,
+                ResponseTimeout = 10,
+                UserAgent = "AltaRio tests",
+            };
+        }
+
+        private static IList<Domain> Profile(DataCollector collector, IList<string> urls, Action whileRunning = null)
+        {
+            IList<Domain> result = new List<Domain>();
+            int finished = 0;
+            collector.Finished += domains =>
+            {
+                result = domains;
+                finished++;
+            };
+            var run = Task.Run(() => collector.Process(urls));
+            whileRunning?.Invoke();
+            Assert.True(run.Wait(30000));
+            Assert.Equal(1, finished);
+            return result;
+        }
+
+        private static List<IDictionary<string, object>> Read(string file, string sheet)
+        {
+            return MiniExcel.Query(file, useHeaderRow: true, sheetName: sheet).Cast<IDictionary<string, object>>().ToList();
+        }
+
+        private static string Cell(IDictionary<string, object> row, string column)
+        {
+            return row.TryGetValue(column, out var value) ? Convert.ToString(value) ?? "" : "(no column)";
+        }
+
+        /// <summary>Pages on 127.0.0.1 and localhost: /redirect (301 to /a), /missing (404), /slow (held until disposed), anything else 200.</summary>
+        private sealed class Site : IDisposable
+        {
+            private readonly HttpListener _listener = new HttpListener();
+            private readonly ManualResetEventSlim _release = new ManualResetEventSlim();
+            private readonly int _port = TestEnvironment.FreePort();
+            private int _requests;
+
+            public Site()
+            {
+                _listener.Prefixes.Add($"http://127.0.0.1:{_port}/");
+                _listener.Prefixes.Add($"http://localhost:{_port}/");
+                _listener.Start();
+                new Thread(Serve) { IsBackground = true }.Start();
+            }
+
+            public ManualResetEventSlim SlowRequested { get; } = new ManualResetEventSlim();
+
+            public int Requests => _requests;
+
+            public string Url(string host, string path) => $"http://{host}:{_port}{path}";
+
+            public void Dispose()
+            {
+                _release.Set();
+                _listener.Close();
+            }
+
+            private void Serve()
+            {
+                while (true)
+                {
+                    HttpListenerContext context;
+                    try
+                    {
+                        context = _listener.GetContext();
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
+                    ThreadPool.QueueUserWorkItem(state => Answer(context));
+                }
+            }
+
+            private void Answer(HttpListenerContext context)
+            {
+                Interlocked.Increment(ref _requests);
+                var path = context.Request.Url.AbsolutePath;
+                var response = context.Response;
+                if (path == "/slow")
+                {
+                    SlowRequested.Set();
+                    _release.Wait(20000);
+                }
+                if (path == "/redirect")
+                {
+                    response.StatusCode = 301;
+                    response.RedirectLocation = "/a";
+                }
+                else if (path == "/missing")
+                {
+                    response.StatusCode = 404;
+                }
+                try
+                {
+                    var body = Encoding.UTF8.GetBytes("<html><body>" + path + "</body></html>");
+                    response.OutputStream.Write(body, 0, body.Length);
+                    response.Close();
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+    }
+}
