@@ -65,6 +65,7 @@ namespace AltaRio.Core
             var fetcher = new PageFetcher(_settings, ChosenUserAgent(), Proxies(), connections);
 
             Started?.Invoke();
+            UpdateCurrentProgress?.Invoke($"Profiling 0 of {_total}", 0);
             Run(profiled, connections,
                 (row, token) => ProfileUrl(urlChecks, new UrlContext(_settings, fetcher, row, token)),
                 row =>
@@ -280,6 +281,7 @@ namespace AltaRio.Core
                     Fail(context.Row.Values, check.UrlColumns, e);
                 }
             }
+            UpdateProgress?.Invoke("Profiled: " + context.Row.Url, 100);
         }
 
         private void ProfileDomain(IList<Check> checks, DomainContext context)
@@ -297,6 +299,7 @@ namespace AltaRio.Core
                     Fail(context.Domain.Values, check.DomainColumns, e);
                 }
             }
+            UpdateProgress?.Invoke("Profiled: " + context.Domain.Name, 100);
         }
 
         private void StepInHand(string text, int step, int steps, CancellationToken token)
