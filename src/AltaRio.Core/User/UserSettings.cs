@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using AltaRio.Core.Google;
 using AltaRio.Core.Scrapers;
+using AltaRio.Core.Settings;
 using Newtonsoft.Json;
 
 namespace AltaRio.Core.User
@@ -16,7 +17,7 @@ namespace AltaRio.Core.User
         private const string FileName = "settings.json";
 
         /// <summary>The custom scraper shows and saves rows 0 to 9.</summary>
-        public const int CustomScrapeItemCount = 10;
+        private const int CustomScrapeItemCount = 10;
 
         private static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings
         {
@@ -73,7 +74,7 @@ namespace AltaRio.Core.User
 
         // User agent
         public int SelectedUserAgent { get; set; }
-        public string UserAgent { get; set; } = string.Empty;
+        public string UserAgent { get; set; } = Data.Instance.UserAgents[0].HttpUserAgent;
 
         // HTML rendering
         public bool UseChrome { get; set; }
@@ -183,7 +184,7 @@ namespace AltaRio.Core.User
         public bool ScreenCaptureDirectoryPerUrl { get; set; }
 
         /// <summary>The render timeout the dashboard's combo shows at start (its item 2).</summary>
-        public const int DefaultRenderingTimeout = 2;
+        private const int DefaultRenderingTimeout = 2;
 
         /// <summary>The stored settings, or a new user's defaults when nothing is stored yet.</summary>
         public static UserSettings Load()
