@@ -5,6 +5,8 @@ using System.Linq;
 using System.Threading;
 using AltaRio.Core.Collector;
 using AltaRio.Core.FileBuilder;
+using AltaRio.Core.Proxies;
+using AltaRio.Core.Settings;
 
 namespace AltaRio.Core
 {
@@ -198,14 +200,24 @@ namespace AltaRio.Core
             return Math.Max(1, connections);
         }
 
+        /// <summary>The HTTP user agent as typed in the settings, else the selected shipped one's.</summary>
         private string ChosenUserAgent()
         {
-            return _settings.UserAgent;
+            if (!string.IsNullOrEmpty(_settings.UserAgent))
+            {
+                return _settings.UserAgent;
+            }
+            var userAgents = Data.Instance.UserAgents;
+            int index = _settings.SelectedUserAgent >= 0 && _settings.SelectedUserAgent < userAgents.Count ? _settings.SelectedUserAgent : 0;
+            return userAgents.Count > 0 ? userAgents[index].HttpUserAgent : null;
         }
 
+        /// <summary>The stored proxies, loaded when some request kind uses them.</summary>
         private string[] Proxies()
         {
-            return new string[0];
+            bool used = _settings.ProxiesHttpScraping || _settings.ProxiesUrlScraping || _settings.ProxiesSocialShares
+                || _settings.ProxiesGoogleIndexCheck || _settings.ProxiesWaybackMachine || _settings.ProxiesDropHistory;
+            return used ? new ProxyManager(true).Fetch().Where(proxy => !string.IsNullOrWhiteSpace(proxy)).ToArray() : new string[0];
         }
 
         /// <summary>Runs work on each item from connections threads; returns when all are done or the run is cancelled.</summary>

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using AltaRio.Core.Google;
+using AltaRio.Core.Scrapers;
 
 namespace AltaRio.Core
 {
@@ -59,6 +61,7 @@ namespace AltaRio.Core
         public bool InstagramAccounts { get; set; }
         public bool PinterestAccounts { get; set; }
         public bool ScrapeData { get; set; }
+        public List<CustomScrapeItem> CustomScrapeItems { get; set; } = new List<CustomScrapeItem>();
         public bool IpAddress { get; set; }
         public bool SiteType { get; set; }
 
@@ -108,6 +111,7 @@ namespace AltaRio.Core
         public int GoogleAnalyticsProfileId { get; set; }
         public DateTime GoogleAnalyticsFromDate { get; set; }
         public DateTime GoogleAnalyticsToDate { get; set; }
+        public GaSegments GoogleAnalyticsSegment { get; set; }
 
         // Search Console
         public bool GoogleSearchConsole { get; set; }
@@ -130,6 +134,7 @@ namespace AltaRio.Core
         public bool ScreenCaptureDirectoryPerDomain { get; set; }
         public bool ScreenCaptureDirectoryPerUrl { get; set; }
         public int ScreenCaptureTimeout { get; set; }
+        public List<ScreenCaptureResolution> ScreenCaptureResolutions { get; set; } = new List<ScreenCaptureResolution>();
 
         // Credentials
         public string MajesticSEOAccessToken { get; set; }
