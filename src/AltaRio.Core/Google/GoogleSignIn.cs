@@ -14,7 +14,7 @@ namespace AltaRio.Core.Google
     /// token and a refresh token, and the refresh token is kept in the config folder so the next
     /// client of the same scope needs no new consent. Revoke ends the grant and forgets it.
     /// </summary>
-    public class GoogleSignIn
+    internal class GoogleSignIn
     {
         public const string ClientId = "YOUR_GOOGLE_CLIENT_ID";
         public const string ClientSecret = "YOUR_GOOGLE_CLIENT_SECRET";

@@ -6,7 +6,7 @@ using System.Text;
 namespace AltaRio.Core.ThirdPartyMetrics
 {
     /// <summary>The status and body of one answer from an outside service.</summary>
-    public class ServiceAnswer
+    internal class ServiceAnswer
     {
         public int Status;
         public string Body;
@@ -18,7 +18,7 @@ namespace AltaRio.Core.ThirdPartyMetrics
     /// Sends one request to an outside service through ServicesUrl.Rewrite and reads the answer,
     /// error statuses included (their body carries the service's own message).
     /// </summary>
-    public static class ServiceHttp
+    internal static class ServiceHttp
     {
         public static int TimeoutMilliseconds = 60000;
 
