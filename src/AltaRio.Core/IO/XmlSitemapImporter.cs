@@ -43,7 +43,7 @@ namespace AltaRio.Core.IO
             XElement root;
             try
             {
-                root = XDocument.Parse(Download(address)).Root;
+                root = Download(address).Root;
             }
             catch (XmlException)
             {
@@ -75,7 +75,7 @@ namespace AltaRio.Core.IO
                        .Where(l => l.Length > 0);
         }
 
-        private static string Download(string address)
+        private static XDocument Download(string address)
         {
             var request = (HttpWebRequest)WebRequest.Create(address);
             request.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
@@ -91,9 +91,9 @@ namespace AltaRio.Core.IO
                     content = new GZipStream(content, CompressionMode.Decompress);
                 }
 
-                using (var reader = new StreamReader(content))
+                using (content)
                 {
-                    return reader.ReadToEnd();
+                    return XDocument.Load(content);
                 }
             }
         }
