@@ -8,35 +8,36 @@ namespace AltaRio.Core.FileBuilder
     /// <summary>Merges a CSV file's columns (a Screaming Frog export or any other) into the URL rows by URL.</summary>
     internal static class CsvMerger
     {
-        private static readonly string[] UrlHeaders = { "Address", "URL", "Url", "Link" };
+        /// <summary>The URL column's header names known to the URL import (UrlFileExtracter).</summary>
+        private static readonly string[] UrlHeaders = { "url", "links", "urlfrom", "address", "source url", "referring page url" };
 
         public static void Merge(string csvFile, Sheet sheet, string urlColumn)
         {
-            string[][] rows;
-            using (var reader = new StreamReader(csvFile))
-            {
-                rows = Parse(reader);
-            }
+            var text = File.ReadAllText(csvFile);
+            var firstLine = new StringReader(text).ReadLine() ?? string.Empty;
+            var rows = new CsvParser(firstLine.IndexOf('\t') >= 0 ? '\t' : ',').Parse(new StringReader(text));
             if (rows.Length == 0)
             {
                 return;
             }
 
-            var header = rows[0];
-            int urlIndex = Array.FindIndex(header, name => UrlHeaders.Any(known => string.Equals(known, name?.Trim(), StringComparison.OrdinalIgnoreCase)));
-            if (urlIndex < 0)
+            // With no known header the file has no header row: the URL column is the first one
+            // holding an address, and the other columns are numbered.
+            int urlIndex = Array.FindIndex(rows[0], name => UrlHeaders.Contains((name ?? string.Empty).Trim().ToLowerInvariant()));
+            bool hasHeader = urlIndex >= 0;
+            if (!hasHeader)
             {
-                urlIndex = Math.Max(0, Array.FindIndex(rows.Length > 1 ? rows[1] : header, cell => cell != null && cell.StartsWith("http", StringComparison.OrdinalIgnoreCase)));
+                urlIndex = Math.Max(0, Array.FindIndex(rows[0], cell => cell.StartsWith("http", StringComparison.OrdinalIgnoreCase)));
             }
 
             var columns = new Dictionary<int, string>();
-            for (int i = 0; i < header.Length; i++)
+            for (int i = 0; i < rows.Max(row => row.Length); i++)
             {
                 if (i == urlIndex)
                 {
                     continue;
                 }
-                var name = string.IsNullOrWhiteSpace(header[i]) ? "Column " + (i + 1) : header[i].Trim();
+                var name = hasHeader && i < rows[0].Length && !string.IsNullOrWhiteSpace(rows[0][i]) ? rows[0][i].Trim() : "Column " + (i + 1);
                 while (sheet.Columns.Contains(name))
                 {
                     name += " (CSV)";
@@ -46,7 +47,7 @@ namespace AltaRio.Core.FileBuilder
             }
 
             var byUrl = new Dictionary<string, string[]>();
-            foreach (var row in rows.Skip(1).Where(row => row.Length > urlIndex))
+            foreach (var row in rows.Skip(hasHeader ? 1 : 0).Where(row => row.Length > urlIndex))
             {
                 var key = Key(row[urlIndex]);
                 if (!byUrl.ContainsKey(key))
@@ -69,21 +70,7 @@ namespace AltaRio.Core.FileBuilder
 
         private static string Key(string url)
         {
-            return (url ?? string.Empty).Trim().TrimEnd('/').ToLowerInvariant();
-        }
-
-        private static string[][] Parse(TextReader reader)
-        {
-            var rows = new List<string[]>();
-            string line;
-            while ((line = reader.ReadLine()) != null)
-            {
-                if (line.Length > 0)
-                {
-                    rows.Add(line.Split(line.Contains('\t') ? '\t' : ',').Select(cell => cell.Trim('"')).ToArray());
-                }
-            }
-            return rows.ToArray();
+            return (url ?? string.Empty).Trim().TrimEnd('/');
         }
     }
 }
