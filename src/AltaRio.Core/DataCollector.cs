@@ -59,8 +59,8 @@ namespace AltaRio.Core
                 domain.Urls.AddRange(group);
                 return domain;
             }).ToList();
-            var domainChecks = _checks.Where(check => check.DomainColumns.Length > 0).ToList();
-            var urlChecks = _checks.Where(check => check.UrlColumns.Length > 0).ToList();
+            var domainChecks = _checks.Where(check => check.DomainLevel).ToList();
+            var urlChecks = _checks.Where(check => check.UrlLevel).ToList();
             _total = profiled.Count + (domainChecks.Count > 0 ? _domains.Count : 0);
 
             int connections = Connections();

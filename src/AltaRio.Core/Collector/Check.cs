@@ -23,6 +23,12 @@ namespace AltaRio.Core.Collector
 
         public virtual string[] DomainColumns => new string[0];
 
+        /// <summary>Whether CheckUrl runs for each profiled URL (by default: when it has URL columns).</summary>
+        public virtual bool UrlLevel => UrlColumns.Length > 0;
+
+        /// <summary>Whether CheckDomain runs for each domain once its URLs are done.</summary>
+        public virtual bool DomainLevel => DomainColumns.Length > 0;
+
         public virtual void CheckUrl(UrlContext context)
         {
         }
