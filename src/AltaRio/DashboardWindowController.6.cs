@@ -14,7 +14,6 @@ using AltaRio.Core.Licensing;
 using AltaRio.Core.User;
 using AltaRio.Core.Settings;
 using AltaRio.Core.Utilities;
-using AltaRioMac;
 using CaldeLix.Mac;
 
 namespace AltaRio

@@ -6,8 +6,6 @@ using Foundation;
 using LumenWorks.Framework.IO.Csv;
 using Microsoft.Win32;
 using System.Threading.Tasks;
-using AltaRio.Vendor;
-using AltaRio.Vendor.IO;
 using AltaRio.Core;
 using AltaRio.Core.IO;
 using AltaRio.Core.Settings;

@@ -1,7 +1,6 @@
 namespace AltaRio {
     using System;
     using System.Collections.Generic;
-    using System.ComponentModel;
     using System.Diagnostics;
     using System.Linq;
     using System.Reflection;
@@ -14,21 +13,15 @@ namespace AltaRio {
 
     using Newtonsoft.Json;
 
-    using CaldeLix.Library;
     using CaldeLix.Mac;
 
     using AltaRio;
 
     using AltaRio.Core;
-    using AltaRio.Core.CustomSettingsForUrl;
     using AltaRio.Core.Google;
     using AltaRio.Core.Licensing;
-    using AltaRio.Core.Proxy;
-    using AltaRio.Core.PSIApi;
     using AltaRio.Core.User;
     using AltaRio.Core.Utilities;
-
-    using CaldeLix.Library.Extensions;
 
     [Register("DashboardWindowController")]
     public partial class DashboardWindowController : NSWindowController

@@ -4,7 +4,6 @@ using LumenWorks.Framework.IO.Csv;
 using System.Web;
 using Microsoft.Win32;
 using AltaRio.Core;
-using SeoTools.DomainData;
 
 namespace AltaRio
 {

@@ -6,7 +6,6 @@ using Foundation;
 using Microsoft.Win32;
 using AltaRio.Core;
 using AltaRio.Core.Licensing;
-using AltaRio.Vendor;
 using CoreFoundation;
 
 namespace AltaRio
