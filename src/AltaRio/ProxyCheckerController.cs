@@ -1,7 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Net;
+using System.Threading;
 using System.Threading.Tasks;
 using AppKit;
 using Foundation;
@@ -60,6 +60,9 @@ namespace AltaRio
             };
         }
 
+        /// <summary>
+        /// Checks the proxies side by side and shows one line each, then the count that work.
+        /// </summary>
         private void CheckAll()
         {
             var proxies = new ProxyManager(true).Fetch() ?? new string[0];
@@ -69,36 +72,24 @@ namespace AltaRio
                 return;
             }
 
-            CheckButton.Enabled = false;
-            ResultsTextView.Value = "Checking " + proxies.Length + " proxies...";
-
-            Task.Run(() =>
+            var lines = new string[proxies.Length];
+            var working = 0;
+            Parallel.For(0, proxies.Length, i =>
             {
-                var lines = new List<string>();
-                var working = 0;
-                foreach (var proxy in proxies)
+                string error;
+                var watch = Stopwatch.StartNew();
+                if (Check(proxies[i], out error))
                 {
-                    string error;
-                    var watch = Stopwatch.StartNew();
-                    if (Check(proxy, out error))
-                    {
-                        working++;
-                        lines.Add(proxy + " - working (" + watch.ElapsedMilliseconds + " ms)");
-                    }
-                    else
-                    {
-                        lines.Add(proxy + " - failed: " + error);
-                    }
+                    Interlocked.Increment(ref working);
+                    lines[i] = proxies[i] + " - working (" + watch.ElapsedMilliseconds + " ms)";
                 }
-
-                lines.Add(working + " of " + proxies.Length + " proxies working");
-
-                InvokeOnMainThread(() =>
+                else
                 {
-                    ResultsTextView.Value = string.Join("\n", lines);
-                    CheckButton.Enabled = true;
-                });
+                    lines[i] = proxies[i] + " - failed: " + error;
+                }
             });
+
+            ResultsTextView.Value = string.Join("\n", lines) + "\n" + working + " of " + proxies.Length + " proxies working";
         }
 
         /// <summary>
@@ -116,7 +107,7 @@ namespace AltaRio
                 return false;
             }
 
-            var webProxy = new WebProxy(parts[0], port);
+            var webProxy = new ProxyOnly(new Uri("http://" + parts[0] + ":" + port));
             if (parts.Length >= 4)
             {
                 webProxy.Credentials = new NetworkCredential(parts[2], parts[3]);
@@ -150,6 +141,32 @@ namespace AltaRio
             catch (Exception ex)
             {
                 error = ex.Message;
+                return false;
+            }
+        }
+    
+        /// <summary>
+        /// Sends every request through the proxy; WebProxy would go straight to a loopback
+        /// address.
+        /// </summary>
+        private class ProxyOnly : IWebProxy
+        {
+            private readonly Uri _proxy;
+
+            public ProxyOnly(Uri proxy)
+            {
+                _proxy = proxy;
+            }
+
+            public ICredentials Credentials { get; set; }
+
+            public Uri GetProxy(Uri destination)
+            {
+                return _proxy;
+            }
+
+            public bool IsBypassed(Uri host)
+            {
                 return false;
             }
         }
