@@ -13,6 +13,21 @@ namespace AltaRio.Core.Collector
         public static readonly IList<Check> All = new List<Check>
         {
             new HttpStatusCheck(),
+            new PageSpeedCheck(false),
+            new PageSpeedCheck(true),
+            new MobileFriendlyCheck(),
+            new SafeBrowsingCheck(),
+            new ArchiveCheck(),
+            new GoogleIndexCheck(false),
+            new GoogleIndexCheck(true),
+            new BingOutLinksCheck(),
+            new SocialSharesCheck(false, false),
+            new SocialSharesCheck(false, true),
+            new SocialSharesCheck(true, false),
+            new SocialSharesCheck(true, true),
+            new GoogleAnalyticsCheck(),
+            new SearchConsoleCheck(),
+            new DuplicateContentCheck(),
         };
 
         public abstract string Name { get; }
@@ -57,6 +72,8 @@ namespace AltaRio.Core.Collector
         public UrlResult Row { get; }
 
         public CancellationToken Token { get; }
+
+        public PageFetcher Fetcher => _fetcher;
 
         /// <summary>The URL's page, following redirects; fetched by the first check that asks.</summary>
         public FetchedPage Page(bool useProxies)

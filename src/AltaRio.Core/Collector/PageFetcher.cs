@@ -151,7 +151,11 @@ namespace AltaRio.Core.Collector
             return encoding.GetString(bytes.ToArray());
         }
 
-        private IWebProxy NextProxy()
+        /// <summary>Whether the run has stored proxies to send requests through.</summary>
+        public bool HasProxies => _proxies.Length > 0;
+
+        /// <summary>The next stored proxy, in turn.</summary>
+        public IWebProxy NextProxy()
         {
             int index = Interlocked.Increment(ref _nextProxy) & int.MaxValue;
             return ParseProxy(_proxies[index % _proxies.Length]);

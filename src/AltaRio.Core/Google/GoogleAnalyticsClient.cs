@@ -10,6 +10,7 @@ namespace AltaRio.Core.Google
     {
         public const string Scope = "https://www.googleapis.com/auth/analytics.readonly";
         public const string ManagementUrl = "https://www.googleapis.com/analytics/v3/management/";
+        public const string DataUrl = "https://www.googleapis.com/analytics/v3/data/ga";
 
         private readonly GoogleSignIn _signIn = new GoogleSignIn(Scope, "google-analytics");
 
@@ -26,6 +27,15 @@ namespace AltaRio.Core.Google
         public List<NameIdValues> Profiles(string accountId, string propertyId)
         {
             return Items("accounts/" + Uri.EscapeDataString(accountId) + "/webproperties/" + Uri.EscapeDataString(propertyId) + "/profiles");
+        }
+
+        /// <summary>Core Reporting API (v3) totals of the metrics for a profile, dates, filters and segment (null for all visits).</summary>
+        public JToken Totals(int profileId, DateTime from, DateTime to, string metrics, string filters, string segment)
+        {
+            string url = DataUrl + "?ids=ga:" + profileId + "&start-date=" + from.ToString("yyyy-MM-dd") + "&end-date=" + to.ToString("yyyy-MM-dd")
+                + "&metrics=" + Uri.EscapeDataString(metrics) + "&filters=" + Uri.EscapeDataString(filters)
+                + (segment == null ? string.Empty : "&segment=" + Uri.EscapeDataString(segment));
+            return _signIn.Get(url)["totalsForAllResults"];
         }
 
         public void Revoke()

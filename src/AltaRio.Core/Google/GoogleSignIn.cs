@@ -39,16 +39,28 @@ namespace AltaRio.Core.Google
         /// <summary>GETs a Google API address with the signed-in account's token; throws with Google's message on a refusal.</summary>
         public JObject Get(string url)
         {
+            return Send("GET", url, null);
+        }
+
+        /// <summary>POSTs a JSON body to a Google API address, as Get does.</summary>
+        public JObject Post(string url, JObject body)
+        {
+            return Send("POST", url, body.ToString());
+        }
+
+        private JObject Send(string method, string url, string body)
+        {
             if (_accessToken == null)
             {
                 SignIn();
             }
 
-            ServiceAnswer answer = ServiceHttp.Get(url, Bearer());
+            string contentType = body == null ? null : "application/json";
+            ServiceAnswer answer = ServiceHttp.Send(method, url, body, contentType, Bearer());
             if (answer.Status == 401)
             {
                 Refresh();
-                answer = ServiceHttp.Get(url, Bearer());
+                answer = ServiceHttp.Send(method, url, body, contentType, Bearer());
             }
 
             JObject json = JObject.Parse(answer.Body);

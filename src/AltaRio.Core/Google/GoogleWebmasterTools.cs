@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -20,6 +21,13 @@ namespace AltaRio.Core.Google
                 .Where(site => (string)site["permissionLevel"] != "siteUnverifiedUser")
                 .Select(site => (string)site["siteUrl"])
                 .ToList();
+        }
+
+        /// <summary>Search Analytics for a site: the rows of the query (none when Google has no data).</summary>
+        public JArray SearchAnalytics(string siteUrl, JObject query)
+        {
+            JObject json = _signIn.Post(SitesUrl + "/" + Uri.EscapeDataString(siteUrl) + "/searchAnalytics/query", query);
+            return (JArray)json["rows"] ?? new JArray();
         }
 
         public void Revoke()

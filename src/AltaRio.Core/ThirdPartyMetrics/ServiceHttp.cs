@@ -32,10 +32,14 @@ namespace AltaRio.Core.ThirdPartyMetrics
             return Send("POST", url, body, contentType, headers);
         }
 
-        public static ServiceAnswer Send(string method, string url, string body, string contentType, IDictionary<string, string> headers)
+        public static ServiceAnswer Send(string method, string url, string body, string contentType, IDictionary<string, string> headers, IWebProxy proxy = null)
         {
             var request = (HttpWebRequest)WebRequest.Create(ServicesUrl.Rewrite(url));
             request.Method = method;
+            if (proxy != null)
+            {
+                request.Proxy = proxy;
+            }
             request.Timeout = TimeoutMilliseconds;
             request.ReadWriteTimeout = TimeoutMilliseconds;
             if (headers != null)

@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+
+namespace AltaRio.Core.Collector
+{
+    /// <summary>
+    /// Share counts of the URL, or of the domain's home page: Facebook engagement and, with
+    /// PinterestShares, Pinterest pins; through the proxies when ProxiesSocialShares is on.
+    /// </summary>
+    internal class SocialSharesCheck : Check
+    {
+        public const string FacebookUrl = "https://graph.facebook.com/";
+        public const string PinterestUrl = "https://api.pinterest.com/v1/urls/count.json";
+        public const string Shares = "Facebook Shares";
+        public const string Comments = "Facebook Comments";
+        public const string Reactions = "Facebook Reactions";
+        public const string Pins = "Pinterest Pins";
+        private readonly bool _domain;
+        private readonly bool _pinterest;
+
+        public SocialSharesCheck(bool domain, bool pinterest)
+        {
+            _domain = domain;
+            _pinterest = pinterest;
+        }
+
+        public override string Name => "Social Shares";
+
+        public override bool Enabled(DataCollectorSettings settings) =>
+            (_domain ? settings.DomainCheckSocialMetrics : settings.UrlCheckSocialMetrics) && settings.PinterestShares == _pinterest;
+
+        public override string[] UrlColumns => _domain ? new string[0] : Columns;
+
+        public override string[] DomainColumns => _domain ? Columns : new string[0];
+
+        private string[] Columns => _pinterest ? new[] { Shares, Comments, Reactions, Pins } : new[] { Shares, Comments, Reactions };
+
+        public override void CheckUrl(UrlContext context)
+        {
+            Count(context.Row.Url, context.Row.Values, context.Settings, context.Fetcher, context.Token);
+        }
+
+        public override void CheckDomain(DomainContext context)
+        {
+            var home = new Uri(context.Domain.Urls[0].Url).GetLeftPart(UriPartial.Authority) + "/";
+            Count(home, context.Domain.Values, context.Settings, context.Fetcher, context.Token);
+        }
+
+        private void Count(string page, Dictionary<string, object> values, DataCollectorSettings settings, PageFetcher fetcher, CancellationToken token)
+        {
+            var facebook = Read(FacebookUrl + "?id=" + WebUtility.UrlEncode(page) + "&fields=engagement", settings, fetcher, token, "Facebook");
+            var engagement = facebook["engagement"];
+            values[Shares] = (int?)engagement?["share_count"] ?? 0;
+            values[Comments] = (int?)engagement?["comment_count"] ?? 0;
+            values[Reactions] = (int?)engagement?["reaction_count"] ?? 0;
+            if (_pinterest)
+            {
+                values[Pins] = (int?)Read(PinterestUrl + "?callback=receiveCount&url=" + WebUtility.UrlEncode(page), settings, fetcher, token, "Pinterest")["count"] ?? 0;
+            }
+        }
+
+        /// <summary>The JSON answer, unwrapped from a JSONP callback; a refusal throws the service's message.</summary>
+        private static JObject Read(string url, DataCollectorSettings settings, PageFetcher fetcher, CancellationToken token, string service)
+        {
+            var answer = SearchRequests.Get(url, settings, fetcher, settings.ProxiesSocialShares, "shares", TimeSpan.Zero, TimeSpan.Zero, token);
+            var body = Regex.Match(answer.Body, @"^\s*\w+\((.*)\)\s*;?\s*$", RegexOptions.Singleline);
+            JObject json;
+            try
+            {
+                json = JObject.Parse(body.Success ? body.Groups[1].Value : answer.Body);
+            }
+            catch (Newtonsoft.Json.JsonException)
+            {
+                throw new InvalidOperationException(service + " answered " + answer.Status);
+            }
+            if (!answer.IsSuccess)
+            {
+                throw new InvalidOperationException((string)json["error"]?["message"] ?? service + " answered " + answer.Status);
+            }
+            return json;
+        }
+    }
+}
