@@ -1,7 +1,10 @@
 // Stand-in for Google's sign-in (accounts.google.com consent, oauth2.googleapis.com token and
 // revoke) and the Google APIs on www.googleapis.com that the dashboard's panels read: the
 // Analytics Management API v3 (accounts, web properties, profiles) and Search Console's site list
-// (webmasters/v3/sites). The "google" entry of services.json holds the registered OAuth clients,
+// (webmasters/v3/sites), the Core Reporting API v3 (analytics/v3/data/ga: totals over the
+// "analyticsData" rows of a profile, by dates, a filter and a segment), Search Console's
+// searchAnalytics/query (over the "searchAnalytics" rows of a site) and PageSpeed v5 (Search.cs,
+// with the "apiKeys"). The "google" entry of services.json holds the registered OAuth clients,
 // the account signed in to the browser that answers the consent page, and what each account has.
 // Grants live in memory: each code gives one grant, revoking it refuses its tokens from then on.
 using System;
@@ -131,6 +134,10 @@ namespace AltaRio.Services
         [Host("www.googleapis.com")]
         static Reply GoogleApis(Request request)
         {
+            if (request.Path.StartsWith("/pagespeedonline/"))
+            {
+                return PageSpeed(request);
+            }
             string header = request.Raw?.Headers["Authorization"] ?? string.Empty;
             string token = header.StartsWith("Bearer ") ? header.Substring(7) : null;
             GoogleGrant grant;
@@ -147,6 +154,15 @@ namespace AltaRio.Services
             if (request.Path.StartsWith("/analytics/v3/management/"))
             {
                 return GrantHas(grant, AnalyticsScope) ? AnalyticsManagement(user, request.Path) : GoogleError(403, "Request had insufficient authentication scopes.");
+            }
+            if (request.Path == "/analytics/v3/data/ga")
+            {
+                return GrantHas(grant, AnalyticsScope) ? AnalyticsData(user, request) : GoogleError(403, "Request had insufficient authentication scopes.");
+            }
+            Match query = Regex.Match(request.Path, "^/webmasters/v3/sites/([^/]+)/searchAnalytics/query$");
+            if (query.Success)
+            {
+                return GrantHas(grant, WebmastersScope) ? SearchAnalytics(user, Uri.UnescapeDataString(query.Groups[1].Value), JObject.Parse(request.Body)) : GoogleError(403, "Request had insufficient authentication scopes.");
             }
             if (request.Path == "/webmasters/v3/sites")
             {
@@ -201,6 +217,104 @@ namespace AltaRio.Services
             var list = new JArray(items.Select(i => new JObject { ["id"] = i["id"], ["kind"] = "analytics#" + kind, ["name"] = i["name"] }));
             var answer = new JObject { ["kind"] = "analytics#" + collection, ["totalResults"] = list.Count, ["items"] = list };
             return Reply.Json(answer.ToString());
+        }
+
+        static readonly Dictionary<string, string> BuiltInSegments = new Dictionary<string, string>
+        {
+            ["gaid::-1"] = string.Empty, ["gaid::-4"] = "ga:medium=~^(cpc|ppc|paid)$", ["gaid::-5"] = "ga:medium==organic",
+            ["gaid::-7"] = "ga:medium==(none)", ["gaid::-8"] = "ga:medium==referral", ["gaid::-13"] = "ga:deviceCategory==tablet",
+            ["gaid::-14"] = "ga:deviceCategory==mobile",
+        };
+
+        /// <summary>Whether a row meets every condition of "ga:name==value;ga:name=~regex;ga:name>number".</summary>
+        static bool Meets(JToken row, string conditions)
+        {
+            foreach (string condition in conditions.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                Match c = Regex.Match(condition, "^ga:(\\w+)(==|!=|=~|>|<)(.*)$");
+                string value = (string)row[c.Groups[1].Value] ?? string.Empty;
+                string wanted = c.Groups[3].Value;
+                double.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double number);
+                double.TryParse(wanted, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double limit);
+                bool met = c.Groups[2].Value == "==" ? value == wanted : c.Groups[2].Value == "!=" ? value != wanted
+                    : c.Groups[2].Value == "=~" ? Regex.IsMatch(value, wanted) : c.Groups[2].Value == ">" ? number > limit : number < limit;
+                if (!c.Success || !met)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        static Reply AnalyticsData(JToken user, Request request)
+        {
+            string profile = (request.Query["ids"] ?? string.Empty).Replace("ga:", string.Empty);
+            bool owns = ((JArray)user["analytics"] ?? new JArray()).SelectMany(a => a["properties"]).SelectMany(p => p["profiles"]).Any(p => (string)p["id"] == profile);
+            if (!owns)
+            {
+                return GoogleError(403, "User does not have sufficient permissions for this profile.");
+            }
+            string segment = request.Query["segment"] ?? string.Empty;
+            string conditions;
+            if (segment.StartsWith("gaid::") && !BuiltInSegments.TryGetValue(segment, out conditions))
+            {
+                return GoogleError(400, "Invalid value '" + segment + "' for segment parameter.");
+            }
+            conditions = segment.StartsWith("gaid::") ? BuiltInSegments[segment] : Regex.Replace(segment, "^(sessions|users)::condition::", string.Empty);
+            string from = request.Query["start-date"], to = request.Query["end-date"];
+            var rows = (user["analyticsData"]?[profile] ?? new JArray())
+                .Where(r => string.CompareOrdinal((string)r["date"], from) >= 0 && string.CompareOrdinal((string)r["date"], to) <= 0)
+                .Where(r => Meets(r, request.Query["filters"] ?? string.Empty) && Meets(r, conditions)).ToList();
+            double sessions = rows.Sum(r => (double?)r["sessions"] ?? 0), bounces = rows.Sum(r => (double?)r["bounces"] ?? 0);
+            var values = new Dictionary<string, double>
+            {
+                ["ga:sessions"] = sessions, ["ga:users"] = rows.Sum(r => (double?)r["users"] ?? 0), ["ga:pageviews"] = rows.Sum(r => (double?)r["pageviews"] ?? 0),
+                ["ga:bounces"] = bounces, ["ga:bounceRate"] = sessions == 0 ? 0 : bounces * 100 / sessions,
+            };
+            var totals = new JObject();
+            foreach (string metric in (request.Query["metrics"] ?? string.Empty).Split(','))
+            {
+                if (!values.ContainsKey(metric))
+                {
+                    return GoogleError(400, "Unknown metric(s): " + metric);
+                }
+                totals[metric] = values[metric].ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+            }
+            return Reply.Json(new JObject { ["kind"] = "analytics#gaData", ["totalResults"] = rows.Count, ["totalsForAllResults"] = totals }.ToString());
+        }
+
+        static Reply SearchAnalytics(JToken user, string site, JObject query)
+        {
+            bool verified = ((JArray)user["sites"] ?? new JArray()).Any(s => (string)s["siteUrl"] == site && (string)s["permissionLevel"] != "siteUnverifiedUser");
+            if (!verified)
+            {
+                return GoogleError(403, "User does not have sufficient permission for site '" + site + "'. See also: https://support.google.com/webmasters/answer/2451999.");
+            }
+            string from = (string)query["startDate"], to = (string)query["endDate"];
+            var filters = (query["dimensionFilterGroups"] ?? new JArray()).SelectMany(g => g["filters"]).ToList();
+            var rows = (user["searchAnalytics"]?[site] ?? new JArray())
+                .Where(r => string.CompareOrdinal((string)r["date"], from) >= 0 && string.CompareOrdinal((string)r["date"], to) <= 0)
+                .Where(r => filters.All(f => (string)f["dimension"] == "page"
+                    ? PageKey((string)r["page"]) == PageKey((string)f["expression"])
+                    : string.Equals((string)r[(string)f["dimension"]], (string)f["expression"], StringComparison.OrdinalIgnoreCase)));
+            var dimensions = (query["dimensions"] ?? new JArray()).Select(d => (string)d).ToList();
+            var answer = new JArray(rows.GroupBy(r => string.Join("\n", dimensions.Select(d => (string)r[d]))).Select(g =>
+            {
+                double clicks = g.Sum(r => (double)r["clicks"]), impressions = g.Sum(r => (double)r["impressions"]);
+                return new JObject
+                {
+                    ["keys"] = new JArray(dimensions.Select(d => (string)g.First()[d])), ["clicks"] = clicks, ["impressions"] = impressions,
+                    ["ctr"] = impressions == 0 ? 0 : clicks / impressions,
+                    ["position"] = impressions == 0 ? 0 : g.Sum(r => (double)r["position"] * (double)r["impressions"]) / impressions,
+                };
+            }));
+            var result = new JObject();
+            if (answer.Count > 0)
+            {
+                result["rows"] = answer;
+            }
+            result["responseAggregationType"] = dimensions.Contains("page") ? "byPage" : "byProperty";
+            return Reply.Json(result.ToString());
         }
 
         static Reply GoogleError(int code, string message)
