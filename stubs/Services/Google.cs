@@ -159,7 +159,7 @@ namespace AltaRio.Services
             {
                 return GrantHas(grant, AnalyticsScope) ? AnalyticsData(user, request) : GoogleError(403, "Request had insufficient authentication scopes.");
             }
-            Match query = Regex.Match(request.Path, "^/webmasters/v3/sites/([^/]+)/searchAnalytics/query$");
+            Match query = Regex.Match(request.Raw?.RawUrl ?? request.Path, "/webmasters/v3/sites/([^/?]+)/searchAnalytics/query$");
             if (query.Success)
             {
                 return GrantHas(grant, WebmastersScope) ? SearchAnalytics(user, Uri.UnescapeDataString(query.Groups[1].Value), JObject.Parse(request.Body)) : GoogleError(403, "Request had insufficient authentication scopes.");

@@ -141,7 +141,8 @@ namespace AltaRio.Services
             {
                 return Reply.Json("[]");
             }
-            var json = new JArray(new JArray(fields));
+            var json = new JArray();
+            json.Add(new JArray(fields));
             rows.ForEach(row => json.Add(new JArray(fields.Select(f => row[f]))));
             return Reply.Json(json.ToString());
         }

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using AltaRio.Core.Scrapers;
+using AngleSharp.Dom;
 using AngleSharp.Html.Parser;
 
 namespace AltaRio.Core.Collector
@@ -59,8 +60,8 @@ namespace AltaRio.Core.Collector
             {
                 hidden.Remove();
             }
-            var areas = string.IsNullOrWhiteSpace(css) ? new[] { document.Body }.Where(body => body != null).Cast<AngleSharp.Dom.IElement>() : document.QuerySelectorAll(css);
-            string text = string.Join(" ", areas.Select(area => area.TextContent));
+            var areas = string.IsNullOrWhiteSpace(css) ? new[] { document.Body }.Where(body => body != null).Cast<IElement>() : document.QuerySelectorAll(css);
+            string text = string.Join(" ", areas.SelectMany(area => area.GetDescendants().OfType<IText>()).Select(node => node.Data));
             foreach (var phrase in DuplicateContentChecker.Fetch().Split('\n').Select(line => line.Trim()).Where(line => line.Length > 0))
             {
                 text = Regex.Replace(text, Regex.Escape(phrase), " ", RegexOptions.IgnoreCase);
