@@ -231,14 +231,15 @@ namespace AltaRio.Services
         {
             foreach (string condition in conditions.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                Match c = Regex.Match(condition, "^ga:(\\w+)(==|!=|=~|>|<)(.*)$");
-                string value = (string)row[c.Groups[1].Value] ?? string.Empty;
-                string wanted = c.Groups[3].Value;
-                double.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double number);
-                double.TryParse(wanted, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double limit);
-                bool met = c.Groups[2].Value == "==" ? value == wanted : c.Groups[2].Value == "!=" ? value != wanted
-                    : c.Groups[2].Value == "=~" ? Regex.IsMatch(value, wanted) : c.Groups[2].Value == ">" ? number > limit : number < limit;
-                if (!c.Success || !met)
+                Match c = Regex.Match(condition, "^ga:(\\w+)(==|=~|>)(.*)$");
+                if (!c.Success)
+                {
+                    return false;
+                }
+                string value = (string)row[c.Groups[1].Value] ?? string.Empty, wanted = c.Groups[3].Value;
+                bool met = c.Groups[2].Value == "==" ? value == wanted : c.Groups[2].Value == "=~" ? Regex.IsMatch(value, wanted)
+                    : double.Parse(value, System.Globalization.CultureInfo.InvariantCulture) > double.Parse(wanted, System.Globalization.CultureInfo.InvariantCulture);
+                if (!met)
                 {
                     return false;
                 }
@@ -274,10 +275,6 @@ namespace AltaRio.Services
             var totals = new JObject();
             foreach (string metric in (request.Query["metrics"] ?? string.Empty).Split(','))
             {
-                if (!values.ContainsKey(metric))
-                {
-                    return GoogleError(400, "Unknown metric(s): " + metric);
-                }
                 totals[metric] = values[metric].ToString("R", System.Globalization.CultureInfo.InvariantCulture);
             }
             return Reply.Json(new JObject { ["kind"] = "analytics#gaData", ["totalResults"] = rows.Count, ["totalsForAllResults"] = totals }.ToString());

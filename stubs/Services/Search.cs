@@ -9,7 +9,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
@@ -55,14 +54,13 @@ namespace AltaRio.Services
             var terms = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             var sites = terms.Where(t => t.StartsWith("site:")).Select(t => t.Substring(5)).ToList();
             var notSites = terms.Where(t => t.StartsWith("-site:")).Select(t => t.Substring(6)).ToList();
-            var words = terms.Where(t => !t.Contains("site:")).Select(Words).Where(w => w.Length > 0).ToList();
 
             var found = Data["search"]["pages"].Where(page =>
             {
                 string key = PageKey((string)page["url"]);
                 string text = " " + Words((string)page["title"] + " " + (string)page["text"]) + " ";
                 return sites.All(s => UnderSite(key, s)) && !notSites.Any(s => UnderSite(key, s))
-                    && phrases.All(p => text.Contains(" " + p + " ")) && words.All(w => text.Contains(" " + w + " "));
+                    && phrases.All(p => text.Contains(" " + p + " "));
             }).ToList();
             int omitted = 0;
             if (request.Query["filter"] != "0")
@@ -108,8 +106,7 @@ namespace AltaRio.Services
             {
                 html.Append("<span class=\"sb_count\">" + links.Count.ToString("N0") + " results</span>");
             }
-            int count = int.TryParse(request.Query["count"], out int c) ? c : 10;
-            foreach (var link in links.Take(count))
+            foreach (var link in links.Take(50))
             {
                 html.Append("<li class=\"b_algo\"><h2><a href=\"" + WebUtility.HtmlEncode((string)link) + "\">" + WebUtility.HtmlEncode((string)link) + "</a></h2></li>");
             }
@@ -124,26 +121,17 @@ namespace AltaRio.Services
                 return Reply.Text("Not Found", status: 404);
             }
             string url = request.Query["url"] ?? string.Empty;
-            var fields = (request.Query["fl"] ?? "urlkey,timestamp,original,mimetype,statuscode,digest,length").Split(',');
+            var fields = (request.Query["fl"] ?? "timestamp,original,statuscode").Split(',');
             var rows = ((JObject)Data["wayback"]).Properties()
                 .Where(p => request.Query["matchType"] == "domain" ? UnderSite(p.Name, url) : p.Name == PageKey(url))
-                .SelectMany(p => p.Value.Select(stamp => new Dictionary<string, string>
-                {
-                    ["urlkey"] = p.Name, ["timestamp"] = (string)stamp, ["original"] = "http://" + p.Name + "/",
-                    ["mimetype"] = "text/html", ["statuscode"] = "200", ["digest"] = "-", ["length"] = "0",
-                }))
-                .OrderBy(row => row["timestamp"]).ToList();
-            if (request.Query["output"] != "json")
-            {
-                return Reply.Text(string.Join("\n", rows.Select(row => string.Join(" ", fields.Select(f => row[f])))));
-            }
-            if (rows.Count == 0)
-            {
-                return Reply.Json("[]");
-            }
+                .SelectMany(p => p.Value.Select(stamp => new JObject { ["timestamp"] = stamp, ["original"] = "http://" + p.Name + "/", ["statuscode"] = "200" }))
+                .OrderBy(row => (string)row["timestamp"]).ToList();
             var json = new JArray();
-            json.Add(new JArray(fields));
-            rows.ForEach(row => json.Add(new JArray(fields.Select(f => row[f]))));
+            if (rows.Count > 0)
+            {
+                json.Add(new JArray(fields));
+                rows.ForEach(row => json.Add(new JArray(fields.Select(f => row[f]))));
+            }
             return Reply.Json(json.ToString());
         }
 
@@ -182,37 +170,22 @@ namespace AltaRio.Services
             return Reply.Json(matches.Count == 0 ? "{}" : new JObject { ["matches"] = matches }.ToString());
         }
 
-        /// <summary>The page as a browser would load it: its HTML and how long it took, or null when it cannot be reached.</summary>
-        static string LoadPage(string url, out int status, out double milliseconds)
+        /// <summary>The page as a browser would load it and how long that took; null when it cannot be loaded.</summary>
+        static string LoadPage(string url, out double milliseconds)
         {
             var watch = Stopwatch.StartNew();
-            status = 0;
-            milliseconds = 0;
             try
             {
-                var web = (HttpWebRequest)WebRequest.Create(url);
-                web.Proxy = null;
-                web.Timeout = 30000;
-                HttpWebResponse response;
-                try
+                using (var web = new WebClient { Proxy = null, Encoding = Encoding.UTF8 })
                 {
-                    response = (HttpWebResponse)web.GetResponse();
-                }
-                catch (WebException e) when (e.Response is HttpWebResponse)
-                {
-                    response = (HttpWebResponse)e.Response;
-                }
-                using (response)
-                using (var reader = new StreamReader(response.GetResponseStream()))
-                {
-                    status = (int)response.StatusCode;
-                    string html = reader.ReadToEnd();
+                    string html = web.DownloadString(url);
                     milliseconds = watch.Elapsed.TotalMilliseconds;
                     return html;
                 }
             }
-            catch (Exception e) when (e is WebException || e is UriFormatException || e is NotSupportedException)
+            catch (Exception e) when (e is WebException || e is ArgumentException || e is NotSupportedException)
             {
+                milliseconds = 0;
                 return null;
             }
         }
@@ -226,13 +199,10 @@ namespace AltaRio.Services
                 return refused ?? GoogleError(404, "Not Found");
             }
             string url = request.Query["url"];
-            string html = LoadPage(url, out int status, out double ms);
-            if (html == null || status >= 400)
+            string html = LoadPage(url, out double ms);
+            if (html == null)
             {
-                string error = html == null
-                    ? "FAILED_DOCUMENT_REQUEST. Lighthouse was unable to reliably load the page you requested."
-                    : "ERRORED_DOCUMENT_REQUEST. Lighthouse was unable to reliably load the page you requested. (Status code: " + status + ")";
-                return GoogleError(500, "Lighthouse returned error: " + error);
+                return GoogleError(500, "Lighthouse returned error: FAILED_DOCUMENT_REQUEST. Lighthouse was unable to reliably load the page you requested.");
             }
             bool mobile = request.Query["strategy"] == "mobile";
             long bytes = Encoding.UTF8.GetByteCount(html);
@@ -264,8 +234,8 @@ namespace AltaRio.Services
             {
                 return refused ?? GoogleError(404, "Not Found");
             }
-            string html = LoadPage((string)JObject.Parse(request.Body)["url"], out int status, out double ms);
-            if (html == null || status >= 400)
+            string html = LoadPage((string)JObject.Parse(request.Body)["url"], out double ms);
+            if (html == null)
             {
                 return Reply.Json(new JObject { ["testStatus"] = new JObject { ["status"] = "PAGE_UNREACHABLE", ["details"] = "Page is unreachable" } }.ToString());
             }
@@ -294,11 +264,7 @@ namespace AltaRio.Services
         [Host("graph.facebook.com")]
         static Reply FacebookGraph(Request request)
         {
-            string id = request.Query["id"];
-            if (string.IsNullOrEmpty(id))
-            {
-                return Reply.Json(new JObject { ["error"] = new JObject { ["message"] = "(#100) Missing 'id' parameter", ["type"] = "OAuthException", ["code"] = 100 } }.ToString(), 400);
-            }
+            string id = request.Query["id"] ?? string.Empty;
             var counts = Data["shares"][PageKey(id)]?["facebook"];
             var engagement = new JObject();
             foreach (var name in new[] { "reaction_count", "comment_count", "share_count", "comment_plugin_count" })

@@ -22,7 +22,7 @@ namespace AltaRio.Core.Collector
 
         public override void CheckDomain(DomainContext context)
         {
-            string url = SearchUrl + "?q=" + WebUtility.UrlEncode("linkfromdomain:" + context.Domain.Name) + "&count=50";
+            string url = SearchUrl + "?q=" + WebUtility.UrlEncode("linkfromdomain:" + context.Domain.Name);
             var answer = SearchRequests.Get(url, context.Settings, context.Fetcher, context.Settings.ProxiesGoogleIndexCheck, "bing", TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(3), context.Token);
             var results = SearchRequests.Bing(answer);
             context.Domain.Values[Links] = results.Count;

@@ -23,7 +23,7 @@ namespace AltaRio.Core.Collector
         {
             string url = ApiUrl + "?key=" + WebUtility.UrlEncode(context.Settings.GoogleApiKey ?? string.Empty);
             string body = new JObject { ["url"] = context.Row.Url }.ToString();
-            JObject json = GoogleApiKey.Read(ServiceHttp.Post(url, body, "application/json"));
+            JObject json = SearchRequests.Json(ServiceHttp.Post(url, body, "application/json"), "Google");
             string status = (string)json["testStatus"]?["status"];
             if (status != "COMPLETE")
             {

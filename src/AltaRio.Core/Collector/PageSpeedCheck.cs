@@ -34,33 +34,11 @@ namespace AltaRio.Core.Collector
         {
             string url = ApiUrl + "?url=" + WebUtility.UrlEncode(context.Row.Url) + "&strategy=" + _strategy
                 + "&category=performance&key=" + WebUtility.UrlEncode(context.Settings.GoogleApiKey ?? string.Empty);
-            JObject json = GoogleApiKey.Read(ServiceHttp.Get(url));
+            JObject json = SearchRequests.Json(ServiceHttp.Get(url), "Google");
             JToken result = json["lighthouseResult"];
             context.Row.Values[Score] = (int)Math.Round((double)result["categories"]["performance"]["score"] * 100);
             context.Row.Values[LoadTime] = (int)Math.Round((double)result["audits"]["interactive"]["numericValue"]);
             context.Row.Values[PageSize] = Math.Round((double)result["audits"]["total-byte-weight"]["numericValue"] / 1024, 1);
-        }
-    }
-
-    /// <summary>Reads the answer of a Google API called with an API key; a refusal throws Google's message.</summary>
-    internal static class GoogleApiKey
-    {
-        public static JObject Read(ServiceAnswer answer)
-        {
-            JObject json;
-            try
-            {
-                json = JObject.Parse(answer.Body);
-            }
-            catch (Newtonsoft.Json.JsonException)
-            {
-                throw new InvalidOperationException("Google answered " + answer.Status);
-            }
-            if (!answer.IsSuccess)
-            {
-                throw new InvalidOperationException((string)json["error"]?["message"] ?? "Google answered " + answer.Status);
-            }
-            return json;
         }
     }
 }

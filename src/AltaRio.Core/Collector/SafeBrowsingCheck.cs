@@ -31,7 +31,7 @@ namespace AltaRio.Core.Collector
                 },
             };
             string url = ApiUrl + "?key=" + WebUtility.UrlEncode(context.Settings.SafeBrowsingApi ?? string.Empty);
-            JObject json = GoogleApiKey.Read(ServiceHttp.Post(url, body.ToString(), "application/json"));
+            JObject json = SearchRequests.Json(ServiceHttp.Post(url, body.ToString(), "application/json"), "Google");
             var threats = (json["matches"] ?? new JArray()).Select(match => (string)match["threatType"]).Distinct().ToList();
             context.Row.Values[Column] = threats.Count == 0 ? "Safe" : string.Join(", ", threats);
         }

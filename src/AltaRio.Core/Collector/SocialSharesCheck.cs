@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Text.RegularExpressions;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 
@@ -63,25 +62,9 @@ namespace AltaRio.Core.Collector
             }
         }
 
-        /// <summary>The JSON answer, unwrapped from a JSONP callback; a refusal throws the service's message.</summary>
         private static JObject Read(string url, DataCollectorSettings settings, PageFetcher fetcher, CancellationToken token, string service)
         {
-            var answer = SearchRequests.Get(url, settings, fetcher, settings.ProxiesSocialShares, "shares", TimeSpan.Zero, TimeSpan.Zero, token);
-            var body = Regex.Match(answer.Body, @"^\s*\w+\((.*)\)\s*;?\s*$", RegexOptions.Singleline);
-            JObject json;
-            try
-            {
-                json = JObject.Parse(body.Success ? body.Groups[1].Value : answer.Body);
-            }
-            catch (Newtonsoft.Json.JsonException)
-            {
-                throw new InvalidOperationException(service + " answered " + answer.Status);
-            }
-            if (!answer.IsSuccess)
-            {
-                throw new InvalidOperationException((string)json["error"]?["message"] ?? service + " answered " + answer.Status);
-            }
-            return json;
+            return SearchRequests.Json(SearchRequests.Get(url, settings, fetcher, settings.ProxiesSocialShares, "shares", TimeSpan.Zero, TimeSpan.Zero, token), service);
         }
     }
 }
