@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using AltaRio.Core;
+using AltaRio.Core.Licensing;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace AltaRio.Tests
+{
+    public class LicensingTests
+    {
+        [Fact]
+        public void CheckOfAStoredSerialIsRefusedByTheServer()
+        {
+            TestEnvironment.Start();
+            new LicenseRecord { SerialNumber = new string('A', 40), FirstName = "Ann", LastName = "Lee", Email = "ann@example.com" }.Save();
+            var helper = new LicensingHelper();
+
+            License license = helper.Check(true, false);
+
+            Assert.False(license.IsValid);
+            Assert.Equal(LicensingResponse.NoSerial, license.LicensingResponse);
+            Assert.Equal(new string('A', 40), license.SerialNumber);
+            Assert.False(helper.AllowUi());
+            Assert.Equal(0, helper.MaximumUrls());
+        }
+
+        [Fact]
+        public void ActivationIsRefusedAsAnInvalidSerialAndNothingIsStored()
+        {
+            TestEnvironment.Start();
+            var helper = new LicensingHelper();
+
+            var response = helper.ActivateSerial(new string('B', 40), "Ann", "Lee", "ann@example.com");
+
+            Assert.Equal(LicensingResponse.NoSerial, response);
+            Assert.False(helper.AllowUi());
+            Assert.False(File.Exists(LicenseRecord.FilePath));
+        }
+
+        [Fact]
+        public void TrialRegistrationIsRefusedWithTitleAndMessage()
+        {
+            TestEnvironment.Start();
+
+            string response = new LicensingHelper().RegisterTrial("Ann", "Lee", "ann@example.com", false);
+
+            var answer = JObject.Parse(response);
+            Assert.Equal("Registration Refused", (string)answer["Title"]);
+            Assert.Contains("ann@example.com", (string)answer["Message"]);
+        }
+
+        [Fact]
+        public void UnreachableServerGivesNoConnectionAndNoTrialAnswer()
+        {
+            TestEnvironment.Start();
+            string services = Environment.GetEnvironmentVariable(ServicesUrl.Variable);
+            Environment.SetEnvironmentVariable(ServicesUrl.Variable, "http://127.0.0.1:" + TestEnvironment.FreePort());
+            try
+            {
+                var helper = new LicensingHelper();
+                Assert.Equal(LicensingResponse.NoConnection, helper.Check(true, false).LicensingResponse);
+                Assert.Null(helper.RegisterTrial("Ann", "Lee", "ann@example.com", false));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(ServicesUrl.Variable, services);
+            }
+        }
+
+        [Theory]
+        [InlineData("1.0.0.0", true)]
+        [InlineData("1.1", false)]
+        public void UpdateIsOfferedOnlyToAnOlderVersion(string running, bool offered)
+        {
+            TestEnvironment.Start();
+            var service = new AutoUpdateService { RunningVersion = Version.Parse(running) };
+            string html = null, updateUrl = null;
+            service.UpdateAvailable += (h, u, i) => { html = h; updateUrl = u; };
+
+            service.Check();
+
+            Assert.Equal(offered, html != null);
+            if (offered)
+            {
+                Assert.Contains("AltaRio 1.1", html);
+                Assert.Equal("https://vendor.example/update/mac-osx-download/", updateUrl);
+            }
+        }
+
+        [Fact]
+        public void ErrorReportReachesTheVendorLog()
+        {
+            TestEnvironment.Start();
+            string marker = Guid.NewGuid().ToString("N");
+
+            ErrorReportingClient.SendError(new InvalidOperationException("boom " + marker), null, null, null);
+
+            Assert.Contains(File.ReadAllLines(TestEnvironment.LogPath), l => l.Contains("\terror\t") && l.Contains(marker));
+        }
+    }
+}
