@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using Newtonsoft.Json;
 
@@ -18,11 +17,7 @@ namespace AltaRio.Core.Licensing
 
         public static string FilePath
         {
-            get
-            {
-                string config = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-                return Path.Combine(config, "AltaRio", "license.json");
-            }
+            get { return AppDataFolder.File("license.json"); }
         }
 
         public string Name
@@ -47,7 +42,6 @@ namespace AltaRio.Core.Licensing
 
         public void Save()
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
             File.WriteAllText(FilePath, JsonConvert.SerializeObject(this, Formatting.Indented));
         }
 
