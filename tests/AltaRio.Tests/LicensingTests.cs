@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using AltaRio.Core;
 using AltaRio.Core.Licensing;
+using AltaRio.Core.User;
+using AltaRio.Core.Utilities;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -97,6 +99,41 @@ namespace AltaRio.Tests
             ErrorReportingClient.SendError(new InvalidOperationException("boom " + marker), null, null, null);
 
             Assert.Contains(File.ReadAllLines(TestEnvironment.LogPath), l => l.Contains("\terror\t") && l.Contains(marker));
+        }
+    
+
+        [Fact]
+        public void BugReportReachesTheVendorLogWithoutCredentials()
+        {
+            TestEnvironment.Start();
+            string marker = Guid.NewGuid().ToString("N");
+            var settings = new UserSettings { CheckAlexa = true, MyAddrPassword = "secret-" + marker };
+
+            BugReporter.Report("Ann", "ann@example.com", "Crash " + marker, settings);
+
+            string line = Assert.Single(File.ReadAllLines(TestEnvironment.LogPath), l => l.Contains("\tbug\t") && l.Contains("Crash " + marker));
+            Assert.Contains("\"CheckAlexa\":true", line);
+            Assert.DoesNotContain("secret-" + marker, line);
+        }
+
+        [Fact]
+        public void CreateSettingsCopiesChoicesWithinTheLicenceLimits()
+        {
+            TestEnvironment.Start();
+            var helper = new LicensingHelper { License = new License { IsValid = true, LicenseType = LicenseType.Trial } };
+            var user = new UserSettings { OverrideThreadCount = true, Threads = 40, CheckAlexa = true, AhrefsMode = "exact", MaximumUrlsPerDomain = 7 };
+
+            DataCollectorSettings settings = helper.CreateSettings(user, 5000);
+
+            Assert.Equal(helper.MaximumUrls(), settings.MaximumUrls);
+            Assert.True(settings.MaximumUrls < 5000);
+            Assert.Equal(helper.MaximumConnections(), settings.Threads);
+            Assert.True(settings.Threads < 40);
+            Assert.Equal(settings.Threads, settings.MaximumConnections);
+            Assert.True(settings.OverrideThreadCount && settings.CheckAlexa);
+            Assert.Equal("exact", settings.AhrefsMode);
+            Assert.Equal(7, settings.MaximumUrlsPerDomain);
+            Assert.Equal(user.CustomScrapeItems.Count, settings.CustomScrapeItems.Count);
         }
     }
 }

@@ -1,10 +1,13 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
+using AltaRio.Core.User;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -165,6 +168,34 @@ namespace AltaRio.Core.Licensing
             return Limit(1);
         }
 
+        /// <summary>
+        /// The run's settings: every choice of the user settings (each property DataCollectorSettings
+        /// shares by name and type; lists are copied), within the licence's URL and connection limits.
+        /// </summary>
+        public DataCollectorSettings CreateSettings(UserSettings userSettings, int urlCount)
+        {
+            var settings = new DataCollectorSettings();
+            foreach (PropertyInfo source in typeof(UserSettings).GetProperties())
+            {
+                PropertyInfo target = typeof(DataCollectorSettings).GetProperty(source.Name);
+                if (target == null || !target.CanWrite || target.PropertyType != source.PropertyType)
+                {
+                    continue;
+                }
+                object value = source.GetValue(userSettings);
+                if (value is IList list)
+                {
+                    value = Activator.CreateInstance(source.PropertyType, list);
+                }
+                target.SetValue(settings, value);
+            }
+
+            settings.MaximumUrls = Math.Min(urlCount, MaximumUrls());
+            settings.MaximumConnections = MaximumConnections();
+            settings.Threads = Math.Min(userSettings.Threads, settings.MaximumConnections);
+            return settings;
+        }
+
         /// <summary>The text for the last answer of the server.</summary>
         public string ResponseMessage()
         {
@@ -173,7 +204,7 @@ namespace AltaRio.Core.Licensing
 
         public string ResponseMessage(LicensingResponse response, bool isTrial)
         {
-            string what = isTrial ? "trial" : "licence";
+            string what = isTrial ? "trial" : "license";
             switch (response)
             {
                 case LicensingResponse.Valid:
@@ -183,23 +214,23 @@ namespace AltaRio.Core.Licensing
                 case LicensingResponse.Activated:
                     return "AltaRio is now activated on this machine. Thank you!";
                 case LicensingResponse.NoConnection:
-                    return "AltaRio could not reach the licence server. Please check your internet connection and try again.";
+                    return "AltaRio could not reach the license server. Please check your internet connection and try again.";
                 case LicensingResponse.LicenceServerTimeout:
-                    return "The licence server did not answer in time. Please check your internet connection and try again.";
+                    return "The license server did not answer in time. Please check your internet connection and try again.";
                 case LicensingResponse.SerialDisabled:
                     return $"Your {what} has been disabled. Please contact support.";
                 case LicensingResponse.TrialExpired:
-                    return "Your trial has expired. Please purchase a licence to keep using AltaRio.";
+                    return "Your trial has expired. Please purchase a license to keep using AltaRio.";
                 case LicensingResponse.MaxMachinesActivated:
-                    return "Your licence is already active on the maximum number of machines. Deactivate it on another machine first.";
+                    return "Your license is already active on the maximum number of machines. Deactivate it on another machine first.";
                 case LicensingResponse.IssueWithLicenseKey:
-                    return "There is an issue with your licence key. Please contact support.";
+                    return "There is an issue with your license key. Please contact support.";
                 case LicensingResponse.NoSerial:
                     return isTrial
                         ? "No trial is registered for this machine. Please register for a trial or enter a serial number."
-                        : "The licence server does not recognise your serial number. Please check it and activate again.";
+                        : "The license server does not recognize your serial number. Please check it and activate again.";
                 default:
-                    return "Your licence has not been checked yet.";
+                    return "Your license has not been checked yet.";
             }
         }
 
