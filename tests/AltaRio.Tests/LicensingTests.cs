@@ -100,7 +100,6 @@ namespace AltaRio.Tests
 
             Assert.Contains(File.ReadAllLines(TestEnvironment.LogPath), l => l.Contains("\terror\t") && l.Contains(marker));
         }
-    
 
         [Fact]
         public void BugReportReachesTheVendorLogWithoutCredentials()
