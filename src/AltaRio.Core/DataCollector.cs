@@ -127,7 +127,7 @@ namespace AltaRio.Core
                 byUrl.Add(row.Url, row);
             }
 
-            var urlSheet = new Sheet(UrlSheet, new[] { UrlColumn, DomainColumn, ProfiledColumn }.Concat(_checks.SelectMany(check => check.UrlColumns)));
+            var urlSheet = new Sheet(UrlSheet, new[] { UrlColumn, DomainColumn, ProfiledColumn }.Concat(_checks.SelectMany(check => check.UrlColumnsFor(_settings))));
             foreach (var url in urls)
             {
                 byUrl.TryGetValue(url, out var row);
@@ -142,7 +142,7 @@ namespace AltaRio.Core
                 CsvMerger.Merge(screamingFrogFile, urlSheet, UrlColumn);
             }
 
-            var domainSheet = new Sheet(DomainSheet, new[] { DomainColumn, UrlCountColumn, ProfiledColumn }.Concat(_checks.SelectMany(check => check.DomainColumns)));
+            var domainSheet = new Sheet(DomainSheet, new[] { DomainColumn, UrlCountColumn, ProfiledColumn }.Concat(_checks.SelectMany(check => check.DomainColumnsFor(_settings))));
             foreach (var domain in _domains)
             {
                 var cells = new Dictionary<string, object>(domain.Values);
@@ -290,7 +290,7 @@ namespace AltaRio.Core
                 }
                 catch (Exception e) when (!(e is OperationCanceledException && context.Token.IsCancellationRequested))
                 {
-                    Fail(context.Row.Values, check.UrlColumns, e);
+                    Fail(context.Row.Values, check.UrlColumnsFor(_settings), e);
                 }
             }
             UpdateProgress?.Invoke("Profiled: " + context.Row.Url, 100);
@@ -308,7 +308,7 @@ namespace AltaRio.Core
                 }
                 catch (Exception e) when (!(e is OperationCanceledException && context.Token.IsCancellationRequested))
                 {
-                    Fail(context.Domain.Values, check.DomainColumns, e);
+                    Fail(context.Domain.Values, check.DomainColumnsFor(_settings), e);
                 }
             }
             UpdateProgress?.Invoke("Profiled: " + context.Domain.Name, 100);

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading;
 
@@ -13,6 +14,16 @@ namespace AltaRio.Core.Collector
         public static readonly IList<Check> All = new List<Check>
         {
             new HttpStatusCheck(),
+            new RobotsCheck(),
+            new ReadabilityCheck(),
+            new UrlEmailCheck(),
+            new UrlSocialCheck(),
+            new ScrapeCheck(),
+            new LinkAnalysisCheck(),
+            new IpAddressCheck(),
+            new SiteTypeCheck(),
+            new DomainEmailCheck(),
+            new DomainSocialCheck(),
         };
 
         public abstract string Name { get; }
@@ -22,6 +33,11 @@ namespace AltaRio.Core.Collector
         public virtual string[] UrlColumns => new string[0];
 
         public virtual string[] DomainColumns => new string[0];
+
+        /// <summary>The URL columns for a run's settings (for checks whose columns follow the user's choices).</summary>
+        public virtual string[] UrlColumnsFor(DataCollectorSettings settings) => UrlColumns;
+
+        public virtual string[] DomainColumnsFor(DataCollectorSettings settings) => DomainColumns;
 
         /// <summary>Whether CheckUrl runs for each profiled URL (by default: when it has URL columns).</summary>
         public virtual bool UrlLevel => UrlColumns.Length > 0;
@@ -58,6 +74,8 @@ namespace AltaRio.Core.Collector
 
         public CancellationToken Token { get; }
 
+        public PageFetcher Fetcher => _fetcher;
+
         /// <summary>The URL's page, following redirects; fetched by the first check that asks.</summary>
         public FetchedPage Page(bool useProxies)
         {
@@ -72,6 +90,8 @@ namespace AltaRio.Core.Collector
     /// <summary>What a check gets for one domain: the domain with its profiled URLs.</summary>
     internal class DomainContext
     {
+        private FetchedPage _homePage;
+
         public DomainContext(DataCollectorSettings settings, PageFetcher fetcher, Domain domain, CancellationToken token)
         {
             Settings = settings;
@@ -87,5 +107,16 @@ namespace AltaRio.Core.Collector
         public Domain Domain { get; }
 
         public CancellationToken Token { get; }
+
+        /// <summary>The domain's home page (scheme and port of its first URL), fetched by the first check that asks.</summary>
+        public FetchedPage HomePage(bool useProxies)
+        {
+            if (_homePage == null)
+            {
+                var home = new Uri(new Uri(Domain.Urls[0].Url), "/").AbsoluteUri;
+                _homePage = Fetcher.Fetch(home, useProxies, Token);
+            }
+            return _homePage;
+        }
     }
 }

@@ -40,6 +40,8 @@ namespace AltaRio.Core.Collector
             _connections = connections;
         }
 
+        public string UserAgent => _userAgent;
+
         public FetchedPage Fetch(string url, bool useProxies, CancellationToken token)
         {
             HttpWebRequest request = null;
