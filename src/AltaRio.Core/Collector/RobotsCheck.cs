@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 
 namespace AltaRio.Core.Collector
@@ -11,6 +13,10 @@ namespace AltaRio.Core.Collector
         public const string Exists = "Robots.txt";
         public const string Allowed = "Robots.txt Allows URL";
 
+        /// <summary>Each run's robots.txt files (by its fetcher), fetched once a site.</summary>
+        private static readonly ConditionalWeakTable<PageFetcher, ConcurrentDictionary<string, Lazy<FetchedPage>>> Fetched =
+            new ConditionalWeakTable<PageFetcher, ConcurrentDictionary<string, Lazy<FetchedPage>>>();
+
         public override string Name => "Robots.txt";
 
         public override bool Enabled(DataCollectorSettings settings) => settings.CheckRobotsFile;
@@ -20,7 +26,19 @@ namespace AltaRio.Core.Collector
         public override void CheckUrl(UrlContext context)
         {
             var url = new Uri(context.Row.Url);
-            var robots = context.Fetcher.Fetch(new Uri(url, "/robots.txt").AbsoluteUri, context.Settings.ProxiesHttpScraping, context.Token);
+            var address = new Uri(url, "/robots.txt").AbsoluteUri;
+            var files = Fetched.GetOrCreateValue(context.Fetcher);
+            var file = files.GetOrAdd(address, key => new Lazy<FetchedPage>(() => context.Fetcher.Fetch(key, context.Settings.ProxiesHttpScraping, context.Token)));
+            FetchedPage robots;
+            try
+            {
+                robots = file.Value;
+            }
+            catch (Exception)
+            {
+                files.TryRemove(address, out _);
+                throw;
+            }
             bool found = robots.FinalStatusCode >= 200 && robots.FinalStatusCode < 300;
             context.Row.Values[Exists] = found ? "Yes" : "No";
             context.Row.Values[Allowed] = !found || IsAllowed(robots.Body, context.Fetcher.UserAgent ?? string.Empty, url.PathAndQuery) ? "Yes" : "No";
