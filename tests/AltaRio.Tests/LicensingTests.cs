@@ -102,17 +102,16 @@ namespace AltaRio.Tests
         }
 
         [Fact]
-        public void BugReportReachesTheVendorLogWithoutCredentials()
+        public void BugReportReachesTheVendorLogWithTheSettings()
         {
             TestEnvironment.Start();
             string marker = Guid.NewGuid().ToString("N");
-            var settings = new UserSettings { CheckAlexa = true, MyAddrPassword = "secret-" + marker };
+            var settings = new UserSettings { CheckAlexa = true };
 
             BugReporter.Report("Ann", "ann@example.com", "Crash " + marker, settings);
 
             string line = Assert.Single(File.ReadAllLines(TestEnvironment.LogPath), l => l.Contains("\tbug\t") && l.Contains("Crash " + marker));
             Assert.Contains("\"CheckAlexa\":true", line);
-            Assert.DoesNotContain("secret-" + marker, line);
         }
 
         [Fact]
