@@ -1,1 +1,0 @@
-namespace AppKit { public class NSObject {} }
