@@ -10,7 +10,6 @@ using AltaRio.Core.Serialization;
 using AltaRio.Core.User;
 using AltaRio.Core.Urls;
 using CaldeLix.Mac;
-using SelectionMode = AppKit.NSTableViewSelectionMode;
 using CaldeLix.Mac.Settings;
 using CoreFoundation;
 using System.Linq;

@@ -55,7 +55,7 @@ namespace Foundation
         public string Name { get; set; }
     }
 
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface)]
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface, AllowMultiple = true)]
     public sealed class RegisterAttribute : Attribute
     {
         public RegisterAttribute()

@@ -26,6 +26,8 @@ namespace AppKit
 
         public bool UsesDataSource { get; set; }
 
+        public nint VisibleItems { get; set; } = 5;
+
         public NSComboBoxDataSource DataSource { get; set; }
 
         /// <summary>The number of items, asked of the data source (numberOfItemsInComboBox:) when it is used.</summary>

@@ -120,6 +120,8 @@ namespace AppKit
 
         public bool IsMiniaturized => false;
 
+        public bool ReleasedWhenClosed { get; set; }
+
         public bool IsSheet => SheetParent != null;
 
         internal NSWindow SheetParent { get; set; }

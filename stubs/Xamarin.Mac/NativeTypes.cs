@@ -13,6 +13,7 @@ namespace System
         }
 
         public static implicit operator nint(int v) => new nint(v);
+        public static implicit operator nint(IntPtr v) => new nint((long)v);
         public static explicit operator nint(long v) => new nint(v);
         public static explicit operator nint(uint v) => new nint(v);
         public static explicit operator nint(ulong v) => new nint((long)v);

@@ -110,6 +110,11 @@ namespace ObjCRuntime
                 return value;
             }
 
+            if (value is IntPtr p)
+            {
+                value = (long)p;
+            }
+
             if (value is nint n)
             {
                 value = (long)n;

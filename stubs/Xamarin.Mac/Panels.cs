@@ -99,6 +99,8 @@ namespace AppKit
 
         public string NameFieldStringValue { get; set; } = string.Empty;
 
+        public string Prompt { get; set; }
+
         public NSUrl Url => Chosen.FirstOrDefault();
 
         internal NSUrl[] Chosen { get; set; } = new NSUrl[0];
