@@ -156,7 +156,7 @@ namespace AppKit
             }
 
             var customClass = (string)element.Attribute("customClass");
-            if (type == null || string.IsNullOrEmpty(customClass) || (string)element.Attribute("id") == "-2")
+            if (type == null || string.IsNullOrEmpty(customClass) || ((string)element.Attribute("id") ?? string.Empty).StartsWith("-"))
             {
                 return type;
             }

@@ -287,7 +287,7 @@ namespace AppKit
                 foreach (var member in Members(owner.GetType()))
                 {
                     var value = Get(member, owner);
-                    if (value != null && BelongsTo(value, front) && Unavailable(value) != "hidden" && seen.Add(value))
+                    if (value != null && !(value is NSWindow) && BelongsTo(value, front) && Unavailable(value) != "hidden" && seen.Add(value))
                     {
                         var state = Unavailable(value) == null ? "enabled" : "disabled";
                         Print("[control] " + member.Name + " (" + value.GetType().Name + ") " + state + " \"" + ValueOf(value) + "\"");

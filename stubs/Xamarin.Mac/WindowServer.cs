@@ -34,6 +34,7 @@ namespace AppKit
         private static bool _quit;
         private static int _depth;
         private static int _mark;
+        private static int _logStart;
         private static DateTime _settleUntil;
         private static NSWindow _key;
 
@@ -115,6 +116,7 @@ namespace AppKit
                 if (_mark > 1000)
                 {
                     _log.RemoveRange(0, _mark);
+                    _logStart += _mark;
                     _mark = 0;
                 }
 
@@ -411,16 +413,22 @@ namespace AppKit
         private static void Wait(string text)
         {
             var deadline = DateTime.UtcNow.AddSeconds(120);
+            int from;
+            lock (_sync)
+            {
+                from = _logStart + _mark;
+            }
+
             while (true)
             {
                 Work work = null;
                 lock (_sync)
                 {
-                    for (int i = _mark; i < _log.Count; i++)
+                    for (int i = Math.Max(0, from - _logStart); i < _log.Count; i++)
                     {
                         if (_log[i].Contains(text))
                         {
-                            _mark = i + 1;
+                            _mark = Math.Max(_mark, i + 1);
                             return;
                         }
                     }
