@@ -119,6 +119,8 @@ namespace AppKit
                         return "not a date picker or not a yyyy-MM-dd date";
                     }
 
+                    date = picker.MinDate != null && date < (DateTime)picker.MinDate ? (DateTime)picker.MinDate : date;
+                    date = picker.MaxDate != null && date > (DateTime)picker.MaxDate ? (DateTime)picker.MaxDate : date;
                     picker.DateValue = (NSDate)date;
                     picker.SendUserAction();
                     return null;

@@ -41,12 +41,12 @@ namespace WebKit
         /// <summary>A person's click on a link of the page: the policy delegate decides.</summary>
         internal bool ClickLink(string href)
         {
-            if (!Links().Contains(href))
+            var url = Links().Select(Resolve).FirstOrDefault(u => u == href || u == Resolve(href));
+            if (url == null)
             {
                 return false;
             }
 
-            var url = BaseUrl != null && Uri.TryCreate(new Uri(BaseUrl.AbsoluteString), href, out var absolute) ? absolute.AbsoluteUri : href;
             if (Navigate(WebNavigationType.LinkClicked, new NSUrl(url)))
             {
                 Html = string.Empty;
@@ -54,6 +54,13 @@ namespace WebKit
             }
 
             return true;
+        }
+
+        private string Resolve(string href)
+        {
+            return BaseUrl != null && Uri.TryCreate(BaseUrl.AbsoluteString, UriKind.Absolute, out var root) && Uri.TryCreate(root, href, out var absolute)
+                ? absolute.AbsoluteUri
+                : href;
         }
 
         /// <summary>Asks the policy delegate; without one the navigation goes ahead.</summary>

@@ -53,6 +53,11 @@ namespace AppKit
                     _readerRunning = false;
                     _line = null;
                     _eof = false;
+                    if (_depth == 0)
+                    {
+                        DropSheets();
+                    }
+
                     Monitor.PulseAll(_sync);
                 }
             }
@@ -545,6 +550,20 @@ namespace AppKit
             var app = NSApplication.SharedApplication;
             var chain = new object[] { front?.FirstResponder, front, front?.WindowController, front?.WeakDelegate, front?.NibOwner, app, app.WeakDelegate };
             Messaging.Send(target ?? chain.FirstOrDefault(r => Messaging.Answers(r, action.Name)), action.Name, sender);
+        }
+
+        /// <summary>A new input starts afresh: sheets and panels left open by the previous one are dropped.</summary>
+        private static void DropSheets()
+        {
+            _prompts.Clear();
+            foreach (var sheet in _front.Where(w => w.SheetParent != null).ToList())
+            {
+                sheet.SheetParent = null;
+                sheet.IsVisible = false;
+                _shown.Remove(sheet);
+            }
+
+            _front.Clear();
         }
 
         internal static void AddFront(NSWindow window) => _front.Add(window);
