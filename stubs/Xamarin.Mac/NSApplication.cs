@@ -49,7 +49,16 @@ namespace AppKit
 
         public NSWindow[] Windows => WindowServer.Windows;
 
-        public NSWindow ModalWindow => _modals.Count == 0 ? null : _modals[_modals.Count - 1].Window;
+        public NSWindow ModalWindow
+        {
+            get
+            {
+                lock (_modals)
+                {
+                    return _modals.LastOrDefault()?.Window;
+                }
+            }
+        }
 
         public static void Init()
         {
@@ -88,18 +97,14 @@ namespace AppKit
 
         public nint RunModalForWindow(NSWindow theWindow)
         {
-            var modal = new Modal { Window = theWindow };
-            _modals.Add(modal);
-            WindowServer.Show(theWindow, false);
-            WindowServer.AddFront(theWindow);
+            var modal = Push(theWindow);
             try
             {
                 WindowServer.RunLoop(() => modal.Code.HasValue);
             }
             finally
             {
-                _modals.Remove(modal);
-                WindowServer.RemoveFront(theWindow);
+                Pop(modal);
             }
 
             return (nint)(modal.Code ?? (long)NSRunResponse.Aborted);
@@ -112,12 +117,18 @@ namespace AppKit
 
         public void StopModalWithCode(nint returnCode)
         {
-            var modal = _modals.LastOrDefault(m => !m.Code.HasValue);
-            if (modal != null)
+            lock (_modals)
             {
+                var modal = _modals.LastOrDefault(m => !m.Code.HasValue);
+                if (modal == null)
+                {
+                    return;
+                }
+
                 modal.Code = returnCode;
-                WindowServer.Enqueue(() => { }, false);
             }
+
+            WindowServer.Enqueue(() => { }, false);
         }
 
         public void AbortModal()
@@ -127,20 +138,19 @@ namespace AppKit
 
         internal void AbortModalFor(NSWindow window)
         {
-            foreach (var modal in _modals.Where(m => m.Window == window && !m.Code.HasValue))
+            lock (_modals)
             {
-                modal.Code = (long)NSRunResponse.Aborted;
+                foreach (var modal in _modals.Where(m => m.Window == window && !m.Code.HasValue))
+                {
+                    modal.Code = (long)NSRunResponse.Aborted;
+                }
             }
         }
 
         public IntPtr BeginModalSession(NSWindow theWindow)
         {
-            var modal = new Modal { Window = theWindow };
             var session = new IntPtr(++_nextSession);
-            _sessions[session] = modal;
-            _modals.Add(modal);
-            WindowServer.Show(theWindow, false);
-            WindowServer.AddFront(theWindow);
+            _sessions[session] = Push(theWindow);
             return session;
         }
 
@@ -161,9 +171,31 @@ namespace AppKit
             if (_sessions.TryGetValue(session, out var modal))
             {
                 _sessions.Remove(session);
-                _modals.Remove(modal);
-                WindowServer.RemoveFront(modal.Window);
+                Pop(modal);
             }
+        }
+
+        private Modal Push(NSWindow window)
+        {
+            var modal = new Modal { Window = window };
+            lock (_modals)
+            {
+                _modals.Add(modal);
+            }
+
+            WindowServer.Show(window, false);
+            WindowServer.AddFront(window);
+            return modal;
+        }
+
+        private void Pop(Modal modal)
+        {
+            lock (_modals)
+            {
+                _modals.Remove(modal);
+            }
+
+            WindowServer.RemoveFront(modal.Window);
         }
 
         public void BeginSheet(NSWindow sheet, NSWindow docWindow)

@@ -1,5 +1,4 @@
-// Stand-in for AppKit: the window server is the terminal; it owns the main thread's queue and run loop,
-// reads the user's actions and prints what a person would see.
+// Stand-in for AppKit: the window server is the terminal, with the main thread's queue and run loop.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -511,8 +510,14 @@ namespace AppKit
             }
         }
 
+        /// <summary>Attaches the sheet; a parent not yet on screen comes with it.</summary>
         internal static void BeginSheet(NSWindow sheet, NSWindow parent)
         {
+            if (parent != null && !parent.IsVisible && parent.SheetParent == null)
+            {
+                Show(parent, true);
+            }
+
             sheet.SheetParent = parent ?? sheet;
             if (!sheet.IsVisible)
             {
