@@ -46,6 +46,12 @@ namespace AppKit
                     return;
             }
 
+            if (!new[] { "click", "type", "choose", "slide", "date", "rows", "menu" }.Contains(verb))
+            {
+                Refuse(line, "unknown action");
+                return;
+            }
+
             var name = Word(rest, out var argument);
             var target = Lookup(name, FrontWindow);
             if (target == null)
