@@ -54,6 +54,7 @@ namespace AppKit
                     _eof = false;
                     if (_depth == 0)
                     {
+                        _quit = false;
                         DropSheets();
                     }
 
