@@ -136,7 +136,8 @@ namespace AppKit
                         return "not a table";
                     }
 
-                    var rows = argument.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(r => int.Parse(r.Trim(), CultureInfo.InvariantCulture)).ToArray();
+                    var rows = argument.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+                        .Select(r => int.TryParse(r.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out var i) ? i : -1).ToArray();
                     if (rows.Any(r => r < 0 || r >= table.RowCount))
                     {
                         return "no such row";
