@@ -10,7 +10,7 @@ namespace System
 
         public nint(long v)
         {
-            v = v;
+            this.v = v;
         }
 
         public static implicit operator nint(int v) => new nint(v);
@@ -56,7 +56,7 @@ namespace System
 
         public nuint(ulong v)
         {
-            v = v;
+            this.v = v;
         }
 
         public static implicit operator nuint(uint v) => new nuint(v);
@@ -90,7 +90,7 @@ namespace System
 
         public nfloat(double v)
         {
-            v = v;
+            this.v = v;
         }
 
         public static implicit operator nfloat(float v) => new nfloat(v);
