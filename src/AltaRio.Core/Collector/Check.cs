@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading;
 
@@ -13,6 +14,16 @@ namespace AltaRio.Core.Collector
         public static readonly IList<Check> All = new List<Check>
         {
             new HttpStatusCheck(),
+            new RobotsCheck(),
+            new ReadabilityCheck(),
+            new UrlEmailCheck(),
+            new UrlSocialCheck(),
+            new ScrapeCheck(),
+            new LinkAnalysisCheck(),
+            new IpAddressCheck(),
+            new SiteTypeCheck(),
+            new DomainEmailCheck(),
+            new DomainSocialCheck(),
             new PageSpeedCheck(false),
             new PageSpeedCheck(true),
             new MobileFriendlyCheck(),
@@ -21,10 +32,8 @@ namespace AltaRio.Core.Collector
             new GoogleIndexCheck(false),
             new GoogleIndexCheck(true),
             new BingOutLinksCheck(),
-            new SocialSharesCheck(false, false),
-            new SocialSharesCheck(false, true),
-            new SocialSharesCheck(true, false),
-            new SocialSharesCheck(true, true),
+            new SocialSharesCheck(false),
+            new SocialSharesCheck(true),
             new GoogleAnalyticsCheck(),
             new SearchConsoleCheck(),
             new DuplicateContentCheck(),
@@ -37,6 +46,11 @@ namespace AltaRio.Core.Collector
         public virtual string[] UrlColumns => new string[0];
 
         public virtual string[] DomainColumns => new string[0];
+
+        /// <summary>The URL columns for a run's settings (for checks whose columns follow the user's choices).</summary>
+        public virtual string[] UrlColumnsFor(DataCollectorSettings settings) => UrlColumns;
+
+        public virtual string[] DomainColumnsFor(DataCollectorSettings settings) => DomainColumns;
 
         /// <summary>Whether CheckUrl runs for each profiled URL (by default: when it has URL columns).</summary>
         public virtual bool UrlLevel => UrlColumns.Length > 0;
@@ -89,6 +103,8 @@ namespace AltaRio.Core.Collector
     /// <summary>What a check gets for one domain: the domain with its profiled URLs.</summary>
     internal class DomainContext
     {
+        private FetchedPage _homePage;
+
         public DomainContext(DataCollectorSettings settings, PageFetcher fetcher, Domain domain, CancellationToken token)
         {
             Settings = settings;
@@ -104,5 +120,16 @@ namespace AltaRio.Core.Collector
         public Domain Domain { get; }
 
         public CancellationToken Token { get; }
+
+        /// <summary>The domain's home page (scheme and port of its first URL), fetched by the first check that asks.</summary>
+        public FetchedPage HomePage(bool useProxies)
+        {
+            if (_homePage == null)
+            {
+                var home = new Uri(new Uri(Domain.Urls[0].Url), "/").AbsoluteUri;
+                _homePage = Fetcher.Fetch(home, useProxies, Token);
+            }
+            return _homePage;
+        }
     }
 }

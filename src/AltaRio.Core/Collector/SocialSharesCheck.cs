@@ -19,24 +19,26 @@ namespace AltaRio.Core.Collector
         public const string Reactions = "Facebook Reactions";
         public const string Pins = "Pinterest Pins";
         private readonly bool _domain;
-        private readonly bool _pinterest;
 
-        public SocialSharesCheck(bool domain, bool pinterest)
+        public SocialSharesCheck(bool domain)
         {
             _domain = domain;
-            _pinterest = pinterest;
         }
 
         public override string Name => "Social Shares";
 
-        public override bool Enabled(DataCollectorSettings settings) =>
-            (_domain ? settings.DomainCheckSocialMetrics : settings.UrlCheckSocialMetrics) && settings.PinterestShares == _pinterest;
+        public override bool Enabled(DataCollectorSettings settings) => _domain ? settings.DomainCheckSocialMetrics : settings.UrlCheckSocialMetrics;
 
-        public override string[] UrlColumns => _domain ? new string[0] : Columns;
+        public override bool UrlLevel => !_domain;
 
-        public override string[] DomainColumns => _domain ? Columns : new string[0];
+        public override bool DomainLevel => _domain;
 
-        private string[] Columns => _pinterest ? new[] { Shares, Comments, Reactions, Pins } : new[] { Shares, Comments, Reactions };
+        public override string[] UrlColumnsFor(DataCollectorSettings settings) => _domain ? new string[0] : Columns(settings);
+
+        public override string[] DomainColumnsFor(DataCollectorSettings settings) => _domain ? Columns(settings) : new string[0];
+
+        private static string[] Columns(DataCollectorSettings settings) =>
+            settings.PinterestShares ? new[] { Shares, Comments, Reactions, Pins } : new[] { Shares, Comments, Reactions };
 
         public override void CheckUrl(UrlContext context)
         {
@@ -49,14 +51,14 @@ namespace AltaRio.Core.Collector
             Count(home, context.Domain.Values, context.Settings, context.Fetcher, context.Token);
         }
 
-        private void Count(string page, Dictionary<string, object> values, DataCollectorSettings settings, PageFetcher fetcher, CancellationToken token)
+        private static void Count(string page, Dictionary<string, object> values, DataCollectorSettings settings, PageFetcher fetcher, CancellationToken token)
         {
             var facebook = Read(FacebookUrl + "?id=" + WebUtility.UrlEncode(page) + "&fields=engagement", settings, fetcher, token, "Facebook");
             var engagement = facebook["engagement"];
             values[Shares] = (int?)engagement?["share_count"] ?? 0;
             values[Comments] = (int?)engagement?["comment_count"] ?? 0;
             values[Reactions] = (int?)engagement?["reaction_count"] ?? 0;
-            if (_pinterest)
+            if (settings.PinterestShares)
             {
                 values[Pins] = (int?)Read(PinterestUrl + "?callback=receiveCount&url=" + WebUtility.UrlEncode(page), settings, fetcher, token, "Pinterest")["count"] ?? 0;
             }
