@@ -77,7 +77,7 @@ namespace AltaRio.Services
             }
             else
             {
-                html.Append("<div id=\"result-stats\">" + (found.Count == 1 ? "1 result" : "About " + found.Count.ToString("N0") + " results") + "</div>");
+                html.Append("<div id=\"result-stats\">" + (found.Count == 1 ? "1 result" : "About " + found.Count.ToString("N0", System.Globalization.CultureInfo.InvariantCulture) + " results") + "</div>");
             }
             int num = int.TryParse(request.Query["num"], out int n) ? n : 10;
             foreach (var page in found.Take(num))
@@ -104,7 +104,7 @@ namespace AltaRio.Services
             }
             else
             {
-                html.Append("<span class=\"sb_count\">" + links.Count.ToString("N0") + " results</span>");
+                html.Append("<span class=\"sb_count\">" + links.Count.ToString("N0", System.Globalization.CultureInfo.InvariantCulture) + " results</span>");
             }
             foreach (var link in links.Take(50))
             {
