@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 
 namespace AltaRio.Core.Collector
@@ -13,7 +14,13 @@ namespace AltaRio.Core.Collector
         public static readonly IList<Check> All = new List<Check>
         {
             new HttpStatusCheck(),
-        };
+            new MajesticCheck(true, false), new MajesticCheck(true, true), new MajesticTopicsCheck(true),
+            new MajesticCheck(false, false), new MajesticCheck(false, true), new MajesticTopicsCheck(false),
+            new MozCheck(true, false), new MozCheck(true, true), new MozCheck(false, false), new MozCheck(false, true),
+            new AhrefsCheck(true, false), new AhrefsCheck(true, true), new AhrefsCheck(false, false), new AhrefsCheck(false, true),
+            new AlexaCheck(), new WhoisCheck(false), new WhoisCheck(true), new SemrushCheck(),
+            new CopyscapeCheck(),
+        }.Concat(UClassifyCheck.All).ToList();
 
         public abstract string Name { get; }
 

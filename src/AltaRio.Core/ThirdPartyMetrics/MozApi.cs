@@ -36,6 +36,13 @@ namespace AltaRio.Core.ThirdPartyMetrics
                 return !string.Equals((string)json["plan"], "free", StringComparison.OrdinalIgnoreCase);
             }
 
+            /// <summary>The url_metrics of one target (a domain or a URL); null with Moz's message on a refusal.</summary>
+            public JObject UrlMetrics(string target, out string errorMessage)
+            {
+                JObject json = Post("url_metrics", new JObject { ["targets"] = new JArray(target) }, out errorMessage);
+                return (JObject)json?["results"]?[0];
+            }
+
             /// <summary>Posts a JSON body to an endpoint; null with Moz's message on a refusal.</summary>
             public JObject Post(string endpoint, JObject body, out string errorMessage)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using Newtonsoft.Json.Linq;
 
@@ -17,12 +18,14 @@ namespace AltaRio.Core.ThirdPartyMetrics
         }
 
         /// <summary>
-        /// The class probabilities the classifier gives the page at url, or null with uClassify's
+        /// The class probabilities the classifier (uClassify's own by name, another user's as
+        /// "user/name") gives the page at url, or null with uClassify's
         /// message on a refusal. Each call counts against the key's daily requests.
         /// </summary>
         public static Dictionary<string, double> ClassifyUrl(string readKey, string classifier, string url, out string errorMessage)
         {
-            string address = BaseUrl + Uri.EscapeDataString(classifier) + "/classify?readKey=" + WebUtility.UrlEncode(readKey ?? string.Empty)
+            string path = string.Join("/", classifier.Split('/').Select(Uri.EscapeDataString));
+            string address = (classifier.Contains("/") ? BaseUrl.Replace("uClassify/", string.Empty) : BaseUrl) + path + "/classify?readKey=" + WebUtility.UrlEncode(readKey ?? string.Empty)
                 + "&url=" + WebUtility.UrlEncode(url);
             ServiceAnswer answer = ServiceHttp.Get(address);
             JToken json = JToken.Parse(answer.Body);

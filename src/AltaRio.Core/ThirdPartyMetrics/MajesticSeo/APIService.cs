@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml.Linq;
 
 namespace AltaRio.Core.ThirdPartyMetrics.MajesticSeo
@@ -21,12 +22,19 @@ namespace AltaRio.Core.ThirdPartyMetrics.MajesticSeo
         /// <summary>Runs a command for the user whose OpenApps access token is given.</summary>
         public Response ExecuteOpenAppRequest(string commandName, Dictionary<string, string> parameters, string accessToken)
         {
-            var form = new Dictionary<string, string>(parameters)
-            {
-                ["app_api_key"] = _applicationId,
-                ["cmd"] = commandName,
-                ["accesstoken"] = accessToken,
-            };
+            return Send(commandName, new Dictionary<string, string>(parameters) { ["accesstoken"] = accessToken });
+        }
+
+        /// <summary>Runs a command on the application's own subscription (no user token).</summary>
+        public Response ExecuteCommand(string commandName, Dictionary<string, string> parameters)
+        {
+            return Send(commandName, new Dictionary<string, string>(parameters));
+        }
+
+        private Response Send(string commandName, Dictionary<string, string> form)
+        {
+            form["app_api_key"] = _applicationId;
+            form["cmd"] = commandName;
             ServiceAnswer answer = ServiceHttp.Post(_endpoint, ServiceHttp.Form(form), "application/x-www-form-urlencoded");
             return new Response(XElement.Parse(answer.Body));
         }
@@ -61,6 +69,20 @@ namespace AltaRio.Core.ThirdPartyMetrics.MajesticSeo
         public string GetParamForName(string name)
         {
             return (string)_result.Element("GlobalVars")?.Attribute(name);
+        }
+
+        /// <summary>The rows of a named DataTable, each as its "|"-separated values by header.</summary>
+        public List<Dictionary<string, string>> GetTable(string name)
+        {
+            XElement table = _result.Element("DataTables")?.Elements("DataTable").FirstOrDefault(t => (string)t.Attribute("Name") == name);
+            if (table == null)
+            {
+                return new List<Dictionary<string, string>>();
+            }
+            string[] headers = ((string)table.Attribute("Headers")).Split('|');
+            return table.Elements("Row")
+                .Select(row => headers.Zip(row.Value.Split('|'), (header, value) => new { header, value }).ToDictionary(x => x.header, x => x.value))
+                .ToList();
         }
     }
 }
