@@ -17,17 +17,6 @@ namespace AltaRio.Core.Collector
             _chosen = chosen;
         }
 
-        /// <summary>The classifiers the settings can choose, as checks.</summary>
-        public static IEnumerable<Check> All => new[]
-        {
-            new UClassifyCheck("Age", "Ageanalyzer", s => s.UClassifyAge),
-            new UClassifyCheck("Language", "Text Language", s => s.UClassifyLanguage),
-            new UClassifyCheck("Mood", "prfekt/Mood", s => s.UClassifyMood),
-            new UClassifyCheck("Sentiment", "Sentiment", s => s.UClassifySentiment),
-            new UClassifyCheck("Tonality", "prfekt/Tonality", s => s.UClassifyTonality),
-            new UClassifyCheck("Topics", "Topics", s => s.UClassifyTopics),
-        };
-
         public override string Name => UrlColumns[0];
 
         public override bool Enabled(DataCollectorSettings settings) => settings.CheckUClassify && _chosen(settings);
