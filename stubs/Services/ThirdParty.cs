@@ -276,10 +276,13 @@ namespace AltaRio.Services
                 case "ahrefs_rank":
                     return Reply.Json(new { pages = new[] { new { url = request.Query["target"], ahrefs_rank = (int?)Data["ahrefs"]["urls"][key]?["urlRating"] ?? 0 } } });
                 default:
-                    // exact: the URL's own links; domain: the host's; subdomains: the host's and its subdomains'.
+                    // exact: the URL's own links; domain: the host's; subdomains: the host's and its subdomains';
+                    // a target with a scheme counts the links to that scheme's pages where the data splits them.
                     var entries = request.Query["mode"] == "exact" ? new[] { Data["ahrefs"]["urls"][key] }
                         : request.Query["mode"] == "domain" ? new[] { domain }
                         : ((JObject)Data["ahrefs"]["domains"]).Properties().Where(p => p.Name == host || p.Name.EndsWith("." + host)).Select(p => p.Value).ToArray();
+                    string scheme = (request.Query["target"] ?? string.Empty).Split(new[] { "://" }, StringSplitOptions.None).Reverse().Skip(1).FirstOrDefault();
+                    entries = entries.Select(e => scheme != null && e?[scheme] != null ? e[scheme] : e).ToArray();
                     var metrics = new JObject();
                     foreach (string field in new[] { "backlinks", "refdomains", "dofollow", "nofollow", "edu", "gov" })
                     {

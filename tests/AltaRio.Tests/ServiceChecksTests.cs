@@ -39,7 +39,7 @@ namespace AltaRio.Tests
             settings.AhrefsToken = "ahrefs-token-01";
             settings.AhrefsBasic = !full;
             settings.AhrefsMode = full ? "domain" : "subdomains";
-            settings.AhrefsScheme = "https";
+            settings.AhrefsScheme = full ? "https" : "http+https";
 
             var (rows, domains) = Run(settings, Home, Soap, Unknown);
 
@@ -51,7 +51,7 @@ namespace AltaRio.Tests
             Assert.Equal(new[] { "52", "52", "0" }, rows.Select(r => Cell(r, "Moz Domain Authority")));
             Assert.Equal(new[] { "48", "31", "0" }, rows.Select(r => Cell(r, "Moz Page Authority")));
             Assert.Equal("58", Cell(example, "Ahrefs Domain Rating"));
-            Assert.Equal(full ? "31000" : "33100", Cell(example, "Ahrefs Backlinks"));
+            Assert.Equal(full ? "26000" : "33100", Cell(example, "Ahrefs Backlinks"));
             Assert.Equal("17", Cell(soap, "Ahrefs URL Rating"));
             Assert.Equal("12", Cell(soap, "Ahrefs Referring Domains"));
 
@@ -62,7 +62,7 @@ namespace AltaRio.Tests
             Assert.Equal(majesticToken != null ? "Health/Beauty" : "(no column)", Cell(soap, "Majestic Topic 1"));
             Assert.Equal(full ? "1240" : "(no column)", Cell(example, "Moz Linking Root Domains"));
             Assert.Equal(full ? "18" : "(no column)", Cell(soap, "Moz Linking Root Domains"));
-            Assert.Equal(full ? "9" : "(no column)", Cell(example, "Ahrefs EDU Backlinks"));
+            Assert.Equal(full ? "8" : "(no column)", Cell(example, "Ahrefs EDU Backlinks"));
             Assert.Equal(full ? "15" : "(no column)", Cell(soap, "Ahrefs Nofollow Backlinks"));
         }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using AltaRio.Core.ThirdPartyMetrics;
 
@@ -28,7 +29,7 @@ namespace AltaRio.Core.Collector
             values["SEMrush Database"] = best["Database"];
             foreach (string title in Titles.Skip(1))
             {
-                values["SEMrush " + title] = decimal.TryParse(best[title], System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal number) ? (object)number : best[title];
+                values["SEMrush " + title] = decimal.TryParse(best[title], NumberStyles.Number, CultureInfo.InvariantCulture, out decimal number) ? (object)number : best[title];
             }
         }
     }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using AltaRio.Core.ThirdPartyMetrics;
@@ -8,9 +9,9 @@ namespace AltaRio.Core.Collector
     internal class UClassifyCheck : ServiceCheck
     {
         private readonly string _classifier;
-        private readonly System.Func<DataCollectorSettings, bool> _chosen;
+        private readonly Func<DataCollectorSettings, bool> _chosen;
 
-        public UClassifyCheck(string title, string classifier, System.Func<DataCollectorSettings, bool> chosen)
+        public UClassifyCheck(string title, string classifier, Func<DataCollectorSettings, bool> chosen)
             : base(false, new[] { "uClassify " + title })
         {
             _classifier = classifier;
