@@ -19,8 +19,8 @@ namespace AltaRio.Tests
         private const string Unknown = "http://unknown.example.org/page";
 
         [Theory]
-        [InlineData("majestic-token-01", false)]
-        [InlineData("majestic-token-01", true)]
+        [InlineData("majestic-token-02", false)]
+        [InlineData("majestic-token-02", true)]
         [InlineData(null, true)]
         public void MajesticMozAndAhrefsFillDomainAndUrlColumnsBasicOrFull(string majesticToken, bool full)
         {
@@ -104,8 +104,8 @@ namespace AltaRio.Tests
             {
                 var settings = Settings();
                 settings.CheckCopyscape = true;
-                settings.CopyscapeUsername = "copyuser";
-                settings.CopyscapeApiKey = "copyscape-key-01";
+                settings.CopyscapeUsername = "copyrun";
+                settings.CopyscapeApiKey = "copyscape-key-02";
                 settings.CheckUClassify = true;
                 settings.UClassifyReadApiKey = "uclassify-read-01";
                 settings.UClassifyLanguage = settings.UClassifyMood = settings.UClassifySentiment = settings.UClassifyTopics = true;
