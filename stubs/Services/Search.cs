@@ -36,7 +36,7 @@ namespace AltaRio.Services
             return pageKey == key || pageKey.StartsWith(key + "/") || (!key.Contains("/") && host.EndsWith("." + key));
         }
 
-        static string Words(string text)
+        static string PlainWords(string text)
         {
             return Regex.Replace(Regex.Replace(text.ToLowerInvariant(), "[^\\p{L}\\p{N}]+", " "), "\\s+", " ").Trim();
         }
@@ -49,7 +49,7 @@ namespace AltaRio.Services
                 return Reply.Text("<html><head><title>Error 404 (Not Found)</title></head></html>", "text/html", 404);
             }
             string q = request.Query["q"] ?? string.Empty;
-            var phrases = Regex.Matches(q, "\"([^\"]*)\"").Cast<Match>().Select(m => Words(m.Groups[1].Value)).ToList();
+            var phrases = Regex.Matches(q, "\"([^\"]*)\"").Cast<Match>().Select(m => PlainWords(m.Groups[1].Value)).ToList();
             string rest = Regex.Replace(q, "\"[^\"]*\"", " ");
             var terms = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             var sites = terms.Where(t => t.StartsWith("site:")).Select(t => t.Substring(5)).ToList();
@@ -58,14 +58,14 @@ namespace AltaRio.Services
             var found = Data["search"]["pages"].Where(page =>
             {
                 string key = PageKey((string)page["url"]);
-                string text = " " + Words((string)page["title"] + " " + (string)page["text"]) + " ";
+                string text = " " + PlainWords((string)page["title"] + " " + (string)page["text"]) + " ";
                 return sites.All(s => UnderSite(key, s)) && !notSites.Any(s => UnderSite(key, s))
                     && phrases.All(p => text.Contains(" " + p + " "));
             }).ToList();
             int omitted = 0;
             if (request.Query["filter"] != "0")
             {
-                var shown = found.GroupBy(page => Words((string)page["text"])).Select(group => group.First()).ToList();
+                var shown = found.GroupBy(page => PlainWords((string)page["text"])).Select(group => group.First()).ToList();
                 omitted = found.Count - shown.Count;
                 found = shown;
             }

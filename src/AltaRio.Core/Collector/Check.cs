@@ -37,6 +37,18 @@ namespace AltaRio.Core.Collector
             new GoogleAnalyticsCheck(),
             new SearchConsoleCheck(),
             new DuplicateContentCheck(),
+            new MajesticCheck(true, false), new MajesticCheck(true, true), new MajesticTopicsCheck(true),
+            new MajesticCheck(false, false), new MajesticCheck(false, true), new MajesticTopicsCheck(false),
+            new MozCheck(true, false), new MozCheck(true, true), new MozCheck(false, false), new MozCheck(false, true),
+            new AhrefsCheck(true, false), new AhrefsCheck(true, true), new AhrefsCheck(false, false), new AhrefsCheck(false, true),
+            new AlexaCheck(), new WhoisCheck(false), new WhoisCheck(true), new SemrushCheck(),
+            new CopyscapeCheck(),
+            new UClassifyCheck("Age", "Ageanalyzer", s => s.UClassifyAge),
+            new UClassifyCheck("Language", "Text Language", s => s.UClassifyLanguage),
+            new UClassifyCheck("Mood", "prfekt/Mood", s => s.UClassifyMood),
+            new UClassifyCheck("Sentiment", "Sentiment", s => s.UClassifySentiment),
+            new UClassifyCheck("Tonality", "prfekt/Tonality", s => s.UClassifyTonality),
+            new UClassifyCheck("Topics", "Topics", s => s.UClassifyTopics),
         };
 
         public abstract string Name { get; }
