@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading;
 
@@ -13,6 +14,41 @@ namespace AltaRio.Core.Collector
         public static readonly IList<Check> All = new List<Check>
         {
             new HttpStatusCheck(),
+            new RobotsCheck(),
+            new ReadabilityCheck(),
+            new UrlEmailCheck(),
+            new UrlSocialCheck(),
+            new ScrapeCheck(),
+            new LinkAnalysisCheck(),
+            new IpAddressCheck(),
+            new SiteTypeCheck(),
+            new DomainEmailCheck(),
+            new DomainSocialCheck(),
+            new PageSpeedCheck(false),
+            new PageSpeedCheck(true),
+            new MobileFriendlyCheck(),
+            new SafeBrowsingCheck(),
+            new ArchiveCheck(),
+            new GoogleIndexCheck(false),
+            new GoogleIndexCheck(true),
+            new BingOutLinksCheck(),
+            new SocialSharesCheck(false),
+            new SocialSharesCheck(true),
+            new GoogleAnalyticsCheck(),
+            new SearchConsoleCheck(),
+            new DuplicateContentCheck(),
+            new MajesticCheck(true, false), new MajesticCheck(true, true), new MajesticTopicsCheck(true),
+            new MajesticCheck(false, false), new MajesticCheck(false, true), new MajesticTopicsCheck(false),
+            new MozCheck(true, false), new MozCheck(true, true), new MozCheck(false, false), new MozCheck(false, true),
+            new AhrefsCheck(true, false), new AhrefsCheck(true, true), new AhrefsCheck(false, false), new AhrefsCheck(false, true),
+            new AlexaCheck(), new WhoisCheck(false), new WhoisCheck(true), new SemrushCheck(),
+            new CopyscapeCheck(),
+            new UClassifyCheck("Age", "Ageanalyzer", s => s.UClassifyAge),
+            new UClassifyCheck("Language", "Text Language", s => s.UClassifyLanguage),
+            new UClassifyCheck("Mood", "prfekt/Mood", s => s.UClassifyMood),
+            new UClassifyCheck("Sentiment", "Sentiment", s => s.UClassifySentiment),
+            new UClassifyCheck("Tonality", "prfekt/Tonality", s => s.UClassifyTonality),
+            new UClassifyCheck("Topics", "Topics", s => s.UClassifyTopics),
         };
 
         public abstract string Name { get; }
@@ -22,6 +58,11 @@ namespace AltaRio.Core.Collector
         public virtual string[] UrlColumns => new string[0];
 
         public virtual string[] DomainColumns => new string[0];
+
+        /// <summary>The URL columns for a run's settings (for checks whose columns follow the user's choices).</summary>
+        public virtual string[] UrlColumnsFor(DataCollectorSettings settings) => UrlColumns;
+
+        public virtual string[] DomainColumnsFor(DataCollectorSettings settings) => DomainColumns;
 
         /// <summary>Whether CheckUrl runs for each profiled URL (by default: when it has URL columns).</summary>
         public virtual bool UrlLevel => UrlColumns.Length > 0;
@@ -58,6 +99,8 @@ namespace AltaRio.Core.Collector
 
         public CancellationToken Token { get; }
 
+        public PageFetcher Fetcher => _fetcher;
+
         /// <summary>The URL's page, following redirects; fetched by the first check that asks.</summary>
         public FetchedPage Page(bool useProxies)
         {
@@ -72,6 +115,8 @@ namespace AltaRio.Core.Collector
     /// <summary>What a check gets for one domain: the domain with its profiled URLs.</summary>
     internal class DomainContext
     {
+        private FetchedPage _homePage;
+
         public DomainContext(DataCollectorSettings settings, PageFetcher fetcher, Domain domain, CancellationToken token)
         {
             Settings = settings;
@@ -87,5 +132,16 @@ namespace AltaRio.Core.Collector
         public Domain Domain { get; }
 
         public CancellationToken Token { get; }
+
+        /// <summary>The domain's home page (scheme and port of its first URL), fetched by the first check that asks.</summary>
+        public FetchedPage HomePage(bool useProxies)
+        {
+            if (_homePage == null)
+            {
+                var home = new Uri(new Uri(Domain.Urls[0].Url), "/").AbsoluteUri;
+                _homePage = Fetcher.Fetch(home, useProxies, Token);
+            }
+            return _homePage;
+        }
     }
 }

@@ -40,6 +40,8 @@ namespace AltaRio.Core.Collector
             _connections = connections;
         }
 
+        public string UserAgent => _userAgent;
+
         public FetchedPage Fetch(string url, bool useProxies, CancellationToken token)
         {
             HttpWebRequest request = null;
@@ -151,7 +153,11 @@ namespace AltaRio.Core.Collector
             return encoding.GetString(bytes.ToArray());
         }
 
-        private IWebProxy NextProxy()
+        /// <summary>Whether the run has stored proxies to send requests through.</summary>
+        public bool HasProxies => _proxies.Length > 0;
+
+        /// <summary>The next stored proxy, in turn.</summary>
+        public IWebProxy NextProxy()
         {
             int index = Interlocked.Increment(ref _nextProxy) & int.MaxValue;
             return ParseProxy(_proxies[index % _proxies.Length]);
