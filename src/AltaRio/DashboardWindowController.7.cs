@@ -1,25 +1,11 @@
 using AppKit;
 using Foundation;
 using AltaRio.Core.Cms;
-using AltaRio.Core.DomainInformation.Indexation.Google;
-using AltaRio.Core.DomainInformation.Moz;
-using AltaRio.Core.DomainInformation.Moz.ApiV2;
-using AltaRio.Core.DomainInformation.SearchConsole;
 using AltaRio.Core.Proxies;
-using AltaRio.Core.Serialization;
 using AltaRio.Core.User;
-using AltaRio.Core.Urls;
 using CaldeLix.Mac;
-using CaldeLix.Mac.Settings;
 using CoreFoundation;
 using System.Linq;
-using AltaRio.Core.Core.Results;
-using AltaRio.Core.DomainInformation.Ahrefs;
-using AltaRio.Core.DomainInformation.Majestic;
-using AltaRio.Core.DomainInformation.Majestic.ApiV1;
-using AltaRio.Core.DomainInformation.Semrush;
-using AltaRio.Core.Export;
-using AltaRio.Core.Export.Urls;
 
 namespace AltaRio
 {
