@@ -77,6 +77,11 @@ namespace AppKit
             }
             catch (Exception ex)
             {
+                if (WindowServer.IsTerminated(ex))
+                {
+                    return;
+                }
+
                 WindowServer.ReportError(ex);
             }
 

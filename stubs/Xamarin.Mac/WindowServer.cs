@@ -31,6 +31,9 @@ namespace AppKit
         private static string _line;
         private static bool _eof;
         private static bool _quit;
+        private static string _waitFor;
+        private static int _waitFrom;
+        private static DateTime _waitUntil;
         private static int _depth;
         private static int _mark;
         private static int _logStart;
@@ -52,6 +55,7 @@ namespace AppKit
                     _readerRunning = false;
                     _line = null;
                     _eof = false;
+                    _waitFor = null;
                     if (_depth == 0)
                     {
                         _quit = false;
@@ -71,17 +75,6 @@ namespace AppKit
         }
 
         internal static bool IsMainThread => MainThread == null || MainThread == Thread.CurrentThread;
-
-        internal static bool Ended
-        {
-            get
-            {
-                lock (_sync)
-                {
-                    return _quit || (_eof && _line == null);
-                }
-            }
-        }
 
         internal static NSWindow KeyWindow => _key != null && _key.IsVisible ? _key : null;
 
@@ -137,6 +130,11 @@ namespace AppKit
             while ((ex is TargetInvocationException || ex is AggregateException) && ex.InnerException != null)
             {
                 ex = ex.InnerException;
+            }
+
+            if (ex is TerminatedException)
+            {
+                throw ex;
             }
 
             Print("[error] " + ex.GetType().FullName + ": " + ex.Message);
@@ -204,17 +202,43 @@ namespace AppKit
                 _quit = false;
             }
 
-            RunLoop(() => false);
+            try
+            {
+                RunLoop(() => false, true);
+            }
+            catch (Exception ex) when (IsTerminated(ex))
+            {
+            }
+        }
+
+        /// <summary>Unwinds the program from a nested loop or a question once it has quit or its input has ended, as terminating would.</summary>
+        internal sealed class TerminatedException : Exception
+        {
+        }
+
+        internal static bool IsTerminated(Exception ex)
+        {
+            while ((ex is TargetInvocationException || ex is AggregateException) && ex.InnerException != null)
+            {
+                ex = ex.InnerException;
+            }
+
+            return ex is TerminatedException;
         }
 
         /// <summary>Runs steps (queued work first, else one action) until done or the end.</summary>
-        internal static void RunLoop(Func<bool> done)
+        internal static void RunLoop(Func<bool> done, bool main = false)
         {
             _depth++;
             try
             {
                 while (!done() && Step())
                 {
+                }
+
+                if (!main && !done())
+                {
+                    throw new TerminatedException();
                 }
             }
             finally
@@ -276,7 +300,7 @@ namespace AppKit
                 }
             }
 
-            return null;
+            throw new TerminatedException();
         }
 
         /// <summary>The next line is the answer of a sheet panel (it is handed to the callback from the loop).</summary>
@@ -325,7 +349,7 @@ namespace AppKit
             {
                 while (true)
                 {
-                    if (_quit || (_eof && _line == null))
+                    if (_quit)
                     {
                         return false;
                     }
@@ -334,6 +358,17 @@ namespace AppKit
                     {
                         work = _queue.Dequeue();
                         return true;
+                    }
+
+                    if (Waiting())
+                    {
+                        Monitor.Wait(_sync, 100);
+                        continue;
+                    }
+
+                    if (_eof && _line == null)
+                    {
+                        return false;
                     }
 
                     if (_line != null)
@@ -414,53 +449,47 @@ namespace AppKit
             }
         }
 
-        /// <summary>Keeps running main-thread work until a line printed since the last action contains the text.</summary>
+        /// <summary>
+        /// Holds the next action until a line printed since the last action contains the text (120 s at
+        /// most); main-thread work and the loops it ends go on meanwhile.
+        /// </summary>
         private static void Wait(string text)
         {
-            var deadline = DateTime.UtcNow.AddSeconds(120);
-            int from;
             lock (_sync)
             {
-                from = _logStart + _mark;
+                _waitFor = text;
+                _waitFrom = _logStart + _mark;
+                _waitUntil = DateTime.UtcNow.AddSeconds(120);
             }
+        }
 
-            while (true)
+        /// <summary>Whether a pending wait still holds the input back (called under the lock).</summary>
+        private static bool Waiting()
+        {
+            if (_waitFor == null)
             {
-                Work work = null;
-                lock (_sync)
+                return false;
+            }
+
+            for (int i = Math.Max(0, _waitFrom - _logStart); i < _log.Count; i++)
+            {
+                if (_log[i].Contains(_waitFor))
                 {
-                    for (int i = Math.Max(0, from - _logStart); i < _log.Count; i++)
-                    {
-                        if (_log[i].Contains(text))
-                        {
-                            _mark = Math.Max(_mark, i + 1);
-                            return;
-                        }
-                    }
-
-                    var left = deadline - DateTime.UtcNow;
-                    if (_quit || left <= TimeSpan.Zero)
-                    {
-                        break;
-                    }
-
-                    if (_queue.Count > 0)
-                    {
-                        work = _queue.Dequeue();
-                    }
-                    else
-                    {
-                        Monitor.Wait(_sync, left < TimeSpan.FromMilliseconds(100) ? left : TimeSpan.FromMilliseconds(100));
-                    }
-                }
-
-                if (work != null)
-                {
-                    RunWork(work);
+                    _mark = Math.Max(_mark, i + 1);
+                    _waitFor = null;
+                    return false;
                 }
             }
 
+            if (DateTime.UtcNow < _waitUntil)
+            {
+                return true;
+            }
+
+            var text = _waitFor;
+            _waitFor = null;
             Print("[refused] wait " + text + " (not seen within 120 s)");
+            return false;
         }
 
         internal static void Show(NSWindow window, bool makeKey)
