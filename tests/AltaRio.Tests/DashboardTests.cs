@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -25,6 +26,32 @@ namespace AltaRio.Tests
 
             Assert.Contains("[value] URLCountLabel = 2 URLs", output);
             Assert.Equal(new[] { "http://a.example/one", "http://b.example/two", "http://c.example/page" }, app.Urls.Take(3));
+        }
+    
+        [Fact]
+        public void ProfilingRunGoesFromProcessThroughTheSavePanelToFinishedAndWritesTheWorkbook()
+        {
+            var app = App.Open();
+            string workbook = Path.Combine(TestEnvironment.ConfigFolder, "run.xlsx");
+            using (var pages = new Pages("/a"))
+            {
+                string output = app.Do(
+                    "paste " + pages.Root + "a\\n" + pages.Root + "gone",
+                    "menu UrlTableView Paste from clipboard",
+                    "wait [sheet ended]",
+                    "click ProcessButton",
+                    workbook,
+                    "wait [sound] Purr",
+                    "show ProgressCurrentHeaderLabel",
+                    "click ProgressCancelButton",
+                    "wait [sheet ended]");
+
+                Assert.Contains("[sheet] ", output);
+                Assert.Contains("[value] ProgressCurrentHeaderLabel = Finished", output);
+                var rows = MiniExcelLibs.MiniExcel.Query(workbook, useHeaderRow: true, sheetName: "URLs").Cast<IDictionary<string, object>>().ToList();
+                Assert.Equal(new object[] { pages.Root + "a", pages.Root + "gone" }, rows.Select(row => row["URL"]));
+                Assert.Equal(new[] { "200", "404" }, rows.Select(row => System.Convert.ToString(row["HTTP Status"])));
+            }
         }
     }
 }
