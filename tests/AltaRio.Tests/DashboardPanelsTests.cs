@@ -1,5 +1,7 @@
 using System.Linq;
 using System.Reflection;
+using AltaRio.Core.CountryCodes;
+using AltaRio.Core.Google;
 using AltaRio.Core.Proxies;
 using AltaRio.Core.User;
 using Xunit;
@@ -47,6 +49,66 @@ namespace AltaRio.Tests
             Assert.True(saved.ProxiesGoogleIndexCheck);
             Assert.True(saved.PinterestShares);
             Assert.Equal(new[] { "10.0.0.1:8080", "10.0.0.2:8080" }, new ProxyManager(true).Fetch());
+        }
+
+        [Fact]
+        public void GoogleAnalyticsConnectsThroughAccountsPropertiesAndProfilesAndApplySavesTheProfile()
+        {
+            var app = Open();
+
+            string output = app.Do(
+                "click CheckGoogleAnalyticsCheckBox",
+                "click GaConnectButton",
+                "show GaConnectButton",
+                "choose GaAccounts 1",
+                "show GaProfiles",
+                "choose GaAccounts 0",
+                "choose GaPropertyCombobox 0",
+                "choose GaProfiles 1",
+                "date GaFromDate 2026-03-01",
+                "date GaToDate 2026-03-31",
+                "choose SegmentsComboBox 2",
+                "click GaApplyButton",
+                "wait [sheet ended] Google Analytics",
+                "show CheckGoogleAnalyticsCheckBox");
+
+            Assert.Contains("[value] GaConnectButton = Disconnect from Google Analytics", output);
+            Assert.Contains("[value] GaProfiles = Main", output);
+            Assert.Contains("[value] CheckGoogleAnalyticsCheckBox = on", output);
+            var saved = UserSettings.Load();
+            Assert.True(saved.CheckGoogleAnalytics);
+            Assert.Equal(new object[] { 41001, "UA-41001-1", 90012 }, new object[] { saved.GoogleAnalyticsAccountId, saved.GoogleAnalyticsPropertyId, saved.GoogleAnalyticsProfileId });
+            Assert.Equal(new System.DateTime(2026, 3, 1), saved.GoogleAnalyticsFromDate.Date);
+            Assert.Equal(new System.DateTime(2026, 3, 31), saved.GoogleAnalyticsToDate.Date);
+            Assert.Equal(GaSegments.Organic, saved.GoogleAnalyticsSegment);
+        }
+
+        [Fact]
+        public void SearchConsoleConnectsAndApplySavesTheSiteDatesDeviceAndCountry()
+        {
+            var app = Open();
+            int france = CountryCodes.Fetch().FindIndex(c => c.Code == "fra") + 1;
+
+            string output = app.Do(
+                "click SearchAnalyticsCheckbox",
+                "click SearchAnalyticsConnectionButton",
+                "show SearchAnalyticsConnectionButton",
+                "choose SearchAnalyticsSites 1",
+                "date SearchAnalyticsFromDate 2026-03-01",
+                "date SearchAnalyticsToDate 2026-03-28",
+                "choose SearchAnalyticsDevices 2",
+                "choose SearchAnalyticsCountries " + france,
+                "click SearchAnalyticsApplyButton",
+                "wait [sheet ended] Google Search Console");
+
+            Assert.Contains("[value] SearchAnalyticsConnectionButton = Disconnect from Google Search Console", output);
+            var saved = UserSettings.Load();
+            Assert.True(saved.GoogleSearchConsole);
+            Assert.Equal("sc-domain:example.org", saved.GoogleSearchConsoleSiteUrl);
+            Assert.Equal(new System.DateTime(2026, 3, 1), saved.GoogleSearchFromDate.Date);
+            Assert.Equal(new System.DateTime(2026, 3, 28), saved.GoogleSearchToDate.Date);
+            Assert.Equal("Mobile", saved.GoogleSearchDevice);
+            Assert.Equal("fra", saved.GoogleSearchCountry);
         }
     }
 }
