@@ -2,7 +2,9 @@ using System.Linq;
 using System.Reflection;
 using AltaRio.Core.CountryCodes;
 using AltaRio.Core.Google;
+using AltaRio.Core.LinkAnaylzer;
 using AltaRio.Core.Proxies;
+using AltaRio.Core.Scrapers;
 using AltaRio.Core.User;
 using Xunit;
 
@@ -109,6 +111,82 @@ namespace AltaRio.Tests
             Assert.Equal(new System.DateTime(2026, 3, 28), saved.GoogleSearchToDate.Date);
             Assert.Equal("Mobile", saved.GoogleSearchDevice);
             Assert.Equal("fra", saved.GoogleSearchCountry);
+        }
+
+        [Fact]
+        public void SemRushApplySavesTheKeyAndTheDatabase()
+        {
+            var app = Open();
+
+            app.Do(
+                "click SemRushRankCheckbox",
+                "type SemRushApiKeyTextField semrush-key-1",
+                "choose SemRushDatabaseCombox 30",
+                "click SemRushApplyButton",
+                "wait [sheet ended] SEMrush");
+
+            var saved = UserSettings.Load();
+            Assert.True(saved.SEMRush);
+            Assert.Equal("semrush-key-1", saved.SEMRushApiKey);
+            Assert.Equal(30, saved.SEMRushDatabaseIndex);
+            Assert.Equal("mobile-uk", saved.SEMRushDatabase);
+        }
+
+        [Fact]
+        public void DuplicateContentApplyAsksForTheDomainThenSavesTheSearchAndTheExcludedPhrases()
+        {
+            var app = Open();
+
+            string output = app.Do(
+                "click DuplicateContentCheckbox",
+                "choose DuplicateContentTypeCombo 1",
+                "click DuplicateContentApplyButton", "1",
+                "type DuplicateContentDomainUrlTextbox http://shop.example.com",
+                "type DuplicateCssSelectorTextbox #content",
+                @"type DuplicateContentExcludedPhrasesTextbox Free delivery\nCall us today",
+                "click AddDuplicateFilterParameterCheckbox",
+                "click DuplicateContentProxiesCheckbox",
+                "type DuplicateContentProxiesTextbox 10.0.0.3:3128",
+                "choose DuplicateContentProxiesRetriesCombo 2",
+                "click DuplicateContentApplyButton",
+                "wait [sheet ended] Duplicate Content",
+                "show DuplicateContentCheckbox");
+
+            Assert.Contains("[alert] Domain URL Mising | You selected to search for Internal duplicate content.", output);
+            Assert.Contains("[value] DuplicateContentCheckbox = on", output);
+            var saved = UserSettings.Load();
+            Assert.True(saved.CheckDuplicateContent);
+            Assert.Equal(1, saved.DuplicateContentSearchType);
+            Assert.Equal("http://shop.example.com", saved.DuplicateContentDomainUrl);
+            Assert.Equal("#content", saved.DuplicateContentAreaCss);
+            Assert.True(saved.AddDuplicateContentFilterParameter);
+            Assert.True(saved.ProxiesGoogleIndexCheck);
+            Assert.Equal(2, saved.ProxyReties);
+            Assert.Equal("Free delivery\nCall us today", DuplicateContentChecker.Fetch());
+            Assert.Equal(new[] { "10.0.0.3:3128" }, new ProxyManager(true).Fetch());
+        }
+
+        [Fact]
+        public void AnchorsApplyAndDisavowApplySaveTheirLists()
+        {
+            var app = Open();
+
+            app.Do(
+                "click AnchorsButton",
+                @"type BrandedAnchorsTextField Example Shop\nexampleshop",
+                "type CommercialAnchorsTextField cheap shoes",
+                @"type GenericAnchorsTextField click here\nread more",
+                "click AnchorsApplyButton",
+                "wait [sheet ended] Anchors",
+                "click DisavowedButton",
+                @"type DisavowedTextField domain:spam.example\nhttp://bad.example/page",
+                "click DisavowedApplyButton",
+                "wait [sheet ended] Disavow");
+
+            Assert.Equal(new[] { "Example Shop", "exampleshop" }, BrandedTermClient.Load());
+            Assert.Equal(new[] { "cheap shoes" }, MoneyTermsClient.Load());
+            Assert.Equal(new[] { "click here", "read more" }, GenericTermClient.Load());
+            Assert.Equal(new[] { "domain:spam.example", "http://bad.example/page" }, DisavowClient.Fetch());
         }
     }
 }
