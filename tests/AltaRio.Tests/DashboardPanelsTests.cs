@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Reflection;
 using AltaRio.Core.CountryCodes;
 using AltaRio.Core.Google;
@@ -13,9 +12,9 @@ namespace AltaRio.Tests
     public class DashboardPanelsTests
     {
         /// <summary>A licensed dashboard with its licence controls resynced, as the licence check does after LoadAndEnable (the toolbar shows).</summary>
-        static App Open(System.Action<UserSettings> change = null)
+        static App Open()
         {
-            var app = App.Open(change);
+            var app = App.Open();
             typeof(DashboardWindowController).GetMethod("ResyncLicenseControls", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(app.Dashboard, null);
             return app;
         }
