@@ -53,7 +53,7 @@ namespace AltaRio.Tests
                 "wait [sheet ended] Accounts");
 
             Assert.Contains("[alert] Success | Ahrefs connected successfully! | OK", output);
-            Assert.Contains("[value] AhrefsCredits = Credits Remaining: ", output);
+            Assert.Matches(@"\[value\] AhrefsCredits = Credits Remaining: \d+", output);
             var saved = UserSettings.Load();
             Assert.Equal("ahrefs-token-01", saved.AhrefsToken);
             Assert.Equal("copyuser", saved.CopyscapeUsername);
