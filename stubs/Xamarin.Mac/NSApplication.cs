@@ -69,6 +69,7 @@ namespace AppKit
         public static void Main(string[] args)
         {
             WindowServer.ClaimMainThread();
+            WindowServer.ExitAtEnd = true;
             var app = SharedApplication;
             NibLoader.Load("MainMenu", app, true);
             try
