@@ -13,6 +13,7 @@ namespace AltaRio.Core.Collector
         public static readonly IList<Check> All = new List<Check>
         {
             new HttpStatusCheck(),
+            new ScreenCaptureCheck(),
         };
 
         public abstract string Name { get; }
@@ -58,12 +59,20 @@ namespace AltaRio.Core.Collector
 
         public CancellationToken Token { get; }
 
-        /// <summary>The URL's page, following redirects; fetched by the first check that asks.</summary>
+        /// <summary>
+        /// The URL's page, following redirects; fetched by the first check that asks. With UseChrome its
+        /// Body is the DOM chromium renders from the URL reached; the status stays the fetch's.
+        /// </summary>
         public FetchedPage Page(bool useProxies)
         {
             if (_page == null)
             {
-                _page = _fetcher.Fetch(Row.Url, useProxies, Token);
+                var page = _fetcher.Fetch(Row.Url, useProxies, Token);
+                if (Settings.UseChrome)
+                {
+                    page.RenderWith(() => ChromeRenderer.DumpDom(page.FinalUrl, Settings.RenderingTimeout, Token));
+                }
+                _page = page;
             }
             return _page;
         }

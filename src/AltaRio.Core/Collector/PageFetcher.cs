@@ -11,12 +11,26 @@ namespace AltaRio.Core.Collector
     /// <summary>A fetched URL: its own status and redirect, and the page finally reached.</summary>
     internal class FetchedPage
     {
+        private Lazy<string> _body;
+
         public int StatusCode { get; set; }
         public string RedirectUrl { get; set; }
         public string FinalUrl { get; set; }
         public int FinalStatusCode { get; set; }
         public WebHeaderCollection Headers { get; set; }
-        public string Body { get; set; }
+
+        /// <summary>The page's HTML: as fetched, or as rendered once some check first reads it.</summary>
+        public string Body
+        {
+            get => _body?.Value;
+            set => _body = new Lazy<string>(() => value);
+        }
+
+        /// <summary>Body becomes what render gives, run on the first read; a failure is that read's error.</summary>
+        public void RenderWith(Func<string> render)
+        {
+            _body = new Lazy<string>(render);
+        }
     }
 
     /// <summary>
