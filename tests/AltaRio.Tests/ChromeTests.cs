@@ -16,6 +16,46 @@ namespace AltaRio.Tests
     {
         private const string TallPage = "<html><body style=\"margin:0\"><div style=\"height:3000px\">tall</div></body></html>";
 
+        private const string ScriptPage = "<html><body><p id=\"out\">fetched</p><script>setTimeout(function () "
+            + "{ document.getElementById('out').textContent = ['Written', 'by', 'a', 'script'].join(' '); }, 500);</script></body></html>";
+
+        private const string Scraped = "Data 1: CSS #out (Inner Text)";
+
+        [Fact]
+        public void UseChromeGivesOnPageChecksTheDomItsScriptsWrote()
+        {
+            TestEnvironment.Start();
+            using (var site = new Site(ScriptPage))
+            {
+                var row = Profile(ScrapeWithChrome(), site.Url + "/script");
+
+                Assert.Equal("200", Cell(row, "HTTP Status"));
+                Assert.Equal("Written by a script", Cell(row, Scraped));
+            }
+        }
+
+        [Fact]
+        public void MissingChromiumIsTheOnPageChecksErrorAndTheStatusStays()
+        {
+            TestEnvironment.Start();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            using (var site = new Site(ScriptPage))
+            {
+                Environment.SetEnvironmentVariable("PATH", TestEnvironment.ConfigFolder);
+                try
+                {
+                    var row = Profile(ScrapeWithChrome(), site.Url + "/script");
+
+                    Assert.Equal("200", Cell(row, "HTTP Status"));
+                    Assert.StartsWith("Chromium is not installed", Cell(row, Scraped));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("PATH", path);
+                }
+            }
+        }
+
         [Theory]
         [InlineData(false, true, false)]
         [InlineData(true, false, true)]
@@ -44,6 +84,17 @@ namespace AltaRio.Tests
                 Assert.Equal(new[] { 1024, entirePage ? 3000 : 768 }, PngSize(Path.Combine(folder, files[0])));
                 Assert.Equal(new[] { 375, entirePage ? 3000 : 667 }, PngSize(Path.Combine(folder, files[1])));
             }
+        }
+
+        private static DataCollectorSettings ScrapeWithChrome()
+        {
+            var settings = Settings(Path.Combine(TestEnvironment.ConfigFolder, "out"));
+            settings.UseChrome = true;
+            settings.RenderingTimeout = 2;
+            settings.UrlCheckHttpStatus = true;
+            settings.ScrapeData = true;
+            settings.CustomScrapeItems.Add(new CustomScrapeItem { ScrapeType = CustomScrapeType.Css, Lookup = "#out" });
+            return settings;
         }
 
         private static DataCollectorSettings Settings(string folder)
