@@ -14,40 +14,31 @@ namespace AltaRio.Tests
 {
     public class ChromeTests
     {
-        private const string TallPage = "<html><body style=\"margin:0\"><div style=\"height:3000px\">tall</div></body></html>";
-
         private const string ScriptPage = "<html><body><p id=\"out\">fetched</p><script>setTimeout(function () "
-            + "{ document.getElementById('out').textContent = ['Written', 'by', 'a', 'script'].join(' '); }, 500);</script></body></html>";
+            + "{ document.getElementById('out').textContent = 'Written by' + ' a script'; }, 500);</script></body></html>";
 
-        private const string Scraped = "Data 1: CSS #out (Inner Text)";
-
-        [Fact]
-        public void UseChromeGivesOnPageChecksTheDomItsScriptsWrote()
-        {
-            TestEnvironment.Start();
-            using (var site = new Site(ScriptPage))
-            {
-                var row = Profile(ScrapeWithChrome(), site.Url + "/script");
-
-                Assert.Equal("200", Cell(row, "HTTP Status"));
-                Assert.Equal("Written by a script", Cell(row, Scraped));
-            }
-        }
-
-        [Fact]
-        public void MissingChromiumIsTheOnPageChecksErrorAndTheStatusStays()
+        [Theory]
+        [InlineData(true, "Written by a script")]
+        [InlineData(false, "Chromium is not installed")]
+        public void UseChromeGivesOnPageChecksTheDomScriptsWroteOrSaysChromiumIsMissing(bool installed, string scraped)
         {
             TestEnvironment.Start();
             string path = Environment.GetEnvironmentVariable("PATH");
             using (var site = new Site(ScriptPage))
             {
-                Environment.SetEnvironmentVariable("PATH", TestEnvironment.ConfigFolder);
+                var settings = Settings();
+                settings.UseChrome = true;
+                settings.RenderingTimeout = 2;
+                settings.UrlCheckHttpStatus = true;
+                settings.ScrapeData = true;
+                settings.CustomScrapeItems.Add(new CustomScrapeItem { ScrapeType = CustomScrapeType.Css, Lookup = "#out" });
+                Environment.SetEnvironmentVariable("PATH", installed ? path : TestEnvironment.ConfigFolder);
                 try
                 {
-                    var row = Profile(ScrapeWithChrome(), site.Url + "/script");
+                    var row = Profile(settings, site.Url + "/script");
 
-                    Assert.Equal("200", Cell(row, "HTTP Status"));
-                    Assert.StartsWith("Chromium is not installed", Cell(row, Scraped));
+                    Assert.Equal("200", Convert.ToString(row["HTTP Status"]));
+                    Assert.StartsWith(scraped, Convert.ToString(row["Data 1: CSS #out (Inner Text)"]));
                 }
                 finally
                 {
@@ -62,72 +53,52 @@ namespace AltaRio.Tests
         public void ScreenCaptureSavesAPngPerActiveResolutionInTheChosenFolders(bool entirePage, bool perDomain, bool perUrl)
         {
             TestEnvironment.Start();
-            using (var site = new Site(TallPage))
+            using (var site = new Site("<html><body style=\"margin:0\"><div style=\"height:3000px\">tall</div></body></html>"))
             {
-                string folder = Path.Combine(TestEnvironment.ConfigFolder, "out");
-                var settings = Settings(folder);
+                var settings = Settings();
                 settings.ScreenCapture = true;
                 settings.ScreenCaptureEntirePage = entirePage;
                 settings.ScreenCaptureDirectoryPerDomain = perDomain;
                 settings.ScreenCaptureDirectoryPerUrl = perUrl;
                 settings.ScreenCaptureRenderTimeout = 1;
                 settings.ScreenCaptureResolutions = ScreenCaptureResolution.CreateDefaultResolutions();
-                settings.ScreenCaptureResolutions.ForEach(r => r.Active = r.ScreenResolution == ScreenResolution.PhonePortrait || r.ScreenResolution == ScreenResolution.LargeTabletLandscape);
+                settings.ScreenCaptureResolutions.ForEach(r => r.Active = r.Width == 375 || r.Width == 1024);
 
                 var row = Profile(settings, site.Url + "/tall");
 
-                string urlFolder = "127.0.0.1_" + new Uri(site.Url).Port + "_tall";
-                string sub = Path.Combine(perDomain ? "127.0.0.1" : "", perUrl ? urlFolder : "");
-                var files = new[] { "LargeTabletLandscape-1024x768", "PhonePortrait-375x667" }
-                    .Select(size => Path.Combine(sub, urlFolder + "-" + size + ".png")).ToArray();
-                Assert.Equal(string.Join("; ", files), Cell(row, "Screen Captures"));
-                Assert.Equal(new[] { 1024, entirePage ? 3000 : 768 }, PngSize(Path.Combine(folder, files[0])));
-                Assert.Equal(new[] { 375, entirePage ? 3000 : 667 }, PngSize(Path.Combine(folder, files[1])));
+                string name = "127.0.0.1_" + new Uri(site.Url).Port + "_tall";
+                string sub = Path.Combine(perDomain ? "127.0.0.1" : "", perUrl ? name : "");
+                var files = new[] { "LargeTabletLandscape-1024x768", "PhonePortrait-375x667" }.Select(size => Path.Combine(sub, name + "-" + size + ".png")).ToArray();
+                Assert.Equal(string.Join("; ", files), Convert.ToString(row["Screen Captures"]));
+                Assert.Equal(new[] { 1024, entirePage ? 3000 : 768 }, PngSize(files[0]));
+                Assert.Equal(new[] { 375, entirePage ? 3000 : 667 }, PngSize(files[1]));
             }
         }
 
-        private static DataCollectorSettings ScrapeWithChrome()
+        private static DataCollectorSettings Settings()
         {
-            var settings = Settings(Path.Combine(TestEnvironment.ConfigFolder, "out"));
-            settings.UseChrome = true;
-            settings.RenderingTimeout = 2;
-            settings.UrlCheckHttpStatus = true;
-            settings.ScrapeData = true;
-            settings.CustomScrapeItems.Add(new CustomScrapeItem { ScrapeType = CustomScrapeType.Css, Lookup = "#out" });
-            return settings;
-        }
-
-        private static DataCollectorSettings Settings(string folder)
-        {
-            Directory.CreateDirectory(folder);
             return new DataCollectorSettings
             {
                 MaximumUrls = 10,
                 MaximumConnections = 1,
                 ResponseTimeout = 10,
-                SaveFilePath = Path.Combine(folder, "results.xlsx"),
+                SaveFilePath = Path.Combine(TestEnvironment.ConfigFolder, "results.xlsx"),
             };
         }
 
-        /// <summary>Profiles url and returns its row of the written URL sheet.</summary>
         private static IDictionary<string, object> Profile(DataCollectorSettings settings, string url)
         {
             var collector = new DataCollector(settings);
-            var urls = new List<string> { url };
+            var urls = new[] { url };
             collector.Process(urls);
             collector.BuildAndSaveFile(settings.SaveFilePath, urls, null);
             return MiniExcel.Query(settings.SaveFilePath, useHeaderRow: true, sheetName: DataCollector.UrlSheet).Cast<IDictionary<string, object>>().Single();
         }
 
-        private static string Cell(IDictionary<string, object> row, string column)
-        {
-            return row.TryGetValue(column, out var value) ? Convert.ToString(value) : "(no column)";
-        }
-
-        /// <summary>Width and height from a PNG's IHDR chunk.</summary>
+        /// <summary>Width and height from the IHDR chunk of a PNG in the workbook's folder.</summary>
         private static int[] PngSize(string file)
         {
-            var bytes = File.ReadAllBytes(file);
+            var bytes = File.ReadAllBytes(Path.Combine(TestEnvironment.ConfigFolder, file));
             Assert.Equal("PNG", Encoding.ASCII.GetString(bytes, 1, 3));
             return new[] { 16, 20 }.Select(at => (bytes[at] << 24) | (bytes[at + 1] << 16) | (bytes[at + 2] << 8) | bytes[at + 3]).ToArray();
         }
@@ -142,15 +113,14 @@ namespace AltaRio.Tests
                 Url = "http://127.0.0.1:" + TestEnvironment.FreePort();
                 _listener.Prefixes.Add(Url + "/");
                 _listener.Start();
+                var body = Encoding.UTF8.GetBytes(html);
                 new Thread(() =>
                 {
-                    var body = Encoding.UTF8.GetBytes(html);
                     while (_listener.IsListening)
                     {
                         try
                         {
                             var response = _listener.GetContext().Response;
-                            response.ContentType = "text/html; charset=utf-8";
                             response.OutputStream.Write(body, 0, body.Length);
                             response.Close();
                         }
