@@ -3,11 +3,8 @@ using Foundation;
 using System;
 using AltaRio.Core;
 using AltaRio.Core.CountryCodes;
-using AltaRio.Core.Crawlers;
 using AltaRio.Core.Google;
-using AltaRio.Core.MajesticApi;
 using AltaRio.Core.Scrapers;
-using AltaRio.Core.Semrush;
 using AltaRio.Core.Settings;
 using AltaRio.Core.User;
 using CaldeLix.Mac;
@@ -16,7 +13,6 @@ using AltaRio.Core.Proxies;
 
 namespace AltaRio
 {
-    [Register("DashboardWindowController")]
     public partial class DashboardWindowController : NSWindowController
     {
         private void InitDuplicateContentCheck()

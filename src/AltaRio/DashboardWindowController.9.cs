@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using AppKit;
 using Foundation;
-using AltaRio.LicenseGenerator;
 using LumenWorks.Framework.IO.Csv;
 using Microsoft.Win32;
 using System.Threading.Tasks;
-using AltaRio.Vendor;
-using AltaRio.Vendor.IO;
 using AltaRio.Core;
 using AltaRio.Core.IO;
 using AltaRio.Core.Settings;
@@ -17,7 +14,6 @@ using CoreGraphics;
 
 namespace AltaRio
 {
-    [Register("DashboardWindowController")]
     public partial class DashboardWindowController : NSWindowController
     {
         private static string[] pboardTypes = new string[] { "NSStringPboardType" };
