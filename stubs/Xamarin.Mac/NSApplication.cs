@@ -78,6 +78,11 @@ namespace AppKit
             }
             catch (Exception ex)
             {
+                if (WindowServer.IsTerminated(ex))
+                {
+                    return;
+                }
+
                 WindowServer.ReportError(ex);
             }
 
