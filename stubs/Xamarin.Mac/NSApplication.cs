@@ -69,7 +69,6 @@ namespace AppKit
         public static void Main(string[] args)
         {
             WindowServer.ClaimMainThread();
-            WindowServer.ExitAtEnd = true;
             var app = SharedApplication;
             NibLoader.Load("MainMenu", app, true);
             try

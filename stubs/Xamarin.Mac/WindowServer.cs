@@ -42,9 +42,6 @@ namespace AppKit
 
         internal static Thread MainThread { get; private set; }
 
-        /// <summary>Set by NSApplication.Main: the end of input or a quit ends the process, as quitting does.</summary>
-        internal static bool ExitAtEnd { get; set; }
-
         /// <summary>Where the user's actions come from, one a line (standard input by default).</summary>
         public static TextReader Input
         {
@@ -354,12 +351,6 @@ namespace AppKit
                 {
                     if (_quit)
                     {
-                        if (ExitAtEnd)
-                        {
-                            Output.Flush();
-                            Environment.Exit(0);
-                        }
-
                         return false;
                     }
 
