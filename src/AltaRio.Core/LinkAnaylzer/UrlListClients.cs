@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace AltaRio.Core.LinkAnaylzer
 {
     /// <summary>The whitelisted URLs and domains of the link analysis, one a line.</summary>
@@ -16,11 +14,6 @@ namespace AltaRio.Core.LinkAnaylzer
         {
             StoredList.WriteText(FileName, text);
         }
-
-        public static void Save(IEnumerable<string> items)
-        {
-            StoredList.Write(FileName, items);
-        }
     }
 
     /// <summary>The blacklisted URLs and domains of the link analysis, one a line.</summary>
@@ -36,11 +29,6 @@ namespace AltaRio.Core.LinkAnaylzer
         public static void Save(string text)
         {
             StoredList.WriteText(FileName, text);
-        }
-
-        public static void Save(IEnumerable<string> items)
-        {
-            StoredList.Write(FileName, items);
         }
     }
 }
