@@ -49,6 +49,7 @@ namespace AltaRio.Core.Collector
             new UClassifyCheck("Sentiment", "Sentiment", s => s.UClassifySentiment),
             new UClassifyCheck("Tonality", "prfekt/Tonality", s => s.UClassifyTonality),
             new UClassifyCheck("Topics", "Topics", s => s.UClassifyTopics),
+            new ScreenCaptureCheck(),
         };
 
         public abstract string Name { get; }
@@ -101,12 +102,20 @@ namespace AltaRio.Core.Collector
 
         public PageFetcher Fetcher => _fetcher;
 
-        /// <summary>The URL's page, following redirects; fetched by the first check that asks.</summary>
+        /// <summary>
+        /// The URL's page, following redirects; fetched by the first check that asks. With UseChrome its
+        /// Body is the DOM chromium renders from the URL reached; the status stays the fetch's.
+        /// </summary>
         public FetchedPage Page(bool useProxies)
         {
             if (_page == null)
             {
-                _page = _fetcher.Fetch(Row.Url, useProxies, Token);
+                var page = _fetcher.Fetch(Row.Url, useProxies, Token);
+                if (Settings.UseChrome)
+                {
+                    page.RenderWith(() => ChromeRenderer.DumpDom(page.FinalUrl, Settings.RenderingTimeout, Token));
+                }
+                _page = page;
             }
             return _page;
         }
@@ -133,13 +142,18 @@ namespace AltaRio.Core.Collector
 
         public CancellationToken Token { get; }
 
-        /// <summary>The domain's home page (scheme and port of its first URL), fetched by the first check that asks.</summary>
+        /// <summary>The domain's home page (scheme and port of its first URL), fetched by the first check that asks; rendered as Page is.</summary>
         public FetchedPage HomePage(bool useProxies)
         {
             if (_homePage == null)
             {
                 var home = new Uri(new Uri(Domain.Urls[0].Url), "/").AbsoluteUri;
-                _homePage = Fetcher.Fetch(home, useProxies, Token);
+                var page = Fetcher.Fetch(home, useProxies, Token);
+                if (Settings.UseChrome)
+                {
+                    page.RenderWith(() => ChromeRenderer.DumpDom(page.FinalUrl, Settings.RenderingTimeout, Token));
+                }
+                _homePage = page;
             }
             return _homePage;
         }
