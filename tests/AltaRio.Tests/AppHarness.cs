@@ -47,6 +47,7 @@ namespace AltaRio.Tests
             NSApplication.SharedApplication.Delegate = appDelegate;
 
             typeof(DashboardWindowController).GetMethod("LoadAndEnable", Private).Invoke(app.Dashboard, null);
+            typeof(DashboardWindowController).GetMethod("ResyncLicenseControls", Private).Invoke(app.Dashboard, null);
             app.Dashboard.Window.MakeKeyAndOrderFront(app.Dashboard);
             return app;
         }

@@ -1,4 +1,3 @@
-using System.Reflection;
 using AltaRio.Core.CountryCodes;
 using AltaRio.Core.Google;
 using AltaRio.Core.LinkAnaylzer;
@@ -12,17 +11,10 @@ namespace AltaRio.Tests
     public class DashboardPanelsTests
     {
         /// <summary>A licensed dashboard with its licence controls resynced, as the licence check does after LoadAndEnable (the toolbar shows).</summary>
-        static App Open()
-        {
-            var app = App.Open();
-            typeof(DashboardWindowController).GetMethod("ResyncLicenseControls", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(app.Dashboard, null);
-            return app;
-        }
-
         [Fact]
         public void SettingsPanelApplySavesTheChangedControls()
         {
-            var app = Open();
+            var app = App.Open();
 
             string output = app.Do(
                 "click ConnectionsToolbarItem",
@@ -55,7 +47,7 @@ namespace AltaRio.Tests
         [Fact]
         public void GoogleAnalyticsConnectsThroughAccountsPropertiesAndProfilesAndApplySavesTheProfile()
         {
-            var app = Open();
+            var app = App.Open();
 
             string output = app.Do(
                 "click CheckGoogleAnalyticsCheckBox",
@@ -87,7 +79,7 @@ namespace AltaRio.Tests
         [Fact]
         public void SearchConsoleConnectsAndApplySavesTheSiteDatesDeviceAndCountry()
         {
-            var app = Open();
+            var app = App.Open();
             int france = CountryCodes.Fetch().FindIndex(c => c.Code == "fra") + 1;
 
             string output = app.Do(
@@ -115,7 +107,7 @@ namespace AltaRio.Tests
         [Fact]
         public void SemRushApplySavesTheKeyAndTheDatabase()
         {
-            var app = Open();
+            var app = App.Open();
 
             app.Do(
                 "click SemRushRankCheckbox",
@@ -134,7 +126,7 @@ namespace AltaRio.Tests
         [Fact]
         public void DuplicateContentApplyAsksForTheDomainThenSavesTheSearchAndTheExcludedPhrases()
         {
-            var app = Open();
+            var app = App.Open();
 
             string output = app.Do(
                 "click DuplicateContentCheckbox",
@@ -168,7 +160,7 @@ namespace AltaRio.Tests
         [Fact]
         public void AnchorsApplyAndDisavowApplySaveTheirLists()
         {
-            var app = Open();
+            var app = App.Open();
 
             app.Do(
                 "click AnchorsButton",
