@@ -450,8 +450,9 @@ namespace AppKit
         }
 
         /// <summary>
-        /// Holds the next action until a line printed since the last action contains the text (120 s at
-        /// most); main-thread work and the loops it ends go on meanwhile.
+        /// Holds the next action until a line printed since the last action contains the text, or until
+        /// the control NAME of "NAME = VALUE" shows that value (120 s at most); main-thread work and the
+        /// loops it ends go on meanwhile.
         /// </summary>
         private static void Wait(string text)
         {
@@ -479,6 +480,15 @@ namespace AppKit
                     _waitFor = null;
                     return false;
                 }
+            }
+
+            // "wait NAME = VALUE" also holds until the control shows that value.
+            var name = _waitFor.Split(' ')[0];
+            var control = _waitFor.StartsWith(name + " = ") ? Lookup(name, FrontWindow) : null;
+            if (control != null && (name + " = " + ValueOf(control)).StartsWith(_waitFor))
+            {
+                _waitFor = null;
+                return false;
             }
 
             if (DateTime.UtcNow < _waitUntil)

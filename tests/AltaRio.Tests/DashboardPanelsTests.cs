@@ -52,9 +52,9 @@ namespace AltaRio.Tests
             string output = app.Do(
                 "click CheckGoogleAnalyticsCheckBox",
                 "click GaConnectButton",
-                "show GaConnectButton",
+                "wait GaConnectButton = Disconnect from Google Analytics",
                 "choose GaAccounts 1",
-                "show GaProfiles",
+                "wait GaProfiles = Main",
                 "choose GaAccounts 0",
                 "choose GaPropertyCombobox 0",
                 "choose GaProfiles 1",
@@ -65,8 +65,7 @@ namespace AltaRio.Tests
                 "wait [sheet ended] Google Analytics",
                 "show CheckGoogleAnalyticsCheckBox");
 
-            Assert.Contains("[value] GaConnectButton = Disconnect from Google Analytics", output);
-            Assert.Contains("[value] GaProfiles = Main", output);
+            Assert.DoesNotContain("[refused]", output);
             Assert.Contains("[value] CheckGoogleAnalyticsCheckBox = on", output);
             var saved = UserSettings.Load();
             Assert.True(saved.CheckGoogleAnalytics);
@@ -85,7 +84,7 @@ namespace AltaRio.Tests
             string output = app.Do(
                 "click SearchAnalyticsCheckbox",
                 "click SearchAnalyticsConnectionButton",
-                "show SearchAnalyticsConnectionButton",
+                "wait SearchAnalyticsConnectionButton = Disconnect from Google Search Console",
                 "choose SearchAnalyticsSites 1",
                 "date SearchAnalyticsFromDate 2026-03-01",
                 "date SearchAnalyticsToDate 2026-03-28",
@@ -94,7 +93,7 @@ namespace AltaRio.Tests
                 "click SearchAnalyticsApplyButton",
                 "wait [sheet ended] Google Search Console");
 
-            Assert.Contains("[value] SearchAnalyticsConnectionButton = Disconnect from Google Search Console", output);
+            Assert.DoesNotContain("[refused]", output);
             var saved = UserSettings.Load();
             Assert.True(saved.GoogleSearchConsole);
             Assert.Equal("sc-domain:example.org", saved.GoogleSearchConsoleSiteUrl);
