@@ -7,7 +7,6 @@ using System.Text;
 using System.Threading;
 using AltaRio.Core;
 using AltaRio.Core.Scrapers;
-using MiniExcelLibs;
 using Xunit;
 
 namespace AltaRio.Tests
@@ -92,7 +91,7 @@ namespace AltaRio.Tests
             var urls = new[] { url };
             collector.Process(urls);
             collector.BuildAndSaveFile(settings.SaveFilePath, urls, null);
-            return MiniExcel.Query(settings.SaveFilePath, useHeaderRow: true, sheetName: DataCollector.UrlSheet).Cast<IDictionary<string, object>>().Single();
+            return Workbook.Read(settings.SaveFilePath, DataCollector.UrlSheet).Single();
         }
 
         /// <summary>Width and height from the IHDR chunk of a PNG in the workbook's folder.</summary>

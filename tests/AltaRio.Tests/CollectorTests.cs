@@ -7,8 +7,8 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using AltaRio.Core;
-using MiniExcelLibs;
 using Xunit;
+using static AltaRio.Tests.Workbook;
 
 namespace AltaRio.Tests
 {
@@ -149,16 +149,6 @@ namespace AltaRio.Tests
             Assert.True(run.Wait(30000));
             Assert.Equal(1, finished);
             return result;
-        }
-
-        private static List<IDictionary<string, object>> Read(string file, string sheet)
-        {
-            return MiniExcel.Query(file, useHeaderRow: true, sheetName: sheet).Cast<IDictionary<string, object>>().ToList();
-        }
-
-        private static string Cell(IDictionary<string, object> row, string column)
-        {
-            return row.TryGetValue(column, out var value) ? Convert.ToString(value) ?? "" : "(no column)";
         }
 
         /// <summary>Pages on 127.0.0.1 and localhost: /redirect (301 to /a), /missing (404), /slow (held until disposed), anything else 200.</summary>

@@ -48,7 +48,7 @@ namespace AltaRio.Tests
 
                 Assert.Contains("[sheet] ", output);
                 Assert.Contains("[value] ProgressCurrentHeaderLabel = Finished", output);
-                var rows = MiniExcelLibs.MiniExcel.Query(workbook, useHeaderRow: true, sheetName: "URLs").Cast<IDictionary<string, object>>().ToList();
+                var rows = Workbook.Read(workbook, "URLs");
                 Assert.Equal(new object[] { pages.Root + "a", pages.Root + "gone" }, rows.Select(row => row["URL"]));
                 Assert.Equal(new[] { "200", "404" }, rows.Select(row => System.Convert.ToString(row["HTTP Status"])));
             }

@@ -9,8 +9,8 @@ using System.Threading.Tasks;
 using AltaRio.Core;
 using AltaRio.Core.LinkAnaylzer;
 using AltaRio.Core.Scrapers;
-using MiniExcelLibs;
 using Xunit;
+using static AltaRio.Tests.Workbook;
 
 namespace AltaRio.Tests
 {
@@ -150,19 +150,9 @@ namespace AltaRio.Tests
             return file;
         }
 
-        private static List<IDictionary<string, object>> Read(string file, string sheet)
-        {
-            return MiniExcel.Query(file, useHeaderRow: true, sheetName: sheet).Cast<IDictionary<string, object>>().ToList();
-        }
-
         private static string[] Column(IEnumerable<IDictionary<string, object>> rows, string column)
         {
             return rows.Select(r => Cell(r, column)).ToArray();
-        }
-
-        private static string Cell(IDictionary<string, object> row, string column)
-        {
-            return row.TryGetValue(column, out var value) ? Convert.ToString(value) ?? "" : "(no column)";
         }
 
         /// <summary>Serves "host/path" pages on 127.0.0.1 and localhost; anything else is a 404.</summary>

@@ -8,8 +8,8 @@ using System.Threading;
 using AltaRio.Core;
 using AltaRio.Core.Google;
 using AltaRio.Core.Scrapers;
-using MiniExcelLibs;
 using Xunit;
+using static AltaRio.Tests.Workbook;
 
 namespace AltaRio.Tests
 {
@@ -164,16 +164,6 @@ namespace AltaRio.Tests
             string file = Path.Combine(TestEnvironment.ConfigFolder, "run.xlsx");
             collector.BuildAndSaveFile(file, urls, null);
             return (Read(file, DataCollector.UrlSheet), Read(file, DataCollector.DomainSheet));
-        }
-
-        static List<IDictionary<string, object>> Read(string file, string sheet)
-        {
-            return MiniExcel.Query(file, useHeaderRow: true, sheetName: sheet).Cast<IDictionary<string, object>>().ToList();
-        }
-
-        static string Cell(IDictionary<string, object> row, string column)
-        {
-            return row.TryGetValue(column, out var value) ? Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture) ?? "" : "(no column)";
         }
 
         static double Number(IDictionary<string, object> row, string column)

@@ -7,8 +7,8 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using AltaRio.Core;
-using MiniExcelLibs;
 using Xunit;
+using static AltaRio.Tests.Workbook;
 
 namespace AltaRio.Tests
 {
@@ -205,16 +205,6 @@ namespace AltaRio.Tests
             string file = Path.Combine(TestEnvironment.ConfigFolder, "services.xlsx");
             collector.BuildAndSaveFile(file, urls, null);
             return (Read(file, DataCollector.UrlSheet), Read(file, DataCollector.DomainSheet));
-        }
-
-        private static List<IDictionary<string, object>> Read(string file, string sheet)
-        {
-            return MiniExcel.Query(file, useHeaderRow: true, sheetName: sheet).Cast<IDictionary<string, object>>().ToList();
-        }
-
-        private static string Cell(IDictionary<string, object> row, string column)
-        {
-            return row.TryGetValue(column, out var value) ? Convert.ToString(value) ?? "" : "(no column)";
         }
 
         /// <summary>Serves one page on 127.0.0.1 at /soap; any other path is 404.</summary>
