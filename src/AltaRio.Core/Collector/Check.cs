@@ -103,19 +103,14 @@ namespace AltaRio.Core.Collector
         public PageFetcher Fetcher => _fetcher;
 
         /// <summary>
-        /// The URL's page, following redirects; fetched by the first check that asks. With UseChrome its
-        /// Body is the DOM chromium renders from the URL reached; the status stays the fetch's.
+        /// The URL's page, following redirects and rendered as PageFetcher.FetchRendered says; fetched by
+        /// the first check that asks.
         /// </summary>
         public FetchedPage Page(bool useProxies)
         {
             if (_page == null)
             {
-                var page = _fetcher.Fetch(Row.Url, useProxies, Token);
-                if (Settings.UseChrome)
-                {
-                    page.RenderWith(() => ChromeRenderer.DumpDom(page.FinalUrl, Settings.RenderingTimeout, Token));
-                }
-                _page = page;
+                _page = _fetcher.FetchRendered(Row.Url, useProxies, Token);
             }
             return _page;
         }
@@ -148,12 +143,7 @@ namespace AltaRio.Core.Collector
             if (_homePage == null)
             {
                 var home = new Uri(new Uri(Domain.Urls[0].Url), "/").AbsoluteUri;
-                var page = Fetcher.Fetch(home, useProxies, Token);
-                if (Settings.UseChrome)
-                {
-                    page.RenderWith(() => ChromeRenderer.DumpDom(page.FinalUrl, Settings.RenderingTimeout, Token));
-                }
-                _homePage = page;
+                _homePage = Fetcher.FetchRendered(home, useProxies, Token);
             }
             return _homePage;
         }

@@ -56,6 +56,17 @@ namespace AltaRio.Core.Collector
 
         public string UserAgent => _userAgent;
 
+        /// <summary>The page as the on-page checks read it: with UseChrome its Body is the DOM chromium renders from the URL reached; the status stays the fetch's.</summary>
+        public FetchedPage FetchRendered(string url, bool useProxies, CancellationToken token)
+        {
+            var page = Fetch(url, useProxies, token);
+            if (_settings.UseChrome)
+            {
+                page.RenderWith(() => ChromeRenderer.DumpDom(page.FinalUrl, _settings.RenderingTimeout, token));
+            }
+            return page;
+        }
+
         public FetchedPage Fetch(string url, bool useProxies, CancellationToken token)
         {
             HttpWebRequest request = null;
