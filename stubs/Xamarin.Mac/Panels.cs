@@ -52,13 +52,7 @@ namespace AppKit
             WindowServer.Print("[alert] " + MessageText + " | " + InformativeText + " | " + string.Join(", ", buttons.Select(b => b.Item1)));
             while (true)
             {
-                var answer = WindowServer.ReadAnswer();
-                if (answer == null)
-                {
-                    return (nint)(long)NSRunResponse.Aborted;
-                }
-
-                answer = answer.Trim();
+                var answer = WindowServer.ReadAnswer().Trim();
                 var button = int.TryParse(answer, NumberStyles.Integer, CultureInfo.InvariantCulture, out var number) && number >= 1 && number <= buttons.Count
                     ? buttons[number - 1]
                     : buttons.FirstOrDefault(b => string.Equals(b.Item1, answer, StringComparison.OrdinalIgnoreCase));
@@ -127,7 +121,7 @@ namespace AppKit
 
         private nint Answer(string line)
         {
-            var paths = (line ?? string.Empty).Split(';').Select(p => p.Trim()).Where(p => p.Length > 0).ToList();
+            var paths = line.Split(';').Select(p => p.Trim()).Where(p => p.Length > 0).ToList();
             if (paths.Count == 0)
             {
                 Chosen = new NSUrl[0];

@@ -280,7 +280,7 @@ namespace AppKit
             return true;
         }
 
-        /// <summary>Reads the user's answer to a modal alert or panel while main-thread work goes on; null at the end.</summary>
+        /// <summary>Reads the user's answer to a modal alert or panel while main-thread work goes on; the end of input unwinds as terminating would.</summary>
         internal static string ReadAnswer()
         {
             while (Next(out var work, out var line))
