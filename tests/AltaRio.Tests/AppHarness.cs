@@ -74,41 +74,4 @@ namespace AltaRio.Tests
             return output.ToString();
         }
     }
-
-    /// <summary>Pages served on 127.0.0.1 for the app's runs: the given paths answer 200, others 404.</summary>
-    public sealed class Pages : IDisposable
-    {
-        readonly System.Net.HttpListener _listener = new System.Net.HttpListener();
-
-        public Pages(params string[] paths)
-        {
-            Root = "http://127.0.0.1:" + TestEnvironment.FreePort() + "/";
-            _listener.Prefixes.Add(Root);
-            _listener.Start();
-            new System.Threading.Thread(() =>
-            {
-                while (_listener.IsListening)
-                {
-                    try
-                    {
-                        var context = _listener.GetContext();
-                        context.Response.StatusCode = Array.IndexOf(paths, context.Request.Url.AbsolutePath) >= 0 ? 200 : 404;
-                        byte[] body = System.Text.Encoding.UTF8.GetBytes("<html><body><p>Page " + context.Request.Url.AbsolutePath + "</p></body></html>");
-                        context.Response.OutputStream.Write(body, 0, body.Length);
-                        context.Response.Close();
-                    }
-                    catch (Exception)
-                    {
-                    }
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        public string Root { get; }
-
-        public void Dispose()
-        {
-            _listener.Close();
-        }
-    }
 }

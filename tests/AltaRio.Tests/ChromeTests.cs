@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Text;
-using System.Threading;
 using AltaRio.Core;
 using AltaRio.Core.Scrapers;
 using Xunit;
@@ -23,8 +21,9 @@ namespace AltaRio.Tests
         {
             TestEnvironment.Start();
             string path = Environment.GetEnvironmentVariable("PATH");
-            using (var site = new Site(ScriptPage))
+            using (var site = new TestSite())
             {
+                site.Add("/script", ScriptPage);
                 var settings = Settings();
                 settings.UseChrome = true;
                 settings.RenderingTimeout = 2;
@@ -34,7 +33,7 @@ namespace AltaRio.Tests
                 Environment.SetEnvironmentVariable("PATH", installed ? path : TestEnvironment.ConfigFolder);
                 try
                 {
-                    var row = Profile(settings, site.Url + "/script");
+                    var row = Profile(settings, site.Root + "script");
 
                     Assert.Equal("200", Convert.ToString(row["HTTP Status"]));
                     Assert.StartsWith(scraped, Convert.ToString(row["Data 1: CSS #out (Inner Text)"]));
@@ -52,8 +51,9 @@ namespace AltaRio.Tests
         public void ScreenCaptureSavesAPngPerActiveResolutionInTheChosenFolders(bool entirePage, bool perDomain, bool perUrl)
         {
             TestEnvironment.Start();
-            using (var site = new Site("<html><body style=\"margin:0\"><div style=\"height:3000px\">tall</div></body></html>"))
+            using (var site = new TestSite())
             {
+                site.Add("/tall", "<html><body style=\"margin:0\"><div style=\"height:3000px\">tall</div></body></html>");
                 var settings = Settings();
                 settings.ScreenCapture = true;
                 settings.ScreenCaptureEntirePage = entirePage;
@@ -63,9 +63,9 @@ namespace AltaRio.Tests
                 settings.ScreenCaptureResolutions = ScreenCaptureResolution.CreateDefaultResolutions();
                 settings.ScreenCaptureResolutions.ForEach(r => r.Active = r.Width == 375 || r.Width == 1024);
 
-                var row = Profile(settings, site.Url + "/tall");
+                var row = Profile(settings, site.Root + "tall");
 
-                string name = "127.0.0.1_" + new Uri(site.Url).Port + "_tall";
+                string name = "127.0.0.1_" + new Uri(site.Root).Port + "_tall";
                 string sub = Path.Combine(perDomain ? "127.0.0.1" : "", perUrl ? name : "");
                 var files = new[] { "LargeTabletLandscape-1024x768", "PhonePortrait-375x667" }.Select(size => Path.Combine(sub, name + "-" + size + ".png")).ToArray();
                 Assert.Equal(string.Join("; ", files), Convert.ToString(row["Screen Captures"]));
@@ -100,42 +100,6 @@ namespace AltaRio.Tests
             var bytes = File.ReadAllBytes(Path.Combine(TestEnvironment.ConfigFolder, file));
             Assert.Equal("PNG", Encoding.ASCII.GetString(bytes, 1, 3));
             return new[] { 16, 20 }.Select(at => (bytes[at] << 24) | (bytes[at + 1] << 16) | (bytes[at + 2] << 8) | bytes[at + 3]).ToArray();
-        }
-
-        /// <summary>Serves html for every path on 127.0.0.1.</summary>
-        private sealed class Site : IDisposable
-        {
-            private readonly HttpListener _listener = new HttpListener();
-
-            public Site(string html)
-            {
-                Url = "http://127.0.0.1:" + TestEnvironment.FreePort();
-                _listener.Prefixes.Add(Url + "/");
-                _listener.Start();
-                var body = Encoding.UTF8.GetBytes(html);
-                new Thread(() =>
-                {
-                    while (_listener.IsListening)
-                    {
-                        try
-                        {
-                            var response = _listener.GetContext().Response;
-                            response.OutputStream.Write(body, 0, body.Length);
-                            response.Close();
-                        }
-                        catch (Exception)
-                        {
-                        }
-                    }
-                }) { IsBackground = true }.Start();
-            }
-
-            public string Url { get; }
-
-            public void Dispose()
-            {
-                _listener.Close();
-            }
         }
     }
 }

@@ -33,8 +33,9 @@ namespace AltaRio.Tests
         {
             var app = App.Open();
             string workbook = Path.Combine(TestEnvironment.ConfigFolder, "run.xlsx");
-            using (var pages = new Pages("/a"))
+            using (var pages = new TestSite())
             {
+                pages.Add("/a", "<html><body><p>Page a</p></body></html>");
                 string output = app.Do(
                     "paste " + pages.Root + "a\\n" + pages.Root + "gone",
                     "menu UrlTableView Paste from clipboard",

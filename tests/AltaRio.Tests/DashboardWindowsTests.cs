@@ -111,8 +111,9 @@ namespace AltaRio.Tests
         public void ProxyCheckerShowsWhichSavedProxiesWork()
         {
             var app = App.Open();
-            using (var proxy = new Pages("/www.google.com/"))
+            using (var proxy = new TestSite())
             {
+                proxy.Add("/www.google.com/", "<html><body>Google</body></html>");
                 string working = proxy.Root.Substring(7).TrimEnd('/');
                 string refusing = "127.0.0.1:" + TestEnvironment.FreePort();
                 new ProxyManager(false).Save(new[] { working, refusing });

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
-using System.Net;
 using System.Text;
-using System.Threading;
 using AltaRio.Core.IO;
 using Xunit;
 
@@ -32,7 +30,7 @@ namespace AltaRio.Tests
         public void SitemapIndexGivesTheUrlsOfAllItsSitemaps()
         {
             TestEnvironment.Start();
-            using (var site = new Site())
+            using (var site = new TestSite())
             {
                 site.Files["/sitemap_index.xml"] = Xml("sitemapindex", "sitemap", site.Root + "pages.xml", site.Root + "posts.xml.gz");
                 site.Files["/pages.xml"] = Xml("urlset", "url", site.Root, site.Root + "about");
@@ -53,7 +51,7 @@ namespace AltaRio.Tests
         public void AddressWithoutSitemapEndsInTheError(string file, string error)
         {
             TestEnvironment.Start();
-            using (var site = new Site())
+            using (var site = new TestSite())
             {
                 site.Files["/page.html"] = Encoding.UTF8.GetBytes("<html><body><p>Hello<br></body></html>");
                 var importer = new XmlSitemapImporter();
@@ -87,53 +85,6 @@ namespace AltaRio.Tests
                 gzip.Write(data, 0, data.Length);
             }
             return output.ToArray();
-        }
-
-        /// <summary>Serves Files by path on 127.0.0.1; other paths answer 404.</summary>
-        sealed class Site : IDisposable
-        {
-            readonly HttpListener _listener = new HttpListener();
-
-            public Dictionary<string, byte[]> Files { get; } = new Dictionary<string, byte[]>();
-            public string Root { get; }
-
-            public Site()
-            {
-                Root = "http://127.0.0.1:" + TestEnvironment.FreePort() + "/";
-                _listener.Prefixes.Add(Root);
-                _listener.Start();
-                new Thread(Serve) { IsBackground = true }.Start();
-            }
-
-            void Serve()
-            {
-                while (_listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try
-                    {
-                        context = _listener.GetContext();
-                    }
-                    catch (Exception)
-                    {
-                        return;
-                    }
-                    if (Files.TryGetValue(context.Request.Url.AbsolutePath, out byte[] body))
-                    {
-                        context.Response.OutputStream.Write(body, 0, body.Length);
-                    }
-                    else
-                    {
-                        context.Response.StatusCode = 404;
-                    }
-                    context.Response.Close();
-                }
-            }
-
-            public void Dispose()
-            {
-                _listener.Close();
-            }
         }
     }
 }

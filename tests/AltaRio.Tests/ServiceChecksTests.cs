@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using AltaRio.Core;
 using Xunit;
@@ -99,9 +96,10 @@ namespace AltaRio.Tests
         public void CopyscapeAndChosenUClassifyClassifiersReadThePage()
         {
             TestEnvironment.Start();
-            using (var site = new Site("<html><head><style>p { color: red }</style></head><body><p>Our handmade soap is made in small batches from olive oil and shea butter. "
-                + "We love it, and our customers say it is the best and a great gift.</p></body></html>"))
+            using (var site = new TestSite())
             {
+                site.Add("/soap", "<html><head><style>p { color: red }</style></head><body><p>Our handmade soap is made in small batches from olive oil and shea butter. "
+                    + "We love it, and our customers say it is the best and a great gift.</p></body></html>");
                 var settings = Settings();
                 settings.CheckCopyscape = true;
                 settings.CopyscapeUsername = "copyrun";
@@ -110,7 +108,7 @@ namespace AltaRio.Tests
                 settings.UClassifyReadApiKey = "uclassify-read-01";
                 settings.UClassifyLanguage = settings.UClassifyMood = settings.UClassifySentiment = settings.UClassifyTopics = true;
 
-                var (rows, _) = Run(settings, site.Url + "soap", site.Url + "missing");
+                var (rows, _) = Run(settings, site.Root + "soap", site.Root + "missing");
 
                 Assert.Equal("2", Cell(rows[0], "Copyscape Copies"));
                 Assert.Equal("http://soap-copies.example.net/handmade", Cell(rows[0], "Copyscape Top Copy"));
@@ -205,43 +203,6 @@ namespace AltaRio.Tests
             string file = Path.Combine(TestEnvironment.ConfigFolder, "services.xlsx");
             collector.BuildAndSaveFile(file, urls, null);
             return (Read(file, DataCollector.UrlSheet), Read(file, DataCollector.DomainSheet));
-        }
-
-        /// <summary>Serves one page on 127.0.0.1 at /soap; any other path is 404.</summary>
-        private sealed class Site : IDisposable
-        {
-            private readonly HttpListener _listener = new HttpListener();
-
-            public Site(string html)
-            {
-                Url = $"http://127.0.0.1:{TestEnvironment.FreePort()}/";
-                _listener.Prefixes.Add(Url);
-                _listener.Start();
-                new Thread(() =>
-                {
-                    try
-                    {
-                        while (true)
-                        {
-                            var context = _listener.GetContext();
-                            context.Response.StatusCode = context.Request.Url.AbsolutePath == "/soap" ? 200 : 404;
-                            var body = Encoding.UTF8.GetBytes(html);
-                            context.Response.OutputStream.Write(body, 0, body.Length);
-                            context.Response.Close();
-                        }
-                    }
-                    catch (Exception)
-                    {
-                    }
-                }) { IsBackground = true }.Start();
-            }
-
-            public string Url { get; }
-
-            public void Dispose()
-            {
-                _listener.Close();
-            }
         }
     }
 }

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 
 namespace AltaRio.Tests
@@ -76,6 +78,68 @@ namespace AltaRio.Tests
             catch (SocketException)
             {
                 return false;
+            }
+        }
+    }
+
+    /// <summary>Files served by path under Root on 127.0.0.1; any other path answers 404.</summary>
+    public sealed class TestSite : IDisposable
+    {
+        readonly HttpListener _listener = new HttpListener();
+
+        public TestSite()
+        {
+            Root = "http://127.0.0.1:" + TestEnvironment.FreePort() + "/";
+            _listener.Prefixes.Add(Root);
+            _listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        public string Root { get; }
+
+        public Dictionary<string, byte[]> Files { get; } = new Dictionary<string, byte[]>();
+
+        public void Add(string path, string html)
+        {
+            Files[path] = Encoding.UTF8.GetBytes(html);
+        }
+
+        public void Dispose()
+        {
+            _listener.Close();
+        }
+
+        void Serve()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = _listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                ThreadPool.QueueUserWorkItem(state =>
+                {
+                    try
+                    {
+                        if (Files.TryGetValue(context.Request.Url.AbsolutePath, out byte[] body))
+                        {
+                            context.Response.OutputStream.Write(body, 0, body.Length);
+                        }
+                        else
+                        {
+                            context.Response.StatusCode = 404;
+                        }
+                        context.Response.Close();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                });
             }
         }
     }
