@@ -87,12 +87,9 @@ namespace AltaRio
 
         public void OpenAccountsWindow(string tab)
         {
-            // Created once and reused; it needs the dashboard's user settings, so the dashboard
+            // Made at each opening with the dashboard's current user settings, so the dashboard
             // must already be open.
-            if (_accountsController == null)
-            {
-                _accountsController = new CaldeLix.Mac.AccountsController(dashBoardWindowController.UserSettings);
-            }
+            _accountsController = new CaldeLix.Mac.AccountsController(dashBoardWindowController.UserSettings);
 
             _accountsController.Window.Center();
 

@@ -61,6 +61,28 @@ namespace AltaRio.Tests
         }
 
         [Fact]
+        public void AccountsWindowOpenedAgainKeepsTheDashboardChangesMadeInBetween()
+        {
+            var app = App.Open();
+
+            app.Do(
+                "click AccountsToolbarItem",
+                "wait [sheet] Accounts",
+                "click DoneButton",
+                "wait [sheet ended] Accounts",
+                "click WaybackMachineCheckbox",
+                "click AccountsToolbarItem",
+                "wait [sheet] Accounts",
+                "type CopyscapeUsernameTextField copyuser",
+                "click DoneButton",
+                "wait [sheet ended] Accounts");
+
+            var saved = UserSettings.Load();
+            Assert.True(saved.CheckArchive);
+            Assert.Equal("copyuser", saved.CopyscapeUsername);
+        }
+
+        [Fact]
         public void WhitelistAndBlacklistWindowsSaveTheirLists()
         {
             var app = App.Open();
