@@ -136,7 +136,7 @@ namespace AltaRio.Services
                 context.Response.OutputStream.Write(reply.Body, 0, reply.Body.Length);
                 context.Response.Close();
             }
-            catch (HttpListenerException)
+            catch (Exception e) when (e is HttpListenerException || e is IOException)
             {
             }
         }
