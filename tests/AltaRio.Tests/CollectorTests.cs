@@ -1,12 +1,15 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using AltaRio.Core;
+using AltaRio.Core.Proxies;
 using Xunit;
 using static AltaRio.Tests.Workbook;
 
@@ -71,6 +74,54 @@ namespace AltaRio.Tests
                 Assert.Equal(new[] { "Yes", "Yes", "No - maximum URLs per domain", "Yes", "No - licence URL limit" }, rows.Select(r => Cell(r, "Profiled")));
                 Assert.Equal(new[] { "200", "404", "", "200", "" }, rows.Select(r => Cell(r, "HTTP Status")));
                 Assert.Equal(3, site.Requests);
+            }
+        }
+
+        [Fact]
+        public void ASlowPageTimesOutOnceForAllChecksWithoutStallingTheFastPagesOfItsHost()
+        {
+            TestEnvironment.Start();
+            using (var site = new Site())
+            {
+                var urls = new List<string> { site.Url("127.0.0.1", "/slow"), site.Url("127.0.0.1", "/a"), site.Url("127.0.0.1", "/b"), site.Url("127.0.0.1", "/c") };
+                var settings = Settings();
+                settings.UrlCheckEmailAddresses = true;
+                settings.ResponseTimeout = 1;
+                settings.ResponseTimeoutRetries = 1;
+                var collector = new DataCollector(settings);
+
+                Profile(collector, urls);
+                string file = Path.Combine(TestEnvironment.ConfigFolder, "timeouts.xlsx");
+                collector.BuildAndSaveFile(file, urls, null);
+
+                var rows = Read(file, DataCollector.UrlSheet);
+                Assert.Equal(new[] { "The operation has timed out.", "200", "200", "200" }, rows.Select(r => Cell(r, "HTTP Status")));
+                Assert.Equal("The operation has timed out.", Cell(rows[0], "E-mail Addresses"));
+                Assert.Equal(2 + 3, site.Requests);
+            }
+        }
+
+        [Fact]
+        public void UrlScrapingProxiesCarryThePageContentChecksAndNotTheStatusFetch()
+        {
+            TestEnvironment.Start();
+            using (var proxy = new Proxy())
+            {
+                new ProxyManager(false).Save(new[] { proxy.Address });
+                var settings = Settings();
+                settings.UrlCheckEmailAddresses = true;
+                settings.ProxiesUrlScraping = true;
+                var collector = new DataCollector(settings);
+                var urls = new List<string> { "http://pages.example/a" };
+
+                Profile(collector, urls);
+                string file = Path.Combine(TestEnvironment.ConfigFolder, "proxied.xlsx");
+                collector.BuildAndSaveFile(file, urls, null);
+
+                var row = Read(file, DataCollector.UrlSheet)[0];
+                Assert.Equal(new[] { "GET http://pages.example/a HTTP/1.1" }, proxy.Requests);
+                Assert.Equal("info@pages.example", Cell(row, "E-mail Addresses"));
+                Assert.False(int.TryParse(Cell(row, "HTTP Status"), out _));
             }
         }
 
@@ -149,6 +200,49 @@ namespace AltaRio.Tests
             Assert.True(run.Wait(30000));
             Assert.Equal(1, finished);
             return result;
+        }
+
+        /// <summary>An HTTP proxy on 127.0.0.1 that answers each request itself with a page and keeps its request line.</summary>
+        private sealed class Proxy : IDisposable
+        {
+            private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+
+            public Proxy()
+            {
+                _listener.Start();
+                new Thread(Serve) { IsBackground = true }.Start();
+            }
+
+            public string Address => "127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port;
+
+            public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
+
+            public void Dispose() => _listener.Stop();
+
+            private void Serve()
+            {
+                try
+                {
+                    while (true)
+                    {
+                        using (var client = _listener.AcceptTcpClient())
+                        using (var stream = client.GetStream())
+                        {
+                            var reader = new StreamReader(stream, Encoding.ASCII);
+                            Requests.Enqueue(reader.ReadLine());
+                            while (!string.IsNullOrEmpty(reader.ReadLine()))
+                            {
+                            }
+                            var body = "<html><body>info@pages.example</body></html>";
+                            var reply = Encoding.ASCII.GetBytes($"HTTP/1.1 200 OK\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n{body}");
+                            stream.Write(reply, 0, reply.Length);
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }
         }
 
         /// <summary>Pages on 127.0.0.1 and localhost: /redirect (301 to /a), /missing (404), /slow (held until disposed), anything else 200.</summary>

@@ -84,7 +84,7 @@ namespace AltaRio.Core.Collector
     internal class UrlContext
     {
         private readonly PageFetcher _fetcher;
-        private FetchedPage _page;
+        private readonly Lazy<FetchedPage>[] _pages = new Lazy<FetchedPage>[2];
 
         public UrlContext(DataCollectorSettings settings, PageFetcher fetcher, UrlResult row, CancellationToken token)
         {
@@ -104,22 +104,23 @@ namespace AltaRio.Core.Collector
 
         /// <summary>
         /// The URL's page, following redirects and rendered as PageFetcher.FetchRendered says; fetched by
-        /// the first check that asks.
+        /// the first check that asks, once direct and once through the proxies; a failed fetch is kept too.
         /// </summary>
         public FetchedPage Page(bool useProxies)
         {
-            if (_page == null)
+            int through = useProxies && _fetcher.HasProxies ? 1 : 0;
+            if (_pages[through] == null)
             {
-                _page = _fetcher.FetchRendered(Row.Url, useProxies, Token);
+                _pages[through] = new Lazy<FetchedPage>(() => _fetcher.FetchRendered(Row.Url, useProxies, Token));
             }
-            return _page;
+            return _pages[through].Value;
         }
     }
 
     /// <summary>What a check gets for one domain: the domain with its profiled URLs.</summary>
     internal class DomainContext
     {
-        private FetchedPage _homePage;
+        private readonly Lazy<FetchedPage>[] _homePages = new Lazy<FetchedPage>[2];
 
         public DomainContext(DataCollectorSettings settings, PageFetcher fetcher, Domain domain, CancellationToken token)
         {
@@ -137,15 +138,16 @@ namespace AltaRio.Core.Collector
 
         public CancellationToken Token { get; }
 
-        /// <summary>The domain's home page (scheme and port of its first URL), fetched by the first check that asks; rendered as Page is.</summary>
+        /// <summary>The domain's home page (scheme and port of its first URL), fetched and kept as Page is.</summary>
         public FetchedPage HomePage(bool useProxies)
         {
-            if (_homePage == null)
+            int through = useProxies && Fetcher.HasProxies ? 1 : 0;
+            if (_homePages[through] == null)
             {
                 var home = new Uri(new Uri(Domain.Urls[0].Url), "/").AbsoluteUri;
-                _homePage = Fetcher.FetchRendered(home, useProxies, Token);
+                _homePages[through] = new Lazy<FetchedPage>(() => Fetcher.FetchRendered(home, useProxies, Token));
             }
-            return _homePage;
+            return _homePages[through].Value;
         }
     }
 }

@@ -11,7 +11,7 @@ namespace AltaRio.Core.Collector
 
         public override void CheckDomain(DomainContext context)
         {
-            context.Domain.Values[UrlEmailCheck.Emails] = UrlEmailCheck.Find(context.HomePage(context.Settings.ProxiesHttpScraping).Body);
+            context.Domain.Values[UrlEmailCheck.Emails] = UrlEmailCheck.Find(context.HomePage(context.Settings.ProxiesUrlScraping).Body);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace AltaRio.Core.Collector
 
         public override void CheckDomain(DomainContext context)
         {
-            UrlSocialCheck.Find(context.HomePage(context.Settings.ProxiesHttpScraping), context.Settings, context.Domain.Values);
+            UrlSocialCheck.Find(context.HomePage(context.Settings.ProxiesUrlScraping), context.Settings, context.Domain.Values);
         }
     }
 }

@@ -31,7 +31,7 @@ namespace AltaRio.Core.Collector
         public override void CheckUrl(UrlContext context)
         {
             var settings = context.Settings;
-            string sentence = LongestSentence(Text(context.Page(settings.ProxiesHttpScraping).Body, settings.DuplicateContentAreaCss));
+            string sentence = LongestSentence(Text(context.Page(settings.ProxiesUrlScraping).Body, settings.DuplicateContentAreaCss));
             if (sentence.Length == 0)
             {
                 throw new InvalidOperationException("No text to search for");

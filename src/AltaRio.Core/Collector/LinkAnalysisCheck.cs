@@ -37,7 +37,7 @@ namespace AltaRio.Core.Collector
             context.Row.Values[Whitelisted] = YesNo(UrlWhitelistClient.Fetch().Any(line => IsListed(line, url)));
             context.Row.Values[Blacklisted] = YesNo(UrlBlacklistClient.Fetch().Any(line => IsListed(line, url)));
 
-            var page = context.Page(settings.ProxiesHttpScraping);
+            var page = context.Page(settings.ProxiesUrlScraping);
             var target = HtmlPage.BareHost(settings.BacklinkCheckerDomain.Trim());
             var links = HtmlPage.Links(HtmlPage.Parse(page.Body), page.FinalUrl)
                 .Where(link => OnDomain(link.Value.Host, target))

@@ -114,6 +114,11 @@ namespace AltaRio.Core.Collector
                 request.UserAgent = _userAgent;
                 request.Proxy = useProxies ? NextProxy() : null;
                 request.ServicePoint.ConnectionLimit = Math.Max(request.ServicePoint.ConnectionLimit, _connections);
+                // Mono keeps a timed-out request's pooled connection busy for good; a group of its
+                // own per attempt keeps that from stalling the host's other requests, and no
+                // keep-alive keeps the groups' idle connections from piling up.
+                request.ConnectionGroupName = Guid.NewGuid().ToString("N");
+                request.KeepAlive = false;
                 if (_settings.ResponseTimeout > 0)
                 {
                     request.Timeout = _settings.ResponseTimeout * 1000;

@@ -24,7 +24,7 @@ namespace AltaRio.Core.Collector
 
         public override void CheckUrl(UrlContext context)
         {
-            var document = HtmlPage.Parse(context.Page(context.Settings.ProxiesHttpScraping).Body);
+            var document = HtmlPage.Parse(context.Page(context.Settings.ProxiesUrlScraping).Body);
             var xpath = context.Settings.ContentXPath?.Trim();
             var nodes = string.IsNullOrEmpty(xpath)
                 ? new[] { document.DocumentNode.SelectSingleNode("//body") ?? document.DocumentNode }

@@ -28,7 +28,7 @@ namespace AltaRio.Core.Collector
             var url = new Uri(context.Row.Url);
             var address = new Uri(url, "/robots.txt").AbsoluteUri;
             var files = Fetched.GetOrCreateValue(context.Fetcher);
-            var file = files.GetOrAdd(address, key => new Lazy<FetchedPage>(() => context.Fetcher.Fetch(key, context.Settings.ProxiesHttpScraping, context.Token)));
+            var file = files.GetOrAdd(address, key => new Lazy<FetchedPage>(() => context.Fetcher.Fetch(key, context.Settings.ProxiesUrlScraping, context.Token)));
             FetchedPage robots;
             try
             {

@@ -28,7 +28,7 @@ namespace AltaRio.Core.Collector
 
         public override void CheckUrl(UrlContext context)
         {
-            var body = context.Page(context.Settings.ProxiesHttpScraping).Body ?? string.Empty;
+            var body = context.Page(context.Settings.ProxiesUrlScraping).Body ?? string.Empty;
             HtmlDocument xpathDocument = null;
             AngleSharp.Html.Dom.IHtmlDocument cssDocument = null;
             foreach (var used in Used(context.Settings))

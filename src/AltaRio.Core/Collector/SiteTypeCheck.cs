@@ -15,7 +15,7 @@ namespace AltaRio.Core.Collector
 
         public override void CheckDomain(DomainContext context)
         {
-            var page = context.HomePage(context.Settings.ProxiesHttpScraping);
+            var page = context.HomePage(context.Settings.ProxiesUrlScraping);
             context.Domain.Values[Type] = CmsDetector.Detect(page.Body, page.Headers);
         }
     }

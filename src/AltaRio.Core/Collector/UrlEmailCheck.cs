@@ -20,7 +20,7 @@ namespace AltaRio.Core.Collector
 
         public override void CheckUrl(UrlContext context)
         {
-            context.Row.Values[Emails] = Find(context.Page(context.Settings.ProxiesHttpScraping).Body);
+            context.Row.Values[Emails] = Find(context.Page(context.Settings.ProxiesUrlScraping).Body);
         }
 
         /// <summary>The distinct addresses in the page's source (mailto links included), lower case, comma separated.</summary>

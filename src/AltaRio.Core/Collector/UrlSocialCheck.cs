@@ -29,7 +29,7 @@ namespace AltaRio.Core.Collector
 
         public override void CheckUrl(UrlContext context)
         {
-            Find(context.Page(context.Settings.ProxiesHttpScraping), context.Settings, context.Row.Values);
+            Find(context.Page(context.Settings.ProxiesUrlScraping), context.Settings, context.Row.Values);
         }
 
         internal static string[] Columns(DataCollectorSettings settings)
