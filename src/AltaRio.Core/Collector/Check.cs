@@ -84,7 +84,7 @@ namespace AltaRio.Core.Collector
     internal class UrlContext
     {
         private readonly PageFetcher _fetcher;
-        private readonly Lazy<FetchedPage>[] _pages = new Lazy<FetchedPage>[2];
+        private readonly Func<bool, FetchedPage> _page;
 
         public UrlContext(DataCollectorSettings settings, PageFetcher fetcher, UrlResult row, CancellationToken token)
         {
@@ -92,6 +92,7 @@ namespace AltaRio.Core.Collector
             Row = row;
             Token = token;
             _fetcher = fetcher;
+            _page = fetcher.FetchRenderedOnce(row.Url, token);
         }
 
         public DataCollectorSettings Settings { get; }
@@ -104,23 +105,15 @@ namespace AltaRio.Core.Collector
 
         /// <summary>
         /// The URL's page, following redirects and rendered as PageFetcher.FetchRendered says; fetched by
-        /// the first check that asks, once direct and once through the proxies; a failed fetch is kept too.
+        /// the first check that asks, as PageFetcher.FetchRenderedOnce keeps it.
         /// </summary>
-        public FetchedPage Page(bool useProxies)
-        {
-            int through = useProxies && _fetcher.HasProxies ? 1 : 0;
-            if (_pages[through] == null)
-            {
-                _pages[through] = new Lazy<FetchedPage>(() => _fetcher.FetchRendered(Row.Url, useProxies, Token));
-            }
-            return _pages[through].Value;
-        }
+        public FetchedPage Page(bool useProxies) => _page(useProxies);
     }
 
     /// <summary>What a check gets for one domain: the domain with its profiled URLs.</summary>
     internal class DomainContext
     {
-        private readonly Lazy<FetchedPage>[] _homePages = new Lazy<FetchedPage>[2];
+        private readonly Func<bool, FetchedPage> _homePage;
 
         public DomainContext(DataCollectorSettings settings, PageFetcher fetcher, Domain domain, CancellationToken token)
         {
@@ -128,6 +121,7 @@ namespace AltaRio.Core.Collector
             Fetcher = fetcher;
             Domain = domain;
             Token = token;
+            _homePage = fetcher.FetchRenderedOnce(new Uri(new Uri(domain.Urls[0].Url), "/").AbsoluteUri, token);
         }
 
         public DataCollectorSettings Settings { get; }
@@ -139,15 +133,6 @@ namespace AltaRio.Core.Collector
         public CancellationToken Token { get; }
 
         /// <summary>The domain's home page (scheme and port of its first URL), fetched and kept as Page is.</summary>
-        public FetchedPage HomePage(bool useProxies)
-        {
-            int through = useProxies && Fetcher.HasProxies ? 1 : 0;
-            if (_homePages[through] == null)
-            {
-                var home = new Uri(new Uri(Domain.Urls[0].Url), "/").AbsoluteUri;
-                _homePages[through] = new Lazy<FetchedPage>(() => Fetcher.FetchRendered(home, useProxies, Token));
-            }
-            return _homePages[through].Value;
-        }
+        public FetchedPage HomePage(bool useProxies) => _homePage(useProxies);
     }
 }

@@ -67,6 +67,16 @@ namespace AltaRio.Core.Collector
             return page;
         }
 
+        /// <summary>
+        /// FetchRendered for url, run once direct and once through the proxies as each is first asked
+        /// for; a failed fetch is kept too.
+        /// </summary>
+        public Func<bool, FetchedPage> FetchRenderedOnce(string url, CancellationToken token)
+        {
+            var pages = new[] { false, true }.Select(proxied => new Lazy<FetchedPage>(() => FetchRendered(url, proxied, token))).ToArray();
+            return useProxies => pages[useProxies && HasProxies ? 1 : 0].Value;
+        }
+
         public FetchedPage Fetch(string url, bool useProxies, CancellationToken token)
         {
             HttpWebRequest request = null;
