@@ -61,6 +61,41 @@ namespace AltaRio.Tests
         }
 
         [Fact]
+        public void AccountsWindowMyAddrConnectShowsTheProgressSheetWhileTheKeysAreFetched()
+        {
+            var app = App.Open();
+            string services = TestEnvironment.ServicesUrl;
+            using (var myAddr = new TestSite { Delay = 1000 })
+            {
+                myAddr.Add("/my-addr.com/api/get_keys", "{\"alexa_key\":\"alexa-01\",\"whois_key\":\"whois-01\"}");
+                System.Environment.SetEnvironmentVariable(AltaRio.Core.ServicesUrl.Variable, myAddr.Root);
+                try
+                {
+                    string output = app.Do(
+                        "click AccountsToolbarItem",
+                        "wait [sheet] Accounts",
+                        "type MyAddrUsernameTexField seo@example.com",
+                        "type MyAddrPasswordTexField secret",
+                        "click MyAddrConnectButton",
+                        "show ProgressLabel",
+                        "wait [sheet ended] Connecting",
+                        "click DoneButton",
+                        "wait [sheet ended] Accounts");
+
+                    Assert.Contains("[value] ProgressLabel = Please waiting...connecting to MY-Addr.com", output);
+                }
+                finally
+                {
+                    System.Environment.SetEnvironmentVariable(AltaRio.Core.ServicesUrl.Variable, services);
+                }
+            }
+
+            var saved = UserSettings.Load();
+            Assert.Equal("alexa-01", saved.AlexaKey);
+            Assert.Equal("whois-01", saved.WhoisKey);
+        }
+
+        [Fact]
         public void AccountsWindowOpenedAgainKeepsTheDashboardChangesMadeInBetween()
         {
             var app = App.Open();

@@ -99,6 +99,9 @@ namespace AltaRio.Tests
 
         public Dictionary<string, byte[]> Files { get; } = new Dictionary<string, byte[]>();
 
+        /// <summary>How long each answer is held back, in milliseconds.</summary>
+        public int Delay { get; set; }
+
         public void Add(string path, string html)
         {
             Files[path] = Encoding.UTF8.GetBytes(html);
@@ -126,6 +129,7 @@ namespace AltaRio.Tests
                 {
                     try
                     {
+                        Thread.Sleep(Delay);
                         if (Files.TryGetValue(context.Request.Url.AbsolutePath, out byte[] body))
                         {
                             context.Response.OutputStream.Write(body, 0, body.Length);

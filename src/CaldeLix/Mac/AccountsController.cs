@@ -220,9 +220,9 @@ namespace CaldeLix.Mac
 
             MyAddrConnectButton.Activated += (sender, e) =>
             {
-                // Everything from the sheet to the key lookup to the cleanup runs in this one
-                // main-thread block. The sheet and the progress indicator are shown and then
-                // removed in the same pass.
+                // The sheet and the progress indicator are shown on the main thread, the keys are
+                // looked up on a background thread so the window keeps responding, and the
+                // cleanup runs back on the main thread once the lookup ends.
                 InvokeOnMainThread(() =>
                 {
                     MainProgressIndicator.UsesThreadedAnimation = true;
@@ -234,47 +234,54 @@ namespace CaldeLix.Mac
 
                     NSApplication.SharedApplication.BeginSheet(ProgressPanel, Window);
 
-                    MyAddrClientResponse response = null;
-
-                    // Any exception leaves response null, and the branch below treats that the
-                    // same as a failed response.
-                    try
+                    string username = MyAddrUsernameTexField.StringValue, password = MyAddrPasswordTexField.StringValue;
+                    new Thread(() =>
                     {
-                        response = MyAddrClient.GetKeys(MyAddrUsernameTexField.StringValue, MyAddrPasswordTexField.StringValue);
-                    }
-                    catch (Exception ex)
-                    {
-                        var msg = ex.Message;
-                    }
+                        MyAddrClientResponse response = null;
 
-                    // This is set after every attempt, whether it succeeded or not.
-                    _myAddrSynced = true;
+                        // Any exception leaves response null, and the branch below treats that the
+                        // same as a failed response.
+                        try
+                        {
+                            response = MyAddrClient.GetKeys(username, password);
+                        }
+                        catch (Exception ex)
+                        {
+                            var msg = ex.Message;
+                        }
 
-                    // On any failure, both keys are cleared. Old Alexa or Whois keys never survive
-                    // a failed sync.
-                    if (response == null || response.Failed)
-                    {
-                        _userSettings.AlexaKey = string.Empty;
-                        _userSettings.WhoisKey = string.Empty;
-                    }
-                    else
-                    {
-                        _userSettings.AlexaKey = response.AlexaKey;
-                        _userSettings.WhoisKey = response.WhoisKey;
-                    }
+                        InvokeOnMainThread(() =>
+                        {
+                            // This is set after every attempt, whether it succeeded or not.
+                            _myAddrSynced = true;
 
-                    NSApplication.SharedApplication.EndSheet(ProgressPanel);
+                            // On any failure, both keys are cleared. Old Alexa or Whois keys never survive
+                            // a failed sync.
+                            if (response == null || response.Failed)
+                            {
+                                _userSettings.AlexaKey = string.Empty;
+                                _userSettings.WhoisKey = string.Empty;
+                            }
+                            else
+                            {
+                                _userSettings.AlexaKey = response.AlexaKey;
+                                _userSettings.WhoisKey = response.WhoisKey;
+                            }
 
-                    ProgressPanel.OrderOut(this);
+                            NSApplication.SharedApplication.EndSheet(ProgressPanel);
 
-                    ProgressLabel.StringValue = "";
+                            ProgressPanel.OrderOut(this);
 
-                    MainProgressIndicator.StopAnimation(this);
-                    MainProgressIndicator.Hidden = true;
+                            ProgressLabel.StringValue = "";
 
-                    // The description is rebuilt so the valid or not-synced notice reflects the
-                    // keys just stored.
-                    LoadMyAddrDescriptionTextField();
+                            MainProgressIndicator.StopAnimation(this);
+                            MainProgressIndicator.Hidden = true;
+
+                            // The description is rebuilt so the valid or not-synced notice reflects the
+                            // keys just stored.
+                            LoadMyAddrDescriptionTextField();
+                        });
+                    }).Start();
 
                     return;
                 });

@@ -91,9 +91,7 @@ namespace CaldeLix.Mac
         [Export("comboBox:objectValueForItemAtIndex:")]
         public NSObject ObjectValueForItem(NSComboBox comboBox, int index)
         {
-            // Only index == Count is let through here, so that index would throw on list access;
-            // Id uses >= instead.
-            if (index == -1 || index > list.Count)
+            if (index == -1 || index >= list.Count)
             {
                 return NSObject.FromObject("0");
             }
@@ -155,8 +153,7 @@ namespace CaldeLix.Mac
 
         public string Id(int index)
         {
-            // With > rather than >=, an index equal to Count reaches the list access and throws.
-            if (index == -1 || index > list.Count)
+            if (index == -1 || index >= list.Count)
             {
                 return "0";
             }
@@ -270,8 +267,7 @@ namespace CaldeLix.Mac
 
         public string Id(int index)
         {
-            // An index equal to Count is not caught here and throws on list access.
-            if (index == -1 || index > list.Count)
+            if (index == -1 || index >= list.Count)
             {
                 return "all";
             }
