@@ -318,8 +318,9 @@ namespace AltaRio
             else
             {
                 // The items are rebuilt on every type change, so switching between CSS, XPath and
-                // Regex resets the value choice to Inner Text.
+                // Regex resets the value choice to Inner Text, and the attribute box with it.
                 AddAttributes(attributeCombo);
+                ActivateAttributeCombo(attributeTextField, attributeCombo);
                 selectorTextField.Enabled = true;
             }
         }

@@ -127,7 +127,7 @@ namespace AltaRio
             CreateCheckBoxAction(ReadabilityCheckBox, isChecked => _userSettings.UrlTextAnalysis = isChecked);
             CreateCheckBoxAction(CheckRobotsCheckBox, isChecked => _userSettings.CheckRobotsFile = isChecked);
             CreateCheckBoxAction(UrlCheckCopyscape, "Copyscape", "You have not entered your Copyscape API credentials.",
-                () => !string.IsNullOrEmpty(_userSettings.CopyscapeApiKey) & !string.IsNullOrEmpty(_userSettings.CopyscapeApiKey), isChecked => _userSettings.CheckCopyscape = isChecked, "copyscape");
+                () => !string.IsNullOrEmpty(_userSettings.CopyscapeApiKey) & !string.IsNullOrEmpty(_userSettings.CopyscapeUsername), isChecked => _userSettings.CheckCopyscape = isChecked, "copyscape");
             CreateCheckBoxAction(UrlAhrefsCheckBox, "Ahrefs", "You have not connected your Ahrefs account.",
                 () => !string.IsNullOrEmpty(_userSettings.AhrefsToken), isChecked => _userSettings.CheckUrlAhrefs = isChecked, "ahrefs");
             CreateCheckBoxAction(uClassifyCheckBox, "uClassify", "You have not entered your uClassify read API key.",
@@ -453,8 +453,9 @@ namespace AltaRio
                             return;
                         }
 
-                        // Reached only when "No" is chosen. The stored setting is turned off even
-                        // though the user had just ticked the box.
+                        // Reached only when "No" is chosen. The box and the stored setting are
+                        // both turned off.
+                        checkBox.Checked(false);
                         updateAction(false);
                         SaveUserSettings();
                     }

@@ -25,7 +25,6 @@ namespace AltaRio
             DuplicateContentProxiesRetriesCombo.Add(NSObject.FromObject(4));
             DuplicateContentProxiesRetriesCombo.Add(NSObject.FromObject(5));
             DuplicateContentProxiesRetriesCombo.Add(NSObject.FromObject(6));
-            DuplicateContentProxiesRetriesCombo.Add(NSObject.FromObject(6));
             DuplicateContentProxiesRetriesCombo.Add(NSObject.FromObject(7));
             DuplicateContentProxiesRetriesCombo.Add(NSObject.FromObject(8));
             DuplicateContentProxiesRetriesCombo.Add(NSObject.FromObject(9));

@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Linq;
+using System.Text.RegularExpressions;
 using AppKit;
 using Foundation;
 using AltaRio.Core.Google;
@@ -98,6 +99,7 @@ namespace AltaRio
 						                                         // resets the connection before the alert is shown.
 						                                         SearchAnalyticsDisconnect();
 						                                         WarningAlert("Google Search Console Error", "There was a problem connecting using the credentials you've entered.\n\n" + ex.Message);
+						                                         return;
 					                                         }
 					                                         finally
 					                                         {
@@ -106,9 +108,8 @@ namespace AltaRio
 						                                         SearchAnalyticsApplyButton.Enabled = true;
 					                                         }
 
-					                                         // Reached after a successful load or after the catch
-					                                         // block, but not after the early return for an empty
-					                                         // site list.
+					                                         // Reached only after a successful load, because the
+					                                         // empty site list and the catch block return first.
 					                                         SearchAnalyticsConnectionButton.Title = "Disconnect from Google Search Console";
 				                                         });
 			                      });
@@ -542,13 +543,15 @@ namespace AltaRio
 
 							                      if (allUrls.Count > 0)
 							                      {
-								                      ImportUrls(allUrls, false);
+								                      // The table's data source is only changed on the main thread.
+								                      InvokeOnMainThread(() => ImportUrls(allUrls, false));
 							                      }
 						                      }
 					                      }
 				                      }
-				                      catch
+				                      catch (Exception ex)
 				                      {
+					                      WarningAlert("Import Failed", ex.Message);
 				                      }
 				                      finally
 				                      {
@@ -656,7 +659,7 @@ namespace AltaRio
 
 		/// <summary>
 		/// Runs synchronously and does not close the import sheet or refresh the table itself.
-		/// Escaped URLs are added with Uri.EscapeUriString.
+		/// URLs are added escaped with Uri.EscapeUriString; escapes they already hold are kept.
 		/// </summary>
 		private void ImportFromStreamOld(string filePath)
 		{
@@ -757,7 +760,7 @@ namespace AltaRio
 
 								if (!string.IsNullOrEmpty(link))
 								{
-									allUrls.Add(Uri.EscapeUriString(link));
+									allUrls.Add(Regex.Replace(Uri.EscapeUriString(link), "%25([0-9A-Fa-f]{2})", "%$1"));
 								}
 							}
 							catch
@@ -934,7 +937,9 @@ namespace AltaRio
 						var link = rows[rowFinder][index];
 						if (!string.IsNullOrEmpty(link))
 						{
-							allUrls.Add(Uri.EscapeUriString(link));
+							// EscapeUriString escapes every '%', so the escapes the file already
+							// holds are turned back into themselves.
+							allUrls.Add(Regex.Replace(Uri.EscapeUriString(link), "%25([0-9A-Fa-f]{2})", "%$1"));
 						}
 					}
 					catch
@@ -1079,15 +1084,15 @@ namespace AltaRio
 					}
 
 					// Entries with no dot, and ftp: or file: entries, are dropped. These prefix
-					// tests use the untrimmed value, so leading spaces defeat them.
-					if (trimUrl.IndexOf('.') == -1 || url.StartsWith("ftp:", StringComparison.CurrentCultureIgnoreCase) || url.StartsWith("file:", StringComparison.CurrentCultureIgnoreCase))
+					// tests and the repairs below use the trimmed value.
+					if (trimUrl.IndexOf('.') == -1 || trimUrl.StartsWith("ftp:", StringComparison.CurrentCultureIgnoreCase) || trimUrl.StartsWith("file:", StringComparison.CurrentCultureIgnoreCase))
 					{
 						continue;
 					}
 
-					if (url.StartsWith("//", StringComparison.CurrentCultureIgnoreCase))
+					if (trimUrl.StartsWith("//", StringComparison.CurrentCultureIgnoreCase))
 					{
-						trimUrl = "https:" + url;
+						trimUrl = "https:" + trimUrl;
 						Uri res;
 
 						if (!Uri.TryCreate(trimUrl, UriKind.Absolute, out res))
@@ -1095,9 +1100,9 @@ namespace AltaRio
 							continue;
 						}
 					}
-					else if (!url.StartsWith("http", StringComparison.CurrentCultureIgnoreCase))
+					else if (!trimUrl.StartsWith("http", StringComparison.CurrentCultureIgnoreCase))
 					{
-						trimUrl = "https://" + url;
+						trimUrl = "https://" + trimUrl;
 						Uri res;
 
 						if (!Uri.TryCreate(trimUrl, UriKind.Absolute, out res))
@@ -1105,39 +1110,39 @@ namespace AltaRio
 							continue;
 						}
 					}
-					else if (url.IndexOf("://", StringComparison.CurrentCultureIgnoreCase) == -1)
+					else if (trimUrl.IndexOf("://", StringComparison.CurrentCultureIgnoreCase) == -1)
 					{
-						if (url.StartsWith("http:/", StringComparison.CurrentCultureIgnoreCase))
+						if (trimUrl.StartsWith("http:/", StringComparison.CurrentCultureIgnoreCase))
 						{
-							trimUrl = url.Replace("http:/", "http://");
+							trimUrl = trimUrl.Replace("http:/", "http://");
 						}
-						else if (url.StartsWith("https:/", StringComparison.CurrentCultureIgnoreCase))
+						else if (trimUrl.StartsWith("https:/", StringComparison.CurrentCultureIgnoreCase))
 						{
-							trimUrl = url.Replace("https:/", "https://");
+							trimUrl = trimUrl.Replace("https:/", "https://");
 						}
-						else if (url.StartsWith("http:", StringComparison.CurrentCultureIgnoreCase))
+						else if (trimUrl.StartsWith("http:", StringComparison.CurrentCultureIgnoreCase))
 						{
-							trimUrl = url.Replace("http:", "http://");
+							trimUrl = trimUrl.Replace("http:", "http://");
 						}
-						else if (url.StartsWith("https:", StringComparison.CurrentCultureIgnoreCase))
+						else if (trimUrl.StartsWith("https:", StringComparison.CurrentCultureIgnoreCase))
 						{
-							trimUrl = url.Replace("https:", "https://");
+							trimUrl = trimUrl.Replace("https:", "https://");
 						}
-						else if (url.StartsWith("http//", StringComparison.CurrentCultureIgnoreCase))
+						else if (trimUrl.StartsWith("http//", StringComparison.CurrentCultureIgnoreCase))
 						{
-							trimUrl = url.Replace("http//", "http://");
+							trimUrl = trimUrl.Replace("http//", "http://");
 						}
-						else if (url.StartsWith("https//", StringComparison.CurrentCultureIgnoreCase))
+						else if (trimUrl.StartsWith("https//", StringComparison.CurrentCultureIgnoreCase))
 						{
-							trimUrl = url.Replace("https//", "https://");
+							trimUrl = trimUrl.Replace("https//", "https://");
 						}
-						else if (url.StartsWith("http/", StringComparison.CurrentCultureIgnoreCase))
+						else if (trimUrl.StartsWith("http/", StringComparison.CurrentCultureIgnoreCase))
 						{
-							trimUrl = url.Replace("http/", "http://");
+							trimUrl = trimUrl.Replace("http/", "http://");
 						}
-						else if (url.StartsWith("https/", StringComparison.CurrentCultureIgnoreCase))
+						else if (trimUrl.StartsWith("https/", StringComparison.CurrentCultureIgnoreCase))
 						{
-							trimUrl = url.Replace("https/", "https://");
+							trimUrl = trimUrl.Replace("https/", "https://");
 						}
 					}
 

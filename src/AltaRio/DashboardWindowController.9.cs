@@ -24,8 +24,8 @@ namespace AltaRio
         /// <param name="multipleFiles">True if more than one file can be imported at once</param>
         public async Task Import(bool multipleFiles)
         {
-            // Stays null until the background task finds URLs. It is read both by that task and by
-            // the finally block.
+            // Stays null when no file is chosen, and false once files are chosen until the
+            // background task finds URLs. It is read both by that task and by the finally block.
             bool? imported = null;
             NSOpenPanel openPanel = new NSOpenPanel();
             
@@ -44,6 +44,8 @@ namespace AltaRio
                     // goes straight to the finally block.
                     if (openPanel.Urls != null && openPanel.Urls.Length > 0)
                     {
+                        imported = false;
+
                         if (!multipleFiles)
                         {
                             _screamingFrogFile = openPanel.Url.Path;
@@ -74,47 +76,51 @@ namespace AltaRio
                         // stay responsive while files are parsed.
                         Task.Run(() =>
                         {
-                            List<string> dataUrls = new List<string>();
-                            
-                            // _data is only touched inside InvokeOnMainThread. This block and the
-                            // later AddRange both run through it.
-                            InvokeOnMainThread(() => 
+                            try
                             {
-                                if (_data.Urls != null && _data.Urls.Count > 0)
-                                {
-                                    foreach (string u in _data.Urls)
-                                    {
-                                        dataUrls.Add(u);
-                                    }
-                                }
+                                List<string> dataUrls = new List<string>();
 
-                                dataUrls.Clear();
-                            });
-
-                            // Given the file paths and the contents of dataUrls, this returns the
-                            // URLs found. A null or empty result leaves imported unset.
-                            List<String> extractedUrls = UrlFileExtracter.Extract(filePaths, dataUrls);
-
-                            if (extractedUrls != null && extractedUrls.Count > 0)
-                            {
-                                imported = true;
+                                // _data is only touched inside InvokeOnMainThread. This block and the
+                                // later AddRange both run through it.
                                 InvokeOnMainThread(() => 
                                 {
-                                    // The extracted URLs are appended to the existing list rather
-                                    // than replacing it.
-                                    _data.AddRange(extractedUrls);
+                                    if (_data.Urls != null && _data.Urls.Count > 0)
+                                    {
+                                        foreach (string u in _data.Urls)
+                                        {
+                                            dataUrls.Add(u);
+                                        }
+                                    }
                                 });
 
-                                ReloadData();
+                                // Given the file paths and the contents of dataUrls, this returns the
+                                // URLs found that dataUrls does not hold yet. A null or empty result
+                                // leaves imported false.
+                                List<String> extractedUrls = UrlFileExtracter.Extract(filePaths, dataUrls);
+
+                                if (extractedUrls != null && extractedUrls.Count > 0)
+                                {
+                                    imported = true;
+                                    InvokeOnMainThread(() => 
+                                    {
+                                        // The extracted URLs are appended to the existing list rather
+                                        // than replacing it.
+                                        _data.AddRange(extractedUrls);
+                                    });
+
+                                    ReloadData();
+                                }
                             }
-                            
-                            InvokeOnMainThread(() => 
+                            finally
                             {
-                                PasteProgressIndicator.StopAnimation(this);
-                                // Ends the modal session begun by OpenSheet(PastePanel), whether
-                                // or not any URLs were found.
-                                NSApp.StopModal();
-                            });
+                                InvokeOnMainThread(() => 
+                                {
+                                    PasteProgressIndicator.StopAnimation(this);
+                                    // Ends the modal session begun by OpenSheet(PastePanel), whether
+                                    // or not any URLs were found, and also when the extraction throws.
+                                    NSApp.StopModal();
+                                });
+                            }
                         });
                         
 
@@ -131,9 +137,9 @@ namespace AltaRio
                     // no files were selected.
                     openPanel.Dispose();
 
-                    // The failure alert appears whenever imported is still null or false when this
-                    // block runs.
-                    if (imported == null || imported.Value == false)
+                    // The failure alert appears only when files were chosen and imported is still
+                    // false when this block runs.
+                    if (imported == false)
                     {
                         InvokeOnMainThread(() => 
                         {

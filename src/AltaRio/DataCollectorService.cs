@@ -27,13 +27,15 @@ namespace AltaRio
                 collector.Process(urls);
             }).ContinueWith(tsk =>
             {
-                // Handling every inner exception marks the fault observed, so failures are dropped
-                // silently.
-                tsk.Exception.Flatten().Handle(exec => true);
+                // Each inner exception is sent as an error report, then marked handled.
+                tsk.Exception.Flatten().Handle(exec =>
+                {
+                    ErrorReportingClient.SendError(exec, null, null, null);
+                    return true;
+                });
             }, TaskContinuationOptions.OnlyOnFaulted);
 
-            // Throws if no handler is attached to Started.
-            Started.Invoke();
+            Started?.Invoke();
         }
     }
 }

@@ -15,17 +15,20 @@ namespace AltaRio.Tests
             File.WriteAllText(file, "Address,Status\nhttp://c.example/page,200\nhttp://a.example/one,200\n");
 
             string output = app.Do(
-                @"paste http://a.example/one\nhttp://b.example/two\nhttp://a.example/one",
+                @"paste http://a.example/one\n  http://b.example/two\nhttp://a.example/one",
                 "menu UrlTableView Paste from clipboard",
                 "wait [sheet ended]",
                 "show URLCountLabel",
                 "menu UrlTableView Import from file and append to list",
                 file,
                 "wait [sheet ended]",
-                "show UrlTableView");
+                "show UrlTableView",
+                "menu UrlTableView Import from file and append to list",
+                "");
 
             Assert.Contains("[value] URLCountLabel = 2 URLs", output);
-            Assert.Equal(new[] { "http://a.example/one", "http://b.example/two", "http://c.example/page" }, app.Urls.Take(3));
+            Assert.Equal(new[] { "http://a.example/one", "http://b.example/two", "http://c.example/page" }, app.Urls);
+            Assert.DoesNotContain("Import Failed", output);
         }
     
         [Fact]

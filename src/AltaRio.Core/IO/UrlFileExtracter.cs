@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace AltaRio.Core.IO
 {
@@ -14,9 +15,10 @@ namespace AltaRio.Core.IO
     {
         private static readonly string[] _headers = { "url", "links", "urlfrom", "address", "source url", "referring page url" };
 
-        /// <summary>Adds the URLs found in the files to dataUrls and returns that list.</summary>
+        /// <summary>The URLs found in the files, each once, less those that dataUrls already holds.</summary>
         public static List<string> Extract(List<string> filePaths, List<string> dataUrls)
         {
+            var found = new List<string>();
             foreach (var filePath in filePaths)
             {
                 string[][] rows;
@@ -33,10 +35,10 @@ namespace AltaRio.Core.IO
                     continue;
                 }
 
-                dataUrls.AddRange(FromRows(rows));
+                found.AddRange(FromRows(rows));
             }
 
-            return dataUrls;
+            return found.Except(dataUrls).ToList();
         }
 
         private static List<string> FromRows(string[][] rows)
