@@ -333,7 +333,7 @@ namespace AltaRio
                 }
                 else if (!useProxies && hasProxies)
                 {
-                    var message2 =
+                    var informativeText =
                         "It looks like you have some proxies saved, but you have not chosen to use them. " +
                         "It is recommended you USE proxies for this task, so you don't get your IP Address blocked or banned." +
                         "  \n\nClick YES if you would like to use them, or NO to continue with using random delay between queries.";
@@ -343,7 +343,7 @@ namespace AltaRio
                         alert.Icon = NSImage.ImageNamed(NSImageName.Caution);
                         alert.AlertStyle = NSAlertStyle.Critical;
                         alert.MessageText = title;
-                        alert.InformativeText = message2;
+                        alert.InformativeText = informativeText;
                         alert.AddButton("Yes");
                         alert.AddButton("No");
                         if (alert.RunSheetModal(Window, NSApplication.SharedApplication) == 1000)
@@ -357,7 +357,7 @@ namespace AltaRio
                 }
                 else if (!hasProxies)
                 {
-                    var message2 =
+                    var informativeText =
                         "It is recommended you USE proxies for this task, so you don't get your IP Address blocked or banned. " +
                         "\n\nClick YES if you would like to add some now, or NO to continue with using random delay between queries.";
 
@@ -366,7 +366,7 @@ namespace AltaRio
                         alert.Icon = NSImage.ImageNamed(NSImageName.Caution);
                         alert.AlertStyle = NSAlertStyle.Critical;
                         alert.MessageText = title;
-                        alert.InformativeText = message2;
+                        alert.InformativeText = informativeText;
                         alert.AddButton("Yes");
                         alert.AddButton("No");
                         // Any answer other than "Yes" keeps the check on without proxies and skips
@@ -432,7 +432,7 @@ namespace AltaRio
                 }
                 else if (!useProxies && hasProxies)
                 {
-                    var message2 =
+                    var informativeText =
                         "It looks like you have some proxies saved, but you have not chosen to use them. " +
                         "You need USE proxies to check domain history, as you can only check 5 domains per hour from a single IP Address.  " +
                         "Please ensure you have 1 working proxy for every 5 domains you want to check." +
@@ -443,7 +443,7 @@ namespace AltaRio
                         alert.Icon = NSImage.ImageNamed(NSImageName.Caution);
                         alert.AlertStyle = NSAlertStyle.Critical;
                         alert.MessageText = title;
-                        alert.InformativeText = message2;
+                        alert.InformativeText = informativeText;
                         alert.AddButton("Yes");
                         alert.AddButton("No");
                         if (alert.RunSheetModal(Window, NSApplication.SharedApplication) == 1000)
@@ -468,7 +468,7 @@ namespace AltaRio
                     updateAction(false);
                     SaveUserSettings();
 
-                    var message2 =
+                    var informativeText =
                         "You have to USE proxies to check domain history, as you can only check 5 domains per hour from a single IP Address. " +
                         "Please ensure you have 1 working proxy for every 5 domains you want to check. " +
                         "\n\nClick YES if you would like to add some now, or NO to turn this feature off.";
@@ -478,7 +478,7 @@ namespace AltaRio
                         alert.Icon = NSImage.ImageNamed(NSImageName.Caution);
                         alert.AlertStyle = NSAlertStyle.Critical;
                         alert.MessageText = title;
-                        alert.InformativeText = message2;
+                        alert.InformativeText = informativeText;
                         alert.AddButton("Yes");
                         alert.AddButton("No");
                         // Declining leaves the feature off, as it was already cleared above.

@@ -80,8 +80,8 @@ namespace AltaRio
 
                 // Proxies are read with ProxyManager(true), while Apply saves them with
                 // ProxyManager(false).
-                var pm = new ProxyManager(true);
-                var dupeProxies = pm.Fetch();
+                var proxyManager = new ProxyManager(true);
+                var dupeProxies = proxyManager.Fetch();
 
                 // The box is cleared first because the loop appends to it. Each proxy ends with a
                 // newline, so three proxies give three lines and a trailing newline.
@@ -147,8 +147,8 @@ namespace AltaRio
                 UserSettings.ProxyReties = ((NSNumber)DuplicateContentProxiesRetriesCombo.SelectedValue).Int32Value;
 
                 var proxies = DuplicateContentProxiesTextbox.Lines();
-                var pm = new ProxyManager(false);
-                pm.Save(proxies);
+                var proxyManager = new ProxyManager(false);
+                proxyManager.Save(proxies);
 
                 // The proxy list, retry count and proxy checkbox are copied into the separate
                 // Proxies panel controls so both screens show the same values.
@@ -373,7 +373,7 @@ namespace AltaRio
 
             // Cancel turns Analytics off and clears _gaLoaded, so the next open starts from the
             // reset state.
-            GaCancelButton.Activated += (e, i) =>
+            GaCancelButton.Activated += (sender, e) =>
             {
                 CloseSheet();
                 _userSettings.CheckGoogleAnalytics = false;
@@ -382,7 +382,7 @@ namespace AltaRio
                 _gaLoaded = false;
             };
 
-            GaApplyButton.Activated += (e, i) =>
+            GaApplyButton.Activated += (sender, e) =>
             {
                 SaveGoogleAnalyticsProfileSettings();
                 CloseSheet();
@@ -489,14 +489,14 @@ namespace AltaRio
 
             // The task only moves the work onto the main thread. The Accounts, WebProperties and
             // Profiles calls all run there.
-            var task = System.Threading.Tasks.Task.Factory.StartNew(() =>
+            System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
                 InvokeOnMainThread(() =>
                 {
                     try
                     {
-                        var res = _gaClient.Accounts();
-                        _accountsDataSource = new GaAccountsDataSource(res);
+                        var accounts = _gaClient.Accounts();
+                        _accountsDataSource = new GaAccountsDataSource(accounts);
                         GaAccounts.UsesDataSource = true;
                         GaAccounts.Editable = false;
                         GaAccounts.DataSource = _accountsDataSource;
@@ -548,10 +548,10 @@ namespace AltaRio
         /// </summary>
         void LoadGaProperties()
         {
-            var id = _accountsDataSource.Id((int)GaAccounts.SelectedIndex);
+            var accountId = _accountsDataSource.Id((int)GaAccounts.SelectedIndex);
 
-            var res = _gaClient.WebProperties(id);
-            _propertyDataSource = new GaProfilesDataSource(res);
+            var properties = _gaClient.WebProperties(accountId);
+            _propertyDataSource = new GaProfilesDataSource(properties);
             GaPropertyCombobox.UsesDataSource = true;
             GaPropertyCombobox.Editable = false;
             GaPropertyCombobox.DataSource = _propertyDataSource;
@@ -563,7 +563,7 @@ namespace AltaRio
             {
                 for (int i = 0; i < _propertyDataSource.Items.Count; i++)
                 {
-                    if (_propertyDataSource.Items[i].Id == _userSettings.GoogleAnalyticsPropertyId.ToString())
+                    if (_propertyDataSource.Items[i].Id == _userSettings.GoogleAnalyticsPropertyId)
                     {
                         GaPropertyCombobox.SelectItem(i);
                         break;
@@ -577,11 +577,11 @@ namespace AltaRio
         void LoadGaProfiles()
         {
             // The property list must be loaded for the current account before this runs.
-            var id = _accountsDataSource.Id((int)GaAccounts.SelectedIndex);
-            var pid = _propertyDataSource.Id((int)GaPropertyCombobox.SelectedIndex);
+            var accountId = _accountsDataSource.Id((int)GaAccounts.SelectedIndex);
+            var propertyId = _propertyDataSource.Id((int)GaPropertyCombobox.SelectedIndex);
 
-            var res = _gaClient.Profiles(id, pid);
-            _profileDataSource = new GaProfilesDataSource(res);
+            var profiles = _gaClient.Profiles(accountId, propertyId);
+            _profileDataSource = new GaProfilesDataSource(profiles);
             GaProfiles.UsesDataSource = true;
             GaProfiles.Editable = false;
 
@@ -646,15 +646,15 @@ namespace AltaRio
 
         void SaveGoogleAnalyticsProfileSettings()
         {
-            var id = _accountsDataSource.Id((int)GaAccounts.SelectedIndex);
-            var pid = _profileDataSource.Id((int)GaProfiles.SelectedIndex);
-            var sid = _propertyDataSource.Id((int)GaPropertyCombobox.SelectedIndex);
+            var accountId = _accountsDataSource.Id((int)GaAccounts.SelectedIndex);
+            var profileId = _profileDataSource.Id((int)GaProfiles.SelectedIndex);
+            var propertyId = _propertyDataSource.Id((int)GaPropertyCombobox.SelectedIndex);
 
             // The account and profile ids are stored as ints, and int.Parse throws if an id is not
             // numeric. The property id is stored as a string.
-            _userSettings.GoogleAnalyticsAccountId = int.Parse(id);
-            _userSettings.GoogleAnalyticsProfileId = int.Parse(pid);
-            _userSettings.GoogleAnalyticsPropertyId = sid;
+            _userSettings.GoogleAnalyticsAccountId = int.Parse(accountId);
+            _userSettings.GoogleAnalyticsProfileId = int.Parse(profileId);
+            _userSettings.GoogleAnalyticsPropertyId = propertyId;
             _userSettings.GoogleAnalyticsFromDate = (DateTime)GaFromDate.DateValue;
             _userSettings.GoogleAnalyticsToDate = (DateTime)GaToDate.DateValue;
             _userSettings.GoogleAnalyticsSegment = GetGaSegment();
@@ -736,7 +736,7 @@ namespace AltaRio
             };
 
             // Close turns Search Console off and clears _saLoaded.
-            SearchAnalyticsCloseButton.Activated += (e, i) =>
+            SearchAnalyticsCloseButton.Activated += (sender, e) =>
             {
                 CloseSheet();
                 _userSettings.GoogleSearchConsole = false;
@@ -745,7 +745,7 @@ namespace AltaRio
                 _saLoaded = false;
             };
 
-            SearchAnalyticsApplyButton.Activated += (e, i) =>
+            SearchAnalyticsApplyButton.Activated += (sender, e) =>
             {
                 SaveSearchAnalyticsSettings();
                 CloseSheet();
@@ -824,8 +824,7 @@ namespace AltaRio
                 _userSettings.GoogleSearchToDate = (DateTime)SearchAnalyticsToDate.DateValue;
                 _userSettings.GoogleSearchConsole = true;
 
-                var id = _sitesDataSource.Id((int)SearchAnalyticsSites.SelectedIndex);
-                _userSettings.GoogleSearchConsoleSiteUrl = id;
+                _userSettings.GoogleSearchConsoleSiteUrl = _sitesDataSource.Id((int)SearchAnalyticsSites.SelectedIndex);
                 _userSettings.GoogleSearchDevice = SearchAnalyticsDevices.SelectedValue.ToString();
                 _userSettings.GoogleSearchCountry = _countriesDataSource.Id((int)SearchAnalyticsCountries.SelectedIndex);
                 

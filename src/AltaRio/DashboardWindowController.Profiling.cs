@@ -135,7 +135,7 @@ namespace AltaRio
 							builder.Append("- Harvesting email address" + Environment.NewLine);
 						}
 
-						var s = "You've selected: " + Environment.NewLine + Environment.NewLine + builder.ToString() + Environment.NewLine
+						var warningText = "You've selected: " + Environment.NewLine + Environment.NewLine + builder.ToString() + Environment.NewLine
 							+ "Unfortunately these are very intrusive and could cause AltaRio to DDoS the site/s you're profiling. These are also very memory and CPU intensive, and will slow your computer down. " + Environment.NewLine + Environment.NewLine
 							+ "The recommended speed is no more than 10 connections. Would you like to carry on?";
 
@@ -143,7 +143,7 @@ namespace AltaRio
 						{
 							alert.Icon = NSImage.ImageNamed("osx-on-fire.png");
 							alert.MessageText = "WARNING: Too many connections";
-							alert.InformativeText = s;
+							alert.InformativeText = warningText;
 							alert.AddButton("Yes");
 							alert.AddButton("No");
 
@@ -262,11 +262,11 @@ namespace AltaRio
 				Thread.Sleep(1000);
 
 				_dataCollector.Process(urls);
-			}).ContinueWith((tsk) =>
+			}).ContinueWith((faultedTask) =>
 			{
 				// The continuation runs only on fault, so Exception is set. Each inner exception
 				// is reported and shown, and returning true marks all of them handled.
-				tsk.Exception.Flatten().Handle((ex) =>
+				faultedTask.Exception.Flatten().Handle((ex) =>
 				{
 					ErrorReportingClient.SendError(ex, licensingHelper.License, null, null);
 
@@ -334,7 +334,7 @@ namespace AltaRio
 			// told the run is done.
 			_dataCollector.BuildAndSaveFile(_savePath, _urls, _screamingFrogFile);
 
-			var eventString = string.Empty;
+			var elapsedText = string.Empty;
 			// For example, 1 h 0 min 5 s gives "1 hours 5 seconds". Minutes and hours are left out
 			// when they are zero, seconds are always shown, and TimeSpan.Hours excludes whole
 			// days.
@@ -342,17 +342,17 @@ namespace AltaRio
 
 			if (timeTaken.Hours > 0)
 			{
-				eventString = eventString + timeTaken.Hours + " hours ";
+				elapsedText = elapsedText + timeTaken.Hours + " hours ";
 			}
 
 			if (timeTaken.Minutes > 0)
 			{
-				eventString = eventString + timeTaken.Minutes + " minutes ";
+				elapsedText = elapsedText + timeTaken.Minutes + " minutes ";
 			}
 
-			eventString = eventString + timeTaken.Seconds + " seconds";
+			elapsedText = elapsedText + timeTaken.Seconds + " seconds";
 
-			this.UpdateStatus("Your profiling session has finished taking " + eventString + ".", 100);
+			this.UpdateStatus("Your profiling session has finished taking " + elapsedText + ".", 100);
 			this.UpdateCurrentProgress("Finished", 100);
 
 			lock (_locker)

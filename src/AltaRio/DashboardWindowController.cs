@@ -515,12 +515,12 @@ namespace AltaRio {
         /// The method recurses until it reaches an NSControl. It does not descend into a control's
         /// own subviews.
         /// </summary>
-        private void SetObjectEnabled(NSView obj, bool enabled) {
-            if (obj is NSControl) {
-                (obj as NSControl).Enabled = enabled;
-            } else if (obj != null) {
-                foreach (NSView srView in obj.Subviews) {
-                    SetObjectEnabled(srView, enabled);
+        private void SetObjectEnabled(NSView view, bool enabled) {
+            if (view is NSControl) {
+                (view as NSControl).Enabled = enabled;
+            } else if (view != null) {
+                foreach (NSView subview in view.Subviews) {
+                    SetObjectEnabled(subview, enabled);
                 }
             }
         }
@@ -535,13 +535,13 @@ namespace AltaRio {
             }
         }
 
-        private void SetForegroundColor(NSView obj)
+        private void SetForegroundColor(NSView view)
         {
-            if (obj is NSButton) {
-                CheckBoxExtentions.SetColor(obj as NSButton, NSColor.FromCalibratedWhite(1, 0.9f));
-            } else if (obj != null) {
-                foreach (NSView srView in obj.Subviews) {
-                    this.SetForegroundColor(srView);
+            if (view is NSButton) {
+                CheckBoxExtentions.SetColor(view as NSButton, NSColor.FromCalibratedWhite(1, 0.9f));
+            } else if (view != null) {
+                foreach (NSView subview in view.Subviews) {
+                    this.SetForegroundColor(subview);
                 }
             }
         }
@@ -588,8 +588,7 @@ namespace AltaRio {
                 // running, it skips the current item instead.
                 if (this._finished) {
                     using (Process helperProcess = new Process()) {
-                        string file = System.IO.Path.Combine(this._savePath);
-                        helperProcess.StartInfo.FileName = file;
+                        helperProcess.StartInfo.FileName = System.IO.Path.Combine(this._savePath);
 
                         helperProcess.Start();
                     }
