@@ -34,9 +34,9 @@ namespace AltaRio
             openPanel.AllowsMultipleSelection = multipleFiles;
             openPanel.CanChooseFiles = true;
             openPanel.AllowedFileTypes = new [] { "csv", "txt", "tsv" };
-            // The callback runs when the sheet ends, with i as the panel's return code. The code
-            // here checks the selected URLs rather than that code.
-            openPanel.BeginSheet(Window, new Action<nint>((i) => {
+            // The callback runs when the sheet ends, with the panel's return code. The code here
+            // checks the selected URLs rather than that code.
+            openPanel.BeginSheet(Window, new Action<nint>((returnCode) => {
 
                 try
                 {

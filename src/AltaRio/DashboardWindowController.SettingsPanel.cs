@@ -80,13 +80,11 @@ namespace AltaRio
 					// The slider value is saved even when the override is off; OverrideThreadCount
 					// decides whether Threads is used.
 					UserSettings.OverrideThreadCount = ConnectionOptimisationCheckbox.IsChecked();
-					// NSSlider.IntValue is an nint, so each slider value is narrowed to int for
-					// the settings.
-					UserSettings.Threads = (int)MaximumConnectionsSlider.IntValue;
-					UserSettings.ResponseTimeout = (int)ConnectionTimeoutSlider.IntValue;
-					UserSettings.ResponseTimeoutRetries = (int)MaximumRetriesSlider.IntValue;
-					UserSettings.MaximumUrlsPerDomain = (int)MaximumUrlsSlider.IntValue;
-					UserSettings.MaximumDownloadSize = (int)MaximumSizeSlider.IntValue;
+					UserSettings.Threads = MaximumConnectionsSlider.IntValue;
+					UserSettings.ResponseTimeout = ConnectionTimeoutSlider.IntValue;
+					UserSettings.ResponseTimeoutRetries = MaximumRetriesSlider.IntValue;
+					UserSettings.MaximumUrlsPerDomain = MaximumUrlsSlider.IntValue;
+					UserSettings.MaximumDownloadSize = MaximumSizeSlider.IntValue;
 
 					// Only NSCellStateValue.On counts as enabled; Off and Mixed both store false.
 					UserSettings.ProxiesHttpScraping = (ProxiesHttpStatusCheckBox.State == NSCellStateValue.On);

@@ -314,14 +314,14 @@ namespace AltaRio
                         // The code is the text after the last dot, with "com" mapped to "us"; for
                         // example "mobile google.co.uk" gives "mobile-uk" and "google.com" gives
                         // "us".
-                        var val = SemRushDatabaseCombox.SelectedValue.ToString ();
-                        var value = val.Split ('.').Last ();
-                        if (value == "com")
-                            value = "us";
-                        if (val.IndexOf ("mobile") > -1) {
-                            UserSettings.SEMRushDatabase = "mobile-" + value;
+                        var itemText = SemRushDatabaseCombox.SelectedValue.ToString ();
+                        var databaseCode = itemText.Split ('.').Last ();
+                        if (databaseCode == "com")
+                            databaseCode = "us";
+                        if (itemText.IndexOf ("mobile") > -1) {
+                            UserSettings.SEMRushDatabase = "mobile-" + databaseCode;
                         } else {
-                            UserSettings.SEMRushDatabase = value;
+                            UserSettings.SEMRushDatabase = databaseCode;
                         }
                     } else {
                         UserSettings.SEMRushDatabase = string.Empty;

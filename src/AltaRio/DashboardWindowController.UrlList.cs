@@ -147,14 +147,14 @@ namespace AltaRio
 		[Export("windowShouldClose:")]
 		internal bool WindowShouldClose(NSObject sender)
 		{
-			using (var newSessionAlert = new NSAlert())
+			using (var closeSessionAlert = new NSAlert())
 			{
-				newSessionAlert.Icon = NSImage.ImageNamed(NSImageName.Caution);
-				newSessionAlert.MessageText = "Closing AltaRio Session";
-				newSessionAlert.InformativeText = "Are you sure you want to close this profiling session?";
-				newSessionAlert.AddButton("No");
-				newSessionAlert.AddButton("Yes");
-				var response = newSessionAlert.RunSheetModal(Window, NSApplication.SharedApplication);
+				closeSessionAlert.Icon = NSImage.ImageNamed(NSImageName.Caution);
+				closeSessionAlert.MessageText = "Closing AltaRio Session";
+				closeSessionAlert.InformativeText = "Are you sure you want to close this profiling session?";
+				closeSessionAlert.AddButton("No");
+				closeSessionAlert.AddButton("Yes");
+				var response = closeSessionAlert.RunSheetModal(Window, NSApplication.SharedApplication);
 
 				// 1000 is the AppKit return code for the first added button, which is "No" here.
 				if ((int)response == 1000)
@@ -434,7 +434,7 @@ namespace AltaRio
 			}
 			catch (Exception ex)
 			{
-				ex.ToString().ToString();
+				ex.ToString();
 			}
 		}
 
@@ -601,9 +601,9 @@ namespace AltaRio
 
 						if (i == 0)
 						{
-							for (int rowFinder = 0; rowFinder < currentRow.Length; rowFinder++)
+							for (int column = 0; column < currentRow.Length; column++)
 							{
-								switch (currentRow[rowFinder].ToLower())
+								switch (currentRow[column].ToLower())
 								{
 									case "url":
 									case "links":
@@ -611,7 +611,7 @@ namespace AltaRio
 									case "address":
 									case "source url":
 									case "referring page url":
-										index = rowFinder;
+										index = column;
 										break;
 								}
 
@@ -624,12 +624,12 @@ namespace AltaRio
 
 						if (index == -1)
 						{
-							for (int rowFinder = 0; rowFinder < currentRow.Length; rowFinder++)
+							for (int column = 0; column < currentRow.Length; column++)
 							{
-								link = currentRow[rowFinder];
+								link = currentRow[column];
 								if (link.StartsWith("http", StringComparison.OrdinalIgnoreCase))
 								{
-									index = rowFinder;
+									index = column;
 									break;
 								}
 							}
@@ -817,9 +817,9 @@ namespace AltaRio
 
 					if (i == 0)
 					{
-						for (int rowFinder = 0; rowFinder < currentRow.Length; rowFinder++)
+						for (int column = 0; column < currentRow.Length; column++)
 						{
-							switch (currentRow[rowFinder].ToLower())
+							switch (currentRow[column].ToLower())
 							{
 								case "url":
 								case "links":
@@ -827,7 +827,7 @@ namespace AltaRio
 								case "address":
 								case "source url":
 								case "referring page url":
-									headerIndex = rowFinder;
+									headerIndex = column;
 									break;
 							}
 
@@ -840,12 +840,12 @@ namespace AltaRio
 
 					if (headerIndex == -1)
 					{
-						for (int rowFinder = 0; rowFinder < currentRow.Length; rowFinder++)
+						for (int column = 0; column < currentRow.Length; column++)
 						{
-							link = currentRow[rowFinder];
+							link = currentRow[column];
 							if (link.StartsWith("http", StringComparison.OrdinalIgnoreCase))
 							{
-								headerIndex = rowFinder;
+								headerIndex = column;
 								break;
 							}
 						}
@@ -903,9 +903,9 @@ namespace AltaRio
 				var index = -1;
 				string[] headers = rows[0];
 
-				for (int rowFinder = 0; rowFinder < headers.Length; rowFinder++)
+				for (int column = 0; column < headers.Length; column++)
 				{
-					switch (headers[rowFinder].ToLower())
+					switch (headers[column].ToLower())
 					{
 						case "url":
 						case "links":
@@ -913,7 +913,7 @@ namespace AltaRio
 						case "address":
 						case "source url":
 						case "referring page url":
-							index = rowFinder;
+							index = column;
 							break;
 					}
 
@@ -928,13 +928,13 @@ namespace AltaRio
 					index = 0;
 				}
 
-				for (int rowFinder = 1; rowFinder < rows.Length; rowFinder++)
+				for (int row = 1; row < rows.Length; row++)
 				{
 					try
 					{
 						// Rows shorter than the chosen column throw here and are skipped by the
 						// empty catch.
-						var link = rows[rowFinder][index];
+						var link = rows[row][index];
 						if (!string.IsNullOrEmpty(link))
 						{
 							// EscapeUriString escapes every '%', so the escapes the file already
@@ -1093,9 +1093,7 @@ namespace AltaRio
 					if (trimUrl.StartsWith("//", StringComparison.CurrentCultureIgnoreCase))
 					{
 						trimUrl = "https:" + trimUrl;
-						Uri res;
-
-						if (!Uri.TryCreate(trimUrl, UriKind.Absolute, out res))
+						if (!Uri.TryCreate(trimUrl, UriKind.Absolute, out _))
 						{
 							continue;
 						}
@@ -1103,9 +1101,7 @@ namespace AltaRio
 					else if (!trimUrl.StartsWith("http", StringComparison.CurrentCultureIgnoreCase))
 					{
 						trimUrl = "https://" + trimUrl;
-						Uri res;
-
-						if (!Uri.TryCreate(trimUrl, UriKind.Absolute, out res))
+						if (!Uri.TryCreate(trimUrl, UriKind.Absolute, out _))
 						{
 							continue;
 						}
@@ -1150,21 +1146,22 @@ namespace AltaRio
 					// applied.
 					allUrls.Add(trimUrl);
 
-					// Progress is posted every 500 rows; rows1 copies the count for the closure.
+					// Progress is posted every 500 rows; completedRows copies the count for the
+					// closure.
 					// For example, 2,000 URLs report at 500, 1,000, 1,500 and 2,000, which is 25%
 					// per step.
 					if (pasting.HasValue && rows % 500 == 0)
 					{
-						var rows1 = rows;
+						var completedRows = rows;
 						InvokeOnMainThread(() =>
 						                   {
 							                   if (!pasting.Value)
 							                   {
-								                   UpdateImportPanel(total, rows1);
+								                   UpdateImportPanel(total, completedRows);
 							                   }
 							                   else
 							                   {
-								                   UpdatePastePanel(total, rows1);
+								                   UpdatePastePanel(total, completedRows);
 							                   }
 						                   });
 					}
@@ -1183,22 +1180,22 @@ namespace AltaRio
 		{
 			// Progress percentage is 100 / total * completed, for example total 4,000 and
 			// completed 1,000 give 25. A total of 0 leaves the value at 1.
-			var p = Decimal.One;
+			var percent = Decimal.One;
 			if (total > 0)
 			{
-				p = ((Decimal)100 / (Decimal)total) * (Decimal)completed;
+				percent = ((Decimal)100 / (Decimal)total) * (Decimal)completed;
 			}
-			PasteProgressIndicator.DoubleValue = (double)p;
+			PasteProgressIndicator.DoubleValue = (double)percent;
 		}
 
 		private void UpdateImportPanel(int total, int completed)
 		{
-			var p = Decimal.One;
+			var percent = Decimal.One;
 			if (total > 0)
 			{
-				p = ((Decimal)100 / (Decimal)total) * (Decimal)completed;
+				percent = ((Decimal)100 / (Decimal)total) * (Decimal)completed;
 			}
-			ImportProgressIndicator.DoubleValue = (double)p;
+			ImportProgressIndicator.DoubleValue = (double)percent;
 		}
 
 		/// <summary>
