@@ -195,13 +195,13 @@ namespace AltaRio
         /// </summary>
         private void Load(List<CustomScrapeItem> items)
         {
-            // The type is selected first. ActiveDataTypeCombo then rebuilds the value combo's
+            // The type is selected first. ActivateDataTypeCombo then rebuilds the value combo's
             // items from that type.
             CustomScrapeItem currentItem = items[0];
             Data1TypeCombo.SelectItem((int) currentItem.ScrapeType);
             // This step replaces the value combo's items and resets its selection to 0. That is
             // why the stored value type can only be selected after it.
-            ActiveDataTypeCombo(Data1TypeCombo, Data1AttrbuteCombo, Data1AttributeTextbox, Data1SelectorTextbox);
+            ActivateDataTypeCombo(Data1TypeCombo, Data1AttrbuteCombo, Data1AttributeTextbox, Data1SelectorTextbox);
             // Selects the stored value type by its numeric value. This depends on the enum
             // matching the combo order, as described in Save.
             Data1AttrbuteCombo.SelectItem((int)currentItem.ScrapeValueType);
@@ -215,7 +215,7 @@ namespace AltaRio
 
             currentItem = items[1];
             Data2TypeCombo.SelectItem((int)currentItem.ScrapeType);
-            ActiveDataTypeCombo(Data2TypeCombo, Data2AttrbuteCombo, Data2AttributeTextbox, Data2SelectorTextbox);
+            ActivateDataTypeCombo(Data2TypeCombo, Data2AttrbuteCombo, Data2AttributeTextbox, Data2SelectorTextbox);
             Data2AttrbuteCombo.SelectItem((int)currentItem.ScrapeValueType);
             ActivateAttributeCombo(Data2AttributeTextbox, Data2AttrbuteCombo);
             Data2AttributeTextbox.StringValue = currentItem.Attribute ?? string.Empty;
@@ -223,7 +223,7 @@ namespace AltaRio
 
             currentItem = items[2];
             Data3TypeCombo.SelectItem((int)currentItem.ScrapeType);
-            ActiveDataTypeCombo(Data3TypeCombo, Data3AttrbuteCombo, Data3AttributeTextbox, Data3SelectorTextbox);
+            ActivateDataTypeCombo(Data3TypeCombo, Data3AttrbuteCombo, Data3AttributeTextbox, Data3SelectorTextbox);
             Data3AttrbuteCombo.SelectItem((int)currentItem.ScrapeValueType);
             ActivateAttributeCombo(Data3AttributeTextbox, Data3AttrbuteCombo);
             Data3AttributeTextbox.StringValue = currentItem.Attribute ?? string.Empty;
@@ -231,7 +231,7 @@ namespace AltaRio
 
             currentItem = items[3];
             Data4TypeCombo.SelectItem((int)currentItem.ScrapeType);
-            ActiveDataTypeCombo(Data4TypeCombo, Data4AttrbuteCombo, Data4AttributeTextbox, Data4SelectorTextbox);
+            ActivateDataTypeCombo(Data4TypeCombo, Data4AttrbuteCombo, Data4AttributeTextbox, Data4SelectorTextbox);
             Data4AttrbuteCombo.SelectItem((int)currentItem.ScrapeValueType);
             ActivateAttributeCombo(Data4AttributeTextbox, Data4AttrbuteCombo);
             Data4AttributeTextbox.StringValue = currentItem.Attribute ?? string.Empty;
@@ -239,7 +239,7 @@ namespace AltaRio
 
             currentItem = items[4];
             Data5TypeCombo.SelectItem((int)currentItem.ScrapeType);
-            ActiveDataTypeCombo(Data5TypeCombo, Data5AttrbuteCombo, Data5AttributeTextbox, Data5SelectorTextbox);
+            ActivateDataTypeCombo(Data5TypeCombo, Data5AttrbuteCombo, Data5AttributeTextbox, Data5SelectorTextbox);
             Data5AttrbuteCombo.SelectItem((int)currentItem.ScrapeValueType);
             ActivateAttributeCombo(Data5AttributeTextbox, Data5AttrbuteCombo);
             Data5AttributeTextbox.StringValue = currentItem.Attribute ?? string.Empty;
@@ -247,7 +247,7 @@ namespace AltaRio
 
             currentItem = items[5];
             Data6TypeCombo.SelectItem((int)currentItem.ScrapeType);
-            ActiveDataTypeCombo(Data6TypeCombo, Data6AttrbuteCombo, Data6AttributeTextbox, Data6SelectorTextbox);
+            ActivateDataTypeCombo(Data6TypeCombo, Data6AttrbuteCombo, Data6AttributeTextbox, Data6SelectorTextbox);
             Data6AttrbuteCombo.SelectItem((int)currentItem.ScrapeValueType);
             ActivateAttributeCombo(Data6AttributeTextbox, Data6AttrbuteCombo);
             Data6AttributeTextbox.StringValue = currentItem.Attribute ?? string.Empty;
@@ -255,7 +255,7 @@ namespace AltaRio
 
             currentItem = items[6];
             Data7TypeCombo.SelectItem((int)currentItem.ScrapeType);
-            ActiveDataTypeCombo(Data7TypeCombo, Data7AttrbuteCombo, Data7AttributeTextbox, Data7SelectorTextbox);
+            ActivateDataTypeCombo(Data7TypeCombo, Data7AttrbuteCombo, Data7AttributeTextbox, Data7SelectorTextbox);
             Data7AttrbuteCombo.SelectItem((int)currentItem.ScrapeValueType);
             ActivateAttributeCombo(Data7AttributeTextbox, Data7AttrbuteCombo);
             Data7AttributeTextbox.StringValue = currentItem.Attribute ?? string.Empty;
@@ -263,7 +263,7 @@ namespace AltaRio
 
             currentItem = items[7];
             Data8TypeCombo.SelectItem((int)currentItem.ScrapeType);
-            ActiveDataTypeCombo(Data8TypeCombo, Data8AttrbuteCombo, Data8AttributeTextbox, Data8SelectorTextbox);
+            ActivateDataTypeCombo(Data8TypeCombo, Data8AttrbuteCombo, Data8AttributeTextbox, Data8SelectorTextbox);
             Data8AttrbuteCombo.SelectItem((int)currentItem.ScrapeValueType);
             ActivateAttributeCombo(Data8AttributeTextbox, Data8AttrbuteCombo);
             Data8AttributeTextbox.StringValue = currentItem.Attribute ?? string.Empty;
@@ -271,7 +271,7 @@ namespace AltaRio
 
             currentItem = items[8];
             Data9TypeCombo.SelectItem((int)currentItem.ScrapeType);
-            ActiveDataTypeCombo(Data9TypeCombo, Data9AttrbuteCombo, Data9AttributeTextbox, Data9SelectorTextbox);
+            ActivateDataTypeCombo(Data9TypeCombo, Data9AttrbuteCombo, Data9AttributeTextbox, Data9SelectorTextbox);
             Data9AttrbuteCombo.SelectItem((int)currentItem.ScrapeValueType);
             ActivateAttributeCombo(Data9AttributeTextbox, Data9AttrbuteCombo);
             Data9AttributeTextbox.StringValue = currentItem.Attribute ?? string.Empty;
@@ -279,7 +279,7 @@ namespace AltaRio
 
             currentItem = items[9];
             Data10TypeCombo.SelectItem((int)currentItem.ScrapeType);
-            ActiveDataTypeCombo(Data10TypeCombo, Data10AttrbuteCombo, Data10AttributeTextbox, Data10SelectorTextbox);
+            ActivateDataTypeCombo(Data10TypeCombo, Data10AttrbuteCombo, Data10AttributeTextbox, Data10SelectorTextbox);
             Data10AttrbuteCombo.SelectItem((int)currentItem.ScrapeValueType);
             ActivateAttributeCombo(Data10AttributeTextbox, Data10AttrbuteCombo);
             Data10AttributeTextbox.StringValue = currentItem.Attribute ?? string.Empty;
@@ -292,7 +292,7 @@ namespace AltaRio
         /// </summary>
         private void ActivateAttributeCombo(NSTextField attributeTextbox, NSComboBox attributeCombo)
         {
-            attributeTextbox.Enabled = attributeCombo.SelectedIndex == 2;
+            attributeTextbox.Enabled = attributeCombo.SelectedIndex == (int)CustomScrapeValueType.Attribute;
             if (!attributeTextbox.Enabled)
             {
                 attributeTextbox.StringValue = string.Empty;
@@ -303,9 +303,9 @@ namespace AltaRio
         /// Index 0 is "Don't Use". Any other type enables the row's value combo and selector.
         /// "Don't Use" blanks and disables the rest of the row.
         /// </summary>
-        private void ActiveDataTypeCombo(NSComboBox typeCombo, NSComboBox attributeCombo, NSTextField attributeTextField, NSTextField selectorTextField)
+        private void ActivateDataTypeCombo(NSComboBox typeCombo, NSComboBox attributeCombo, NSTextField attributeTextField, NSTextField selectorTextField)
         {
-            attributeCombo.Enabled = typeCombo.SelectedIndex > 0;
+            attributeCombo.Enabled = typeCombo.SelectedIndex > (int)CustomScrapeType.None;
             if (!attributeCombo.Enabled)
             {
                 // The single blank entry keeps the disabled combo from showing a stale value type.
@@ -358,52 +358,52 @@ namespace AltaRio
             // combo change another row's fields.
             Data1TypeCombo.Activated += (sender, e) =>
             {
-                ActiveDataTypeCombo(Data1TypeCombo, Data1AttrbuteCombo, Data1AttributeTextbox, Data1SelectorTextbox);
+                ActivateDataTypeCombo(Data1TypeCombo, Data1AttrbuteCombo, Data1AttributeTextbox, Data1SelectorTextbox);
             };
 
             Data2TypeCombo.Activated += (sender, e) =>
             {
-                ActiveDataTypeCombo(Data2TypeCombo, Data2AttrbuteCombo, Data2AttributeTextbox, Data2SelectorTextbox);
+                ActivateDataTypeCombo(Data2TypeCombo, Data2AttrbuteCombo, Data2AttributeTextbox, Data2SelectorTextbox);
             };
 
             Data3TypeCombo.Activated += (sender, e) =>
             {
-                ActiveDataTypeCombo(Data3TypeCombo, Data3AttrbuteCombo, Data3AttributeTextbox, Data3SelectorTextbox);
+                ActivateDataTypeCombo(Data3TypeCombo, Data3AttrbuteCombo, Data3AttributeTextbox, Data3SelectorTextbox);
             };
 
             Data4TypeCombo.Activated += (sender, e) =>
             {
-                ActiveDataTypeCombo(Data4TypeCombo, Data4AttrbuteCombo, Data4AttributeTextbox, Data4SelectorTextbox);
+                ActivateDataTypeCombo(Data4TypeCombo, Data4AttrbuteCombo, Data4AttributeTextbox, Data4SelectorTextbox);
             };
 
             Data5TypeCombo.Activated += (sender, e) =>
             {
-                ActiveDataTypeCombo(Data5TypeCombo, Data5AttrbuteCombo, Data5AttributeTextbox, Data5SelectorTextbox);
+                ActivateDataTypeCombo(Data5TypeCombo, Data5AttrbuteCombo, Data5AttributeTextbox, Data5SelectorTextbox);
             };
 
             Data6TypeCombo.Activated += (sender, e) =>
             {
-                ActiveDataTypeCombo(Data6TypeCombo, Data6AttrbuteCombo, Data6AttributeTextbox, Data6SelectorTextbox);
+                ActivateDataTypeCombo(Data6TypeCombo, Data6AttrbuteCombo, Data6AttributeTextbox, Data6SelectorTextbox);
             };
 
             Data7TypeCombo.Activated += (sender, e) =>
             {
-                ActiveDataTypeCombo(Data7TypeCombo, Data7AttrbuteCombo, Data7AttributeTextbox, Data7SelectorTextbox);
+                ActivateDataTypeCombo(Data7TypeCombo, Data7AttrbuteCombo, Data7AttributeTextbox, Data7SelectorTextbox);
             };
 
             Data8TypeCombo.Activated += (sender, e) =>
             {
-                ActiveDataTypeCombo(Data8TypeCombo, Data8AttrbuteCombo, Data8AttributeTextbox, Data8SelectorTextbox);
+                ActivateDataTypeCombo(Data8TypeCombo, Data8AttrbuteCombo, Data8AttributeTextbox, Data8SelectorTextbox);
             };
 
             Data9TypeCombo.Activated += (sender, e) =>
             {
-                ActiveDataTypeCombo(Data9TypeCombo, Data9AttrbuteCombo, Data9AttributeTextbox, Data9SelectorTextbox);
+                ActivateDataTypeCombo(Data9TypeCombo, Data9AttrbuteCombo, Data9AttributeTextbox, Data9SelectorTextbox);
             };
 
             Data10TypeCombo.Activated += (sender, e) =>
             {
-                ActiveDataTypeCombo(Data10TypeCombo, Data10AttrbuteCombo, Data10AttributeTextbox, Data10SelectorTextbox);
+                ActivateDataTypeCombo(Data10TypeCombo, Data10AttrbuteCombo, Data10AttributeTextbox, Data10SelectorTextbox);
             };
 
             // Reacts to user changes of the value type only. During Load, the same call is made

@@ -25,12 +25,12 @@ namespace AltaRio
                 Thread.Sleep(250);
 
                 collector.Process(urls);
-            }).ContinueWith(tsk =>
+            }).ContinueWith(task =>
             {
                 // Each inner exception is sent as an error report, then marked handled.
-                tsk.Exception.Flatten().Handle(exec =>
+                task.Exception.Flatten().Handle(ex =>
                 {
-                    ErrorReportingClient.SendError(exec, null, null, null);
+                    ErrorReportingClient.SendError(ex, null, null, null);
                     return true;
                 });
             }, TaskContinuationOptions.OnlyOnFaulted);

@@ -125,12 +125,10 @@ namespace CaldeLix.Mac
             // The credit lookups make network calls, so they run off the main thread to keep the
             // window responsive. Each lookup passes test = false, so failures stay silent here,
             // and each one reads and writes its UI through InvokeOnMainThread.
-            var thread = new Thread(() =>
+            new Thread(() =>
             {
                 GetSubscriptionInfo();
-            });
-
-            thread.Start();
+            }).Start();
         }
 
         private void SaveUserSettings()
@@ -245,9 +243,8 @@ namespace CaldeLix.Mac
                         {
                             response = MyAddrClient.GetKeys(username, password);
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
-                            var msg = ex.Message;
                         }
 
                         InvokeOnMainThread(() =>
@@ -509,10 +506,10 @@ namespace CaldeLix.Mac
                 }
                 else
                 {
-                    var result = response.GetErrorMessage();
+                    var errorMessage = response.GetErrorMessage();
 
                     if (test)
-                        WarningAlert("Oops, there was an error!", result);
+                        WarningAlert("Oops, there was an error!", errorMessage);
                 }
             }
             catch
@@ -525,12 +522,12 @@ namespace CaldeLix.Mac
         private void GetCopyscapeSubscriptionInfo(bool test = false)
         {
             string username;
-            string password;
+            string apiKey;
 
             try
             {
                 username = string.Empty;
-                password = string.Empty;
+                apiKey = string.Empty;
 
                 // A return inside these blocks only leaves the block itself. The check after them
                 // is what actually stops the lookup when either value is empty.
@@ -550,9 +547,9 @@ namespace CaldeLix.Mac
                 });
                 CopyscapeApiKeyTextField.InvokeOnMainThread(() =>
                 {
-                    password = CopyscapeApiKeyTextField.StringValue;
+                    apiKey = CopyscapeApiKeyTextField.StringValue;
 
-                    if (String.IsNullOrEmpty(password))
+                    if (String.IsNullOrEmpty(apiKey))
                     {
                         if (test)
                             WarningAlert("Oops, there was an error!", "Please add your API key.");
@@ -561,12 +558,12 @@ namespace CaldeLix.Mac
                     }
                 });
 
-                if (String.IsNullOrEmpty(username) || String.IsNullOrEmpty(password))
+                if (String.IsNullOrEmpty(username) || String.IsNullOrEmpty(apiKey))
                     return;
 
                 // Both values are trimmed before use, because pasted credentials often carry stray
                 // whitespace. The saved settings keep the untrimmed text.
-                var client = new CopyscapeClient(username.Trim(), password.Trim());
+                var client = new CopyscapeClient(username.Trim(), apiKey.Trim());
 
                 string errorMessage;
 
@@ -624,7 +621,7 @@ namespace CaldeLix.Mac
                     alert.AddButton("OK");
                     alert.AlertStyle = NSAlertStyle.Warning;
 
-                    nint result = alert.RunModal();
+                    alert.RunModal();
                 }
             });
         }

@@ -23,10 +23,10 @@ namespace CaldeLix.Mac
             list.Add(initialValue);
         }
 
-        public StringDataSource(IList<string> accounts)
+        public StringDataSource(IList<string> items)
         {
             list = new List<string>();
-            list.AddRange(accounts);
+            list.AddRange(items);
         }
 
         [Export("numberOfItemsInComboBox:")]
@@ -233,7 +233,7 @@ namespace CaldeLix.Mac
             list = new List<AltaRio.Core.CountryCodes.CountryCode>();
         }
 
-        public CountriesDataSource(IList<AltaRio.Core.CountryCodes.CountryCode> sites)
+        public CountriesDataSource(IList<AltaRio.Core.CountryCodes.CountryCode> countries)
         {
             list = new List<AltaRio.Core.CountryCodes.CountryCode>();
 
@@ -245,7 +245,7 @@ namespace CaldeLix.Mac
                 Code = "all"
             });
 
-            list.AddRange(sites);
+            list.AddRange(countries);
         }
 
         [Export("numberOfItemsInComboBox:")]

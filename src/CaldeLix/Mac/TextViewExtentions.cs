@@ -12,9 +12,9 @@ namespace CaldeLix.Mac
             return textView.Value.Split(new[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
         }
 
-        public static string[] Lines(this NSTextField textView)
+        public static string[] Lines(this NSTextField textField)
         {
-            return textView.StringValue.Split(new[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
+            return textField.StringValue.Split(new[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
         }
 
         public static void SetHtml(this NSTextField textField, string html)
@@ -25,14 +25,12 @@ namespace CaldeLix.Mac
             var data = (NSData)$"<div style=\"font-family:'{font.FontName}';font-size:{font.PointSize}px;\">{html}</div>";//the div need to be like this to fit all fonts
 
             // A placeholder base URL; relative links in the HTML resolve against it.
-            NSUrl nSUrl = new NSUrl("#");
+            NSUrl baseUrl = new NSUrl("#");
 
-            var text = new NSAttributedString(
+            textField.AttributedStringValue = new NSAttributedString(
                 data,
-                nSUrl,
+                baseUrl,
                 out NSDictionary _);
-
-            textField.AttributedStringValue = text;
             // Selectable and editable attributes let links in the attributed text respond to
             // clicks.
             textField.Selectable = true;

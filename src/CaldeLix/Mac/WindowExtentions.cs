@@ -14,7 +14,7 @@ namespace CaldeLix.Mac
             }
 
             // Always select the first item
-            comboBox.SelectItem((nint)0);
+            comboBox.SelectItem(0);
             comboBox.Editable = false;
         }
 
