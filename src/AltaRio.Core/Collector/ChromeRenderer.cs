@@ -48,7 +48,7 @@ namespace AltaRio.Core.Collector
         public static int PageHeight(string url, int width, int height, int renderSeconds, CancellationToken token)
         {
             string measured = Run(new[] { "--remote-debugging-port=0", $"--window-size={width},{height}", "about:blank" }, renderSeconds, token,
-                (browser, limit) => Measure(browser, url, renderSeconds, limit));
+                (devToolsUrl, limit) => Measure(devToolsUrl, url, renderSeconds, limit));
             return int.Parse(measured);
         }
 
@@ -139,11 +139,11 @@ namespace AltaRio.Core.Collector
         }
 
         /// <summary>Opens url in a new tab through the DevTools protocol, waits for its load and renderSeconds, then measures its height and closes the browser.</summary>
-        private static string Measure(string browser, string url, int renderSeconds, CancellationToken token)
+        private static string Measure(string devToolsUrl, string url, int renderSeconds, CancellationToken token)
         {
             using (var socket = new ClientWebSocket())
             {
-                socket.ConnectAsync(new Uri(browser), token).GetAwaiter().GetResult();
+                socket.ConnectAsync(new Uri(devToolsUrl), token).GetAwaiter().GetResult();
                 int id = 0;
                 bool loaded = false;
                 string session = null;
@@ -196,7 +196,7 @@ namespace AltaRio.Core.Collector
 
         private static JObject Receive(ClientWebSocket socket, CancellationToken token)
         {
-            var text = new MemoryStream();
+            var bytes = new MemoryStream();
             var buffer = new byte[65536];
             WebSocketReceiveResult received;
             do
@@ -206,10 +206,10 @@ namespace AltaRio.Core.Collector
                 {
                     throw new InvalidOperationException("Chromium closed its DevTools connection");
                 }
-                text.Write(buffer, 0, received.Count);
+                bytes.Write(buffer, 0, received.Count);
             }
             while (!received.EndOfMessage);
-            return JObject.Parse(Encoding.UTF8.GetString(text.ToArray()));
+            return JObject.Parse(Encoding.UTF8.GetString(bytes.ToArray()));
         }
 
         /// <summary>chromium on the PATH, else a clear error saying it is missing.</summary>

@@ -86,7 +86,7 @@ namespace AltaRio.Core.Collector
                 var current = url;
                 for (int hop = 0; ; hop++)
                 {
-                    using (var response = Get(current, useProxies && _proxies.Length > 0, token, r => request = r))
+                    using (var response = Get(current, useProxies && HasProxies, token, r => request = r))
                     {
                         int status = (int)response.StatusCode;
                         string location = response.Headers[HttpResponseHeader.Location];
@@ -213,8 +213,8 @@ namespace AltaRio.Core.Collector
                 var proxy = new WebProxy(new Uri(uri.GetLeftPart(UriPartial.Authority)));
                 if (!string.IsNullOrEmpty(uri.UserInfo))
                 {
-                    var user = uri.UserInfo.Split(new[] { ':' }, 2).Select(Uri.UnescapeDataString).ToArray();
-                    proxy.Credentials = new NetworkCredential(user[0], user.Length > 1 ? user[1] : string.Empty);
+                    var userInfo = uri.UserInfo.Split(new[] { ':' }, 2).Select(Uri.UnescapeDataString).ToArray();
+                    proxy.Credentials = new NetworkCredential(userInfo[0], userInfo.Length > 1 ? userInfo[1] : string.Empty);
                 }
                 return proxy;
             }

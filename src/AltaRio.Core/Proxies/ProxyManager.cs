@@ -7,7 +7,7 @@ namespace AltaRio.Core.Proxies
     /// Fetch reads the stored list (at each call, so proxies saved since are seen, as the
     /// dashboard's proxy prompts expect); made with false it starts empty, to Save a new list.
     /// </summary>
-    public partial class ProxyManager
+    public class ProxyManager
     {
         private const string FileName = "proxies.txt";
 

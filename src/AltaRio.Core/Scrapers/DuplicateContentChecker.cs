@@ -2,8 +2,8 @@ using System.Collections.Generic;
 
 namespace AltaRio.Core.Scrapers
 {
-    /// <summary>The duplicate content check. This part keeps the excluded phrases, one a line.</summary>
-    public partial class DuplicateContentChecker
+    /// <summary>The excluded phrases of the duplicate content check, one a line.</summary>
+    public class DuplicateContentChecker
     {
         private const string ExcludedPhrasesFile = "excluded-phrases.txt";
 
