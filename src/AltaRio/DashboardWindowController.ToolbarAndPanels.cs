@@ -20,7 +20,7 @@ namespace AltaRio
 {
     public partial class DashboardWindowController : NSWindowController
     {
-        #region Initlaisation
+        #region Initialisation
 
         /// <summary>
         /// Wires the sitemap import panel, which is run as an app-modal session, so every exit path
